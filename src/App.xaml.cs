@@ -2,8 +2,6 @@ using DroidManager.Core;
 using DroidManager.Core.Classes.Base;
 using DroidManager.Core.Classes.Tags_and_Vars;
 using DroidManager.Hidden;
-using DroidManager.UI.Base;
-using DroidManager.UI.SettingScreens;
 using System;
 using System.Diagnostics;
 using System.Globalization;

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Microsoft.Win32;
 using System.Diagnostics;
-using DroidManager.WPFResources;
 using DroidManager.Templates;
 using DroidManager.Custom_Controls;
 using DroidManager.Core.Classes.Base;

@@ -10,7 +10,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Threading;
 using Microsoft.Win32;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using IWshRuntimeLibrary;
 using DroidManager.Core.Classes.Base;
 using DroidManager.Custom_Controls;

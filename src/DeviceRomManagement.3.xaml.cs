@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using DroidManager.Core;
 using DroidManager.Core.Classes.Base;
 using DroidManager.Custom_Controls;
-using EQATEC.Analytics.Monitor;
-using WPFLocalizeExtension.Engine;
 using Ionic.Zip;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;

@@ -8,17 +8,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using IWshRuntimeLibrary;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Security.Policy;
 using System.Collections.Concurrent;
-using DroidManager.Core.Classes.ADB;
-using DroidManager.UI.Classes;
 using DroidManager.Core.Classes.Base;
 using DroidManager.Core;
-using DroidManager.Core.Classes.APK;
-using DroidManager.Core.Classes.TWRP;
 using DroidManager.Custom_Rom_Studio;
 namespace DroidManager
 {

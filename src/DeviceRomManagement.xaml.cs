@@ -2,7 +2,6 @@ namespace DroidManager
 {
     using DroidManager.Core;
     using DroidManager.Core.Classes.Base;
-    using DroidManager.Core.Classes.Object_Holders;
     using DroidManager.Core.Classes.Partition_Info;
     using DroidManager.Core.Classes.Tags_and_Vars;
     using Microsoft.Win32;

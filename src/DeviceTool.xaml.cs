@@ -1,5 +1,4 @@
 using DroidManager.Core.Classes.Base;
-using EQATEC.Analytics.Monitor;
 using Ionic.Zip;
 using Microsoft.VisualBasic.Devices;
 using System;
@@ -16,35 +15,19 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using DroidManager.Core;
-using DroidManager.Core.Classes.BootAnimation;
-using DroidManager.Core.Classes.FileOperations;
-using DroidManager.Core.Classes.TarOp;
-using RibbonControlsLibrary;
-using WPFLocalizeExtension.Engine;
 using System.Windows.Threading;
 using DroidManager.Custom_Controls;
 using System.Windows.Interop;
 using System.Threading.Tasks;
-using DroidManager.Core.Classes.Conrols;
 using System.Windows.Markup;
 using Microsoft.Win32;
 using System.Security.Principal;
-using DroidManager.Core.Classes.Apk;
 using DroidManager.Core.Classes;
 
 #region NameSpaces
 
 using DRM = DroidManager.DeviceRomManagement;
-using BRM = DroidManager.BUILD_RESTORE_MANAGEMENT;
 using COM = DroidManager.Core.Classes.Base.GlobalVariables;
-using FILE = DroidManager.Core.Classes.Base.CustomSortedFile;
-using IGF = DroidManager.ImageGalleryFrame;
-using SEC = DroidManager.FileMan.SearchEngineAdvanced;
-using CFRM = DroidManager.Core.Classes.Base.clsFrame;
-using DF = DroidManager.Core.Classes.Base.clsDrawerMan;
-using PRP = DroidManager.FileMan.ProperitesFrame;
-using BA = DroidManager.Core.Classes.BootAnimation.BootanimationInfo;
-using MAN = DroidManager.FileMan.ItemManager;
 #endregion
 
 namespace DroidManager

@@ -12,7 +12,6 @@ using System.Diagnostics;
 using Microsoft.Win32;
 using System.Threading;
 using System.Threading.Tasks;
-using DroidManager.Tools;
 using DroidManager.Core;
 using DroidManager.Core.Classes.Base;
 

@@ -1,4 +1,3 @@
-using DroidManager.UI.Classes.TreeViewControl;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,4 @@
 using DroidManager.Core.Classes.Base;
-using DroidManager.Properties;
 using System;
 using System.Threading;
 using System.Windows;

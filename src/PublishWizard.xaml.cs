@@ -3,7 +3,6 @@
 using System.Windows;
 using System.Windows.Forms;
 using Ionic.Zip;
-using DroidControl.Cls;
 using Form = System.Windows.Forms.Form;
 using MessageBox = System.Windows.MessageBox;
 

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.IO;
 
-using EQATEC.Analytics.Monitor;
 
 namespace DroidManager
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Windows.Controls;
-using PushPopMenu;
 using DroidManager.Core.Classes.Base;
 using System.Windows;
 using DroidManager.SyncMan;
-using DroidManager.Core.Classes.Administrative;
 using System.IO;
 
 namespace DroidManager

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using DroidManager.Core.Classes.Base;
-using DroidManager.Core.Functions;
 
 namespace DroidManager.Custom_Controls
 {

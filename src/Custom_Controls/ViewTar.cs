@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using System.Threading;
 
 using DroidManager.Core.Classes.Base;
-using DroidManager.Core.Classes.FileOperation;
 
 namespace DroidManager.Custom_Controls
 {

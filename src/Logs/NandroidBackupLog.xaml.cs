@@ -16,7 +16,6 @@ using DragDrop = System.Windows.DragDrop;
 using DragDropEffects = System.Windows.DragDropEffects;
 using ListBox = System.Windows.Controls.ListBox;
 using MessageBox = System.Windows.MessageBox;
-using StringResources = WPFLocalizeExtension.Engine.LocalizeDictionary;
 using UserControl = System.Windows.Controls.UserControl;
 
 namespace DroidManager.Logs

@@ -6,10 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using DroidManager.Backup_Restore_Mgr.Controls;
 using System.Windows.Threading;
 using System.Threading;
-using DroidManager.ADBMan;
 using Microsoft.Win32;
 using System.IO;
 

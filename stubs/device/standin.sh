@@ -20,7 +20,8 @@ in_phone() { local fs; fs="$(phone_dir "$1")/fs"; shift; in_fs "$fs" "$@"; }
 in_fs() {
     local fs=$1; shift
     unshare -U -m -p -f -u -i -n -- bash -c '
-        until read -r _ < /proc/self/uid_map 2>/dev/null; do sleep 0.002; done
+        n=0; until read -r _ < /proc/self/uid_map 2>/dev/null; do
+            n=$((n + 1)); [ $n -gt 2500 ] && { echo "phone stand-in: no user namespace (needs root)" >&2; exit 1; }; sleep 0.002; done
         fs=$1; shift
         mount --bind "$fs/system" "$fs/system" || exit 1
         if grep -q "^[^ ]* /system [^ ]* ro[, ]" "$fs/proc/mounts"; then mount -o remount,bind,ro "$fs/system"; fi

@@ -98,6 +98,33 @@ namespace DroidManager.Tests
         }
 
         [Fact]
+        public void ErrorsAndLogsAreAppendedToTheLogFolderAndAFailedWriteIsDropped()
+        {
+            string old = Settings.PullDirectory;
+            string root = NewTempDir();
+            try
+            {
+                Settings.PullDirectory = root;
+                Core.LogWriter.WriteError("disk full", "Pulling Files", "Stack Trace:", null);
+                Core.LogWriter.WriteError("second", "Refreshing Device List");
+                Core.LogWriter.WriteLog("system/app/", "3/10", "Current Entry: system/app/");
+                string errors = File.ReadAllText(Path.Combine(GlobalVariables.Folder_LogAndError, "Error.txt"));
+                Assert.Matches("(?s)disk full.*Pulling Files.*Stack Trace:.*second.*Refreshing Device List", errors);
+                Assert.Contains("Current Entry: system/app/", File.ReadAllText(Path.Combine(GlobalVariables.Folder_LogAndError, "Log.txt")));
+
+                // The log folder cannot be made under a file: nothing is written and nothing thrown.
+                File.WriteAllText(Path.Combine(root, "file"), "");
+                Settings.PullDirectory = Path.Combine(root, "file");
+                Core.LogWriter.WriteError("lost", "Nowhere", "Stack Trace:");
+            }
+            finally
+            {
+                Settings.PullDirectory = old;
+                if (Directory.Exists(root)) Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void UIStringsComeFromTheTableInTheChosenCulture()
         {
             CultureInfo old = LocalizeDictionary.Instance.Culture;

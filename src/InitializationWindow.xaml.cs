@@ -914,8 +914,24 @@ namespace DroidManager
 
         }
 
+        /// <summary>
+        /// 0 = USB, 1 = WiFi: the choice is saved and the selected phone is switched to adb over
+        /// its Wi-Fi address (port 5555) or back to USB. While adb is still starting only the choice is saved.
+        /// </summary>
         private void combConnectionMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            AppSettings.Default.AdbConnectionMode = combConnectionMode.SelectedIndex;
+            AppSettings.Default.Save();
+            if (adb == null)
+                return;
+            if (combConnectionMode.SelectedIndex == 1)
+            {
+                string address = adb.CustomAdbCommand("shell getprop dhcp.wlan0.ipaddress").Trim();
+                adb.CustomAdbCommandNoReturn("tcpip 5555");
+                adb.CustomAdbCommandNoReturn("connect " + address + ":5555");
+            }
+            else
+                adb.CustomAdbCommandNoReturn("usb");
         }
 
         private void Image_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)

@@ -198,6 +198,17 @@ namespace DroidManager
         {
             isCheckDone = true;
             comboExtractionOptions.SelectedIndex = AppSettings.Default.ExtractionChoise;
+            chkTarExtractionChoise.IsChecked = AppSettings.Default.RememberExtractionChoise;
+            chkBoxAutoCheckUpdates.IsChecked = AppSettings.Default.AutoCheckforUpdates;
+            // The fields SaveSettings writes back start with the saved values.
+            textBlock2.Text = AppSettings.Default.PullDirectory;
+            blkAddress.Text = AppSettings.Default.DefaultDirectory;
+            checkBox1.IsChecked = AppSettings.Default.OpenPullDirectory;
+            checkBox2.IsChecked = AppSettings.Default.EnableAnimation;
+            checkBox4.IsChecked = AppSettings.Default.CheckRoot;
+            chkShowLogs.IsChecked = AppSettings.Default.NavigateToLogFolder;
+            txtBatteryRefresh.Text = AppSettings.Default.BatteryStatesRefreshTime.ToString();
+            txtBackUpDir.Text = AppSettings.Default.DefaultAPPBackupDir;
             txtUsageInfo.Text =
                 "Starting Droid Manager version " + "6.1.3" + " various information are collected for use in analytics and decision making to help improve application performance and stability.\n" +
                 "-------------------------------------------------------------------\n"+
@@ -549,12 +560,12 @@ namespace DroidManager
 
         private void chkBoxAutoCheckUpdates_Checked(object sender, RoutedEventArgs e)
         {
-
+            AppSettings.Default.AutoCheckforUpdates = true;
         }
 
         private void chkBoxAutoCheckUpdates_Unchecked(object sender, RoutedEventArgs e)
         {
-
+            AppSettings.Default.AutoCheckforUpdates = false;
         }
 
         /// <summary>

@@ -78,11 +78,10 @@ namespace DroidManager
                         if (File.Exists(tempDir))
                         {
                             // Any existing file is deleted first because File.Copy without
-                            // overwrite throws if the target exists. Target folders are not
-                            // created, so a missing folder makes the copy fail and shows a message
-                            // box.
+                            // overwrite throws if the target exists.
                             File.Delete(tempDir);
                         }
+                        Directory.CreateDirectory(Path.GetDirectoryName(tempDir));
                         File.Copy(dir, tempDir);
                     }catch (Exception ex)
                     {
@@ -95,9 +94,10 @@ namespace DroidManager
             try
             {
                 blkProgress.Dispatcher.BeginInvoke(new Action(() => { blkProgress.Text = "Deleting Temp Files"; }));
-                // Deletes every extracted copy. Any failure here is ignored, and the run still
-                // reports Done.
-                Directory.Delete(Path.Combine(AppSettings.Default.PullDirectory, "Temp"), true);
+                // Deletes every extracted copy (Temp\0 up to Temp\i-1); the rest of Temp belongs to
+                // other jobs. Any failure here is ignored, and the run still reports Done.
+                for (int j = 0; j < i; j++)
+                    Directory.Delete(Path.Combine(AppSettings.Default.PullDirectory, "Temp", j.ToString()), true);
             }
             catch (Exception)
             {

@@ -55,9 +55,11 @@ namespace DroidManager {
 
                     int indexmtdunmount;
                     // The index is looked up again because the two inserts above shifted the text.
-                    // It takes the first unmount of /system, so /data is unmounted just before it.
+                    // It takes the first unmount of /system, so /data is unmounted just before it;
+                    // a script without one gets no unmount of /data.
                     indexmtdunmount = textBox1.Text.IndexOf("unmount(\"/system\");");
-                    textBox1.Text = textBox1.Text.Insert(indexmtdunmount, "unmount(\"/data\");");
+                    if (indexmtdunmount >= 0)
+                        textBox1.Text = textBox1.Text.Insert(indexmtdunmount, "unmount(\"/data\");");
                 }
                 if (textBox1.Text.Contains("mount(\"yaffs2\", \"MTD\", \"system\", \"/system\");")) {
                     int indexyaffs2;
@@ -67,7 +69,8 @@ namespace DroidManager {
 
                     int indexyaffs2unmount;
                     indexyaffs2unmount = textBox1.Text.IndexOf("unmount(\"/system\");");
-                    textBox1.Text = textBox1.Text.Insert(indexyaffs2unmount, "unmount(\"/data\");\n");
+                    if (indexyaffs2unmount >= 0)
+                        textBox1.Text = textBox1.Text.Insert(indexyaffs2unmount, "unmount(\"/data\");\n");
                 }
                 MessageBoxResult Result = MessageBox.Show("Update Script Fixed, Save and Exit?", "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 switch (Result) {
@@ -80,10 +83,6 @@ namespace DroidManager {
             } else {
                 MessageBox.Show("No Changes Needed For Update Script", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
                 this.Close();
-            }
-            //write to the script no mater what
-            using (StreamWriter SW = new StreamWriter(path, false)) {
-                SW.Write(textBox1.Text);
             }
             this.Close();
         }

@@ -84,8 +84,6 @@ namespace DroidManager
             AppSettings.Default.Save();
             loadInitFiles();
 
-            // LoadingBuildProp appends to txtBuildProp, so each call adds the file text again
-            // after whatever is already there.
             LoadingBuildProp();
         }
         private void UnZip(object obj)
@@ -287,6 +285,9 @@ namespace DroidManager
 
         private void browse_Closed(object sender, EventArgs e)
         {
+            // Nothing chosen, or the same folder again: there is nothing to move.
+            if (AppSettings.Default.WorkingDirectory == oldWorkingDir)
+                return;
             currentDirectoryPosition = txtLocalFilesAdd.Text;
 
             ThreadPool.QueueUserWorkItem(MoveProjectFiles);
@@ -586,6 +587,7 @@ namespace DroidManager
         void LoadingBuildProp()
         {
             filePath = Path.Combine(AppSettings.Default.WorkingDirectory, "system", "build.prop");
+            txtBuildProp.Text = "";
 
             // A missing system folder adds no error. Only a missing build.prop inside an existing
             // system folder is recorded in lstErrors.
@@ -601,7 +603,7 @@ namespace DroidManager
                         while ((line = fileStream.ReadLine()) != null)
                         {
                             // Lines are appended with "\n" whatever their original line endings
-                            // were. This method never clears the box first.
+                            // were.
                             txtBuildProp.Text += line + "\n";
                         }
                     }
@@ -1499,13 +1501,14 @@ namespace DroidManager
             LoadRingTones(LoadPath, lstAlarmsList);
         }
         /// <summary>
-        /// Adds one item per file in RingPath, with the full path in Tag. A missing folder leaves
-        /// the list as it is.
+        /// Fills the list with one item per file in RingPath, with the full path in Tag. A missing
+        /// folder leaves the list empty.
         /// </summary>
         void LoadRingTones(string RingPath, ListBox lstRingType)
         {
             try
             {
+                lstRingType.Items.Clear();
                 var RingTonesFiles = Directory.EnumerateFiles(RingPath).ToList();
                 FileInfo info;
                 for (int i = 0; i < RingTonesFiles.Count; i++)
@@ -1591,10 +1594,10 @@ namespace DroidManager
             foreach (var item in RingToneFiles)
             {
                 info = new FileInfo(item);
-                lstRingType.Items.Add(new ListBoxItem() { Tag = info.FullName, Content = info.Name });
-                // The ".ogg" extension is added to a name that already has one, so "a.ogg" is
-                // copied as "a.ogg.ogg". The list item still shows the source path.
-                File.Copy(item, Path.Combine(AppSettings.Default.WorkingDirectory, "system", "media", "audio", ToDir) + @"\" + info.Name + ".ogg");
+                // The list item holds the project's copy, which Delete removes.
+                string copy = Path.Combine(AppSettings.Default.WorkingDirectory, "system", "media", "audio", ToDir, info.Name);
+                lstRingType.Items.Add(new ListBoxItem() { Tag = copy, Content = info.Name });
+                File.Copy(item, copy);
             }
 
         }
@@ -1794,9 +1797,10 @@ namespace DroidManager
                 this.BeginStoryboard((Storyboard)this.Resources["ShowMessage"]);
             }));
 
-            // Same wait as in UnZip, but the flag is not reset before the loop. A true value left
-            // over from an earlier run would skip the wait at once. The reset comes only after the
-            // loop.
+            // Same wait as in UnZip: the flag is reset first so that a true value left over from
+            // an earlier run cannot skip the wait.
+            AppSettings.Default.isInitDone = false;
+            AppSettings.Default.Save();
             do
             {
             } while (!AppSettings.Default.isInitDone);
@@ -1885,7 +1889,7 @@ namespace DroidManager
                 case 1:
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        txtLocalFilesAdd.Text = "Project Title: " + AppSettings.Default.WorkingDirectory + " - Droid Manager";
+                        txtLocalFilesAdd.Text = AppSettings.Default.WorkingDirectory;
                     }));
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {

@@ -63,6 +63,7 @@ namespace DroidManager
                 {
                     case MessageBoxResult.No:
                         MessageBox.Show("Creating New Project Cancelled", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
+                        button1.Dispatcher.BeginInvoke(new Action(() => { button1.IsEnabled = true; }));
                         break;
                     case MessageBoxResult.Yes:
                         var zip = new ZipFile(@Address);

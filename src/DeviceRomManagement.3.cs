@@ -63,8 +63,8 @@ namespace DroidManager
                 txtNewBuildValue.FontStyle = FontStyles.Italic;
                 txtNewBuildTitle.Foreground = Brushes.Silver;
                 txtNewBuildTitle.FontStyle = FontStyles.Italic;
-                // Restores the grey italic placeholder text. Save stays disabled until the user
-                // types real input.
+                // Restores the grey italic placeholder text. Save stays disabled until one of the
+                // two fields gets focus (txtNewBuildValue_GotFocus).
                 txtNewBuildValue.Text = "debug.sf.hw=1\n" +
                                             "dalvik.vm.heapsize=48m";
                 txtNewBuildTitle.Text = "General Performance";
@@ -171,9 +171,9 @@ namespace DroidManager
                     ListBoxItem item = (ListBoxItem)treeDirectoryMap.SelectedItem;
                     if (item.Tag.ToString().EndsWith("/"))
                     {
-                        // Folders whose Tag contains "/system/" or "/data/" are refused. Files are
-                        // deleted regardless of where they are.
-                        if (item.Tag.ToString().Contains("/system/") || item.Tag.ToString().Contains("/data/"))
+                        // Folders whose full path contains "/system/" or "/data/" are refused.
+                        // Files are deleted regardless of where they are.
+                        if ((blkCurrentAddress.Text + item.Tag).Contains("/system/") || (blkCurrentAddress.Text + item.Tag).Contains("/data/"))
                         {
                             MessageBox.Show(GlobalVariables.GetUIString("Error_FailedToDeleteSystemFolder"), "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
                         }

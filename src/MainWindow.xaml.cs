@@ -95,9 +95,8 @@ namespace DroidManager
 
             foreach (ListBoxItem Item in lstDeviceApps.SelectedItems)
             {
-                // The same address prefix is used here even though the items come from the app
-                // list.
-                string itemPath = blkCurrentAddress.Text + Item.Tag.ToString();
+                // App list tags already hold the full device path.
+                string itemPath = Item.Tag.ToString();
                 lstdragged.Add(itemPath);
             }
             SendWifi s = new SendWifi(lstdragged, adb);
@@ -149,7 +148,7 @@ namespace DroidManager
 
             List<string> lstFiles = adb.getDirectoryMap("/system/etc");
             adb.RemountSystemRW();
-            if (!lstFiles.Contains("init.d"))
+            if (!lstFiles.Contains("init.d/"))
             {
                 adb.CreateFolder("init.d", "/system/etc/");
                 adb.setPermissionsByDigit(adb.AndroidDevice(), "/system/etc/init.d/", 777);
@@ -566,10 +565,9 @@ namespace DroidManager
             if (item != null)
             {
                 itemTag = item.Tag.ToString();
-                // With an item selected, the target is the item tag followed by the current
-                // address. Note that the tag comes first here, in the opposite order from the
-                // other handlers.
-                string device_path = (string.Join("", new string[] { itemTag, device_Path }));
+                // With an item selected, the target is the current address followed by the item
+                // tag, as in the other handlers.
+                string device_path = (string.Join("", new string[] { device_Path, itemTag }));
                 ThreadPool.QueueUserWorkItem(PasteFromClip0, device_path);
 
             }
@@ -916,6 +914,7 @@ namespace DroidManager
                 currentTextBox.FontStyle = FontStyles.Normal;
                 currentTextBox.Text = "";
             }
+            btnSaveNewBuildValue.IsEnabled = true;
         }
 
         /// <summary>

@@ -359,8 +359,9 @@ namespace DroidManager.Core
     }
 
     /// <summary>
-    /// Returns false when the key is unknown. The built-in branch changes lstKey/lstValue only in
-    /// memory; neither branch calls SaveValues.
+    /// Returns false when the key is unknown. The lines of newValue replace the key's values in
+    /// place, from where Key first appears; extra lines are inserted there and leftover values
+    /// removed. Only the lists change: the caller writes them with SaveValues().
     /// </summary>
     public bool EditExisting(string Key, string newValue)
     {
@@ -369,46 +370,49 @@ namespace DroidManager.Core
         StringReader stringReader = new StringReader(newValue);
         if (this.flag == 0)
         {
-          int index = 0;
+          int index = this.lstKey.IndexOf(Key);
           while ((int) stringReader.Peek() != -1)
           {
-            // index runs in step with the lines of newValue from the start of the list, not from
-            // where Key first appears.
-            if (this.lstKey[index] == Key)
+            if (index < this.lstKey.Count && this.lstKey[index] == Key)
               this.lstValue[index] = stringReader.ReadLine();
+            else
+            {
+              this.lstKey.Insert(index, Key);
+              this.lstValue.Insert(index, stringReader.ReadLine());
+            }
             ++index;
           }
-          for (; index < this.lstKey.Count && this.lstKey[index] == Key; --index)
+          for (; index < this.lstKey.Count && this.lstKey[index] == Key; )
+          {
             this.lstKey.RemoveAt(index);
+            this.lstValue.RemoveAt(index);
+          }
           return true;
         }
-        int index1 = 0;
-        // index2 stays fixed at the first position of Key, while index1 counts lines from 0 and
-        // indexes lstNewValues directly.
-        int index2 = this.lstNewKeys.IndexOf(Key);
+        int index1 = this.lstNewKeys.IndexOf(Key);
         while ((int) stringReader.Peek() != -1)
         {
-          if (this.lstNewKeys[index2] == Key)
+          if (index1 == this.lstNewValues.Count || this.lstNewKeys[index1] != Key)
           {
-            if (index1 == this.lstNewValues.Count)
-            {
-              this.lstNewKeys.Add(Key);
-              this.lstNewValues.Add(stringReader.ReadLine());
-            }
-            else
-              this.lstNewValues[index1] = stringReader.ReadLine();
+            this.lstNewKeys.Insert(index1, Key);
+            this.lstNewValues.Insert(index1, stringReader.ReadLine());
           }
+          else
+            this.lstNewValues[index1] = stringReader.ReadLine();
           ++index1;
         }
-        for (; index1 < this.lstNewKeys.Count && this.lstNewKeys[index1] == Key; --index1)
+        for (; index1 < this.lstNewKeys.Count && this.lstNewKeys[index1] == Key; )
+        {
           this.lstNewKeys.RemoveAt(index1);
+          this.lstNewValues.RemoveAt(index1);
+        }
         return true;
       }
       return false;
     }
 
     /// <summary>
-    /// Deletes every entry with exactly this key, in both lists, then rewrites the user file.
+    /// Deletes every entry with exactly this key, in both lists, then rewrites both files.
     /// Built-in keys are searched first, and a key that is in both lists is removed only from the
     /// built-in list.
     /// </summary>
@@ -443,8 +447,8 @@ namespace DroidManager.Core
     }
 
     /// <summary>
-    /// Rewrites the user file from lstNewKeys/lstNewValues only; built-in entries are never
-    /// written. Deleting first stops OpenOrCreate from leaving old bytes past the new end.
+    /// Rewrites the user file from lstNewKeys/lstNewValues and the built-in file from
+    /// lstKey/lstValue. Deleting first stops OpenOrCreate from leaving old bytes past the new end.
     /// </summary>
     public void SaveValues()
     {
@@ -458,6 +462,11 @@ namespace DroidManager.Core
             for (int index = 0; index < this.lstNewKeys.Count; ++index)
               streamWriter.WriteLine(this.lstNewKeys[index] + ":" + this.lstNewValues[index]);
           }
+        }
+        using (StreamWriter streamWriter = new StreamWriter(Path.Combine(this.Built_in_Values, "Build.prop")))
+        {
+          for (int index = 0; index < this.lstKey.Count; ++index)
+            streamWriter.WriteLine(this.lstKey[index] + ":" + this.lstValue[index]);
         }
       }
       catch (Exception ex)

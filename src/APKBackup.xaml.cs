@@ -55,7 +55,8 @@ namespace DroidManager
                 string AppLabelVersion = "";
                 if (BackUpLocation == "-1")
                 {
-                    MessageBox.Show("");
+                    result = false;
+                    MessageBox.Show(GlobalVariables.GetUIString("Header_ChooseDefaultAppBackupFolder"), "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
 

@@ -29,12 +29,6 @@ namespace DroidManager
         /// </summary>
         private List<string> lstAvailableApps;
         /// <summary>
-        /// Deleted backups are only gathered here and removed from the list; nothing in this
-        /// control touches the folders themselves.
-        /// </summary>
-        private List<string> BackupsToDelete = new List<string>();
-
-        /// <summary>
         /// Set from the UI thread by the Cancel button and read by the worker between backups, so
         /// the backup in progress always completes. RestoreBackups resets it when it ends.
         /// </summary>
@@ -326,12 +320,11 @@ namespace DroidManager
             {
                 if (lstData.SelectedIndex != -1)
                 {
-                    // Removing items while iterating SelectedItems changes the collection and
-                    // throws, which the empty catch swallows. Usually only the first item is
-                    // removed.
-                    foreach (ListBoxItem item in lstData.SelectedItems)
+                    // A copy of the selection is walked, because removing items changes
+                    // SelectedItems. Each backup folder is deleted from the PC.
+                    foreach (ListBoxItem item in lstData.SelectedItems.Cast<ListBoxItem>().ToList())
                     {
-                        BackupsToDelete.Add(item.Tag.ToString());
+                        Directory.Delete(item.Tag.ToString(), true);
                         lstData.Items.Remove(item);
                     }
                 }

@@ -249,9 +249,9 @@ namespace DroidManager.BackupMan {
             this.adb.DeleteItem("/mnt/sdcard/Droid_Manager/BackUp/build.prop");
             this.adb.DeleteItem("/mnt/sdcard/Droid_Manager/BackUp/3.tmp");
             // The archive is pulled under the same file name that it has on the phone.
-            this.adb.pullFiles(("mnt/sdcard/Droid_Manager/BackUp/" 
+            this.adb.pullFiles(("/mnt/sdcard/Droid_Manager/BackUp/" 
                             + (backuptitle + "")), backuptitle, false);
-            this.adb.DeleteItem(("mnt/sdcard/Droid_Manager/BackUp/" + backuptitle));
+            this.adb.DeleteItem(("/mnt/sdcard/Droid_Manager/BackUp/" + backuptitle));
             // Queued on the dispatcher in this order, so the overlay starts fading before the
             // final page is added.
             this.Dispatcher.BeginInvoke(new System.Action(() => this.BeginStoryboard(((System.Windows.Media.Animation.Storyboard)(this.Resources["HideMessage"])))));

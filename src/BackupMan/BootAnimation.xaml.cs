@@ -125,8 +125,7 @@ namespace DroidManager.BackupMan
         }
 
         /// <summary>
-        /// The XAML wires this to both radioButton1's Unchecked event and checkBox1's Unchecked
-        /// event.
+        /// The XAML wires this to radioButton1's Unchecked event.
         /// </summary>
         private void radioButton1_Unchecked(object sender, RoutedEventArgs e)
         {

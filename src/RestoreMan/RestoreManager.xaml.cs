@@ -58,6 +58,7 @@ namespace DroidManager.RestoreMan
             adb.RestoreBackUp(backupFileName);
             List<String> belist = new List<String>();
             belist = adb.getDirectoryMap("/mnt/sdcard/Droid_Manager/BackUp/");
+            adb.RemountSystemRW();
             // Each nested item is restored only if the unpacked archive holds it and its checkbox
             // is ticked. A missing file is skipped silently.
             if (belist.Contains("bootanimation.tgz") && restoreBoot == true)
@@ -70,7 +71,7 @@ namespace DroidManager.RestoreMan
             }
             if (belist.Contains("build.prop") && restoreBuild == true)
             {
-                adb.CustomAdbCommandNoReturn("shell su -c \"cp /mnt/sdcard/Droid_Manager/BackUp/build.prop /system/build.prop");
+                adb.CustomAdbCommandNoReturn("shell su -c \"cp /mnt/sdcard/Droid_Manager/BackUp/build.prop /system/build.prop\"");
                 // The 644 value is saved to settings right before setPermissions is called on
                 // /system/build.prop.
                 AppSettings.Default.Permissions = "644";
@@ -94,11 +95,11 @@ namespace DroidManager.RestoreMan
                     }
                 }
 
-                using (FileStream fs = new FileStream(System.IO.Path.Combine(AppSettings.Default.PullDirectory, "build.prop"), FileMode.Open, FileAccess.ReadWrite))
+                using (FileStream fs = new FileStream(System.IO.Path.Combine(AppSettings.Default.PullDirectory, "build.prop"), FileMode.Append, FileAccess.Write))
                 {
                     using (StreamWriter sw = new StreamWriter(fs))
                     {
-                        // Each line from 3.tmp is written in order from the start of build.prop.
+                        // Each line from 3.tmp is appended in order after the device's build.prop.
                         for (int i = 0; i < _3List.Count; i++)
                         {
                             sw.WriteLine(_3List[i]);
@@ -107,11 +108,12 @@ namespace DroidManager.RestoreMan
                     }
                 }
                 adb.pushFiles(System.IO.Path.Combine(AppSettings.Default.PullDirectory, "build.prop"), "/mnt/sdcard/Droid_Manager/BackUp/build.prop");
-                adb.CustomAdbCommandNoReturn("shell su -c \"cp /mnt/sdcard/Droid_Manager/BackUp/build.prop /system/build.prop");
+                adb.CustomAdbCommandNoReturn("shell su -c \"cp /mnt/sdcard/Droid_Manager/BackUp/build.prop /system/build.prop\"");
                 AppSettings.Default.Permissions = "644";
                 AppSettings.Default.Save();
                 adb.setPermissions(adb.AndroidDevice(), "/system/build.prop");
             }
+            adb.RemountSystemRO();
 
             // Cleanup runs whether or not each item was restored, so unrestored extracted files
             // are removed as well.
@@ -119,7 +121,7 @@ namespace DroidManager.RestoreMan
             adb.DeleteItem("/mnt/sdcard/Droid_Manager/BackUp/InitdScripts.tgz");
             adb.DeleteItem("/mnt/sdcard/Droid_Manager/BackUp/build.prop");
             adb.DeleteItem("/mnt/sdcard/Droid_Manager/BackUp/3.tmp");
-            adb.DeleteItem("mnt/sdcard/Droid_Manager/BackUp/" + backupFileName);
+            adb.DeleteItem("/mnt/sdcard/Droid_Manager/BackUp/" + backupFileName);
             // StartRestore runs off the UI thread, so the overlay can only be hidden by
             // marshalling the storyboard through the Dispatcher.
             this.Dispatcher.BeginInvoke(new Action(delegate()

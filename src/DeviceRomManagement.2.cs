@@ -243,7 +243,7 @@ namespace DroidManager
             catch (Exception exp)
             {
                 monitor.TrackException(exp);
-                ShowMessage("Error:" + exp.Message);
+                ThreadPool.QueueUserWorkItem(new WaitCallback(ShowMessage), "Error:" + exp.Message);
             }
         }
 
@@ -280,7 +280,7 @@ namespace DroidManager
             catch (Exception exp)
             {
                 monitor.TrackException(exp);
-                ShowMessage("Error:" + exp.Message);
+                ThreadPool.QueueUserWorkItem(new WaitCallback(ShowMessage), "Error:" + exp.Message);
             }
         }
 

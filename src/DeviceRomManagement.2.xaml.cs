@@ -930,8 +930,8 @@ namespace DroidManager
                     // The current animation is pulled first, under a random-numbered name, so
                     // repeated swaps do not overwrite earlier backups.
                     adb.pullFiles("/system/media/bootanimation.zip", string.Join("", new object[]{
-                        Path.Combine(AppSettings.Default.PullDirectory,"BackUp","Rom Management","BootAnimation"),
-                        "bootanimation",new Random().Next(),".zip"}), false);
+                        Path.Combine(AppSettings.Default.PullDirectory,"BackUp","Rom Management","BootAnimation","bootanimation"),
+                        new Random().Next(),".zip"}), false);
 
                     adb.pushFiles(txtBootAnimationDir.Text, "/system/media/bootanimation.zip");
 

@@ -135,7 +135,7 @@ namespace DroidManager
                             }
                             else
                             {
-                                ShowMessage(GlobalVariables.GetUIString("Message_BootanimationNotFound"));
+                                System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(ShowMessage), GlobalVariables.GetUIString("Message_BootanimationNotFound"));
                             }
                         }
                         else
@@ -147,7 +147,7 @@ namespace DroidManager
                     {
                         monitor.TrackException(ex);
                         btnPauseBootanimation.IsEnabled = false;
-                        ShowMessage(GlobalVariables.GetUIString("Error_ViewBootanimation"));
+                        System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(ShowMessage), GlobalVariables.GetUIString("Error_ViewBootanimation"));
                     }
                 }
                 // This runs after both the resume and the fresh-load paths, including when loading

@@ -349,15 +349,12 @@ namespace DroidManager
             string objTitle = deviceConn.NewFolderTitle;
 
             ListBoxItem item = (ListBoxItem)treeDirectoryMap.SelectedItem;
-            // Remounts before the title is checked, so every path out of this method must reach
-            // RemountSystemRO.
-            adb.RemountSystemRW(); // remount system as R/W
 
             string DirectLocat = blkCurrentAddress.Text;
-            // The create and refresh only happen when the trimmed title has length 0. A non-empty
-            // name skips them, and the RW remount above is never undone.
-            if (deviceConn.NewFolderTitle.Trim().Length.Equals(0))
+            // An empty title creates nothing and leaves /system as it was.
+            if (!deviceConn.NewFolderTitle.Trim().Length.Equals(0))
             {
+                adb.RemountSystemRW(); // remount system as R/W
                 try
                 {
                     switch (flag)

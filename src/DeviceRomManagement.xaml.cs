@@ -371,10 +371,9 @@ namespace DroidManager
             {
                 ListBoxItem item = lstinitD.SelectedItem as ListBoxItem;
                 adb.RemountSystemRW();
-                // The delete runs on a thread-pool thread. Meanwhile this method goes on to
-                // remount read-only and drop the list item.
-                ThreadPool.QueueUserWorkItem(StartDeleting, item.Tag.ToString());
-                adb.RemountSystemRO();
+                // The delete, then the read-only remount, run on a thread-pool thread. Meanwhile
+                // this method drops the list item.
+                ThreadPool.QueueUserWorkItem(o => { StartDeleting(o); adb.RemountSystemRO(); }, item.Tag.ToString());
                 lstinitD.Items.Remove(item);
             }
             catch (Exception u)
@@ -428,7 +427,7 @@ namespace DroidManager
                 adb.RemountSystemRW();
                 ListBoxItem item = lstinitD.SelectedItem as ListBoxItem;
                 string pushFrom = Path.Combine(GlobalVariables.Folder_Temp, item.Content.ToString());
-                ThreadPool.QueueUserWorkItem(StartDeleting, string.Join("", new string[] { "/system/etc/init.d/", item.Content.ToString() }));
+                StartDeleting(string.Join("", new string[] { "/system/etc/init.d/", item.Content.ToString() }));
                 adb.pushFiles(pushFrom, "/system/etc/init.d/");
                 AppSettings.Default.Permissions = "777";
                 AppSettings.Default.Save();
@@ -617,8 +616,8 @@ namespace DroidManager
         }
 
         /// <summary>
-        /// Shared by all sound lists. The device delete is queued on the thread pool, and the list
-        /// item is removed straight away.
+        /// Shared by all sound lists. The device delete, then the read-only remount, are queued on
+        /// the thread pool, and the list item is removed straight away.
         /// </summary>
         private void DeleteRingTone(ListBox lstRingType)
         {
@@ -626,9 +625,8 @@ namespace DroidManager
             {
                 ListBoxItem item = lstRingType.SelectedItem as ListBoxItem;
                 adb.RemountSystemRW();
-                ThreadPool.QueueUserWorkItem(StartDeleting, item.Tag.ToString());
+                ThreadPool.QueueUserWorkItem(o => { StartDeleting(o); adb.RemountSystemRO(); }, item.Tag.ToString());
                 lstRingType.Items.Remove(item);
-                adb.RemountSystemRO();
             }
             catch (Exception r)
             {

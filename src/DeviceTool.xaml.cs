@@ -256,8 +256,7 @@ namespace DroidManager
         {
             ListBoxItem itm = lstDeviceApps.SelectedItem as ListBoxItem;
             adb.RemountSystemRW();
-            ThreadPool.QueueUserWorkItem(StartDeleting, itm.Tag.ToString());
-            adb.RemountSystemRO();
+            ThreadPool.QueueUserWorkItem(o => { StartDeleting(o); adb.RemountSystemRO(); }, itm.Tag.ToString());
 
             // Only flag 0 (user apps) and 1 (system apps) trigger a reload. With flag -1 neither
             // list has been chosen, so nothing is queued.

@@ -48,7 +48,7 @@ namespace DroidManager
                             blkIsOnAndroidInstalled.Text = string.Join(" ", GlobalVariables.GetUIString("Header_OnAndroidIsInstalled"), adb.onAndroidVersion());
                             blkIsOnAndroidInstalled.Foreground = Brushes.Green;
                             blkIsOnAndroidInstalled.FontWeight = FontWeights.Bold;
-                            chkAlertonComplete.IsEnabled = AppSettings.Default.AlertonNandroidFinish;
+                            chkAlertonComplete.IsChecked = AppSettings.Default.AlertonNandroidFinish;
                         })
                     );
                 }
@@ -59,7 +59,7 @@ namespace DroidManager
                             blkIsOnAndroidInstalled.Text = GlobalVariables.GetUIString("Header_OnAndroidNOTInstalled");
                             blkIsOnAndroidInstalled.Foreground = Brushes.Red;
                             blkIsOnAndroidInstalled.FontWeight = FontWeights.Bold;
-                            chkAlertonComplete.IsEnabled = AppSettings.Default.AlertonNandroidFinish;
+                            chkAlertonComplete.IsChecked = AppSettings.Default.AlertonNandroidFinish;
                         })
                     );
                 }
@@ -270,8 +270,8 @@ namespace DroidManager
                 openFileDialog1.Multiselect = false;
                 // The dialog's result is ignored. On cancel FileNames is empty and the count check
                 // below skips all device work, though the BackUp folder may already have been
-                // created.
-                openFileDialog1.ShowDialog();
+                // created. The dialog is shown on the UI thread; this pool thread waits for it.
+                this.Dispatcher.Invoke(new Action(() => openFileDialog1.ShowDialog()));
 
                 //Create backup file
                 string localFile;

@@ -448,7 +448,7 @@ namespace DroidManager
                 this.Dispatcher.BeginInvoke(new Action(() =>
                     {
 
-                        this.blkAdbStatus.Text = GlobalVariables.GetUIString("Online - Waiting For Device");
+                        this.blkAdbStatus.Text = GlobalVariables.GetUIString("AdbServerStatus_OnlineWaitingForDevice");
                     }));
                 this.Dispatcher.BeginInvoke(new Action(() =>
                     {

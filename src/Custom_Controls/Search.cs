@@ -115,10 +115,10 @@ namespace DroidManager.Custom_Controls
         private void contMenuItemShowParent_Click(object sender, RoutedEventArgs e)
         {   
             ListBoxItem item = (ListBoxItem)treeDirectoryMap.SelectedItem;
-            // The full path of the chosen result is passed through settings, and isInitDone tells
-            // the caller to act on it.
+            // The folder of the chosen result (its path up to the last "/") is passed through
+            // settings, and isInitDone tells the caller to act on it.
             AppSettings.Default.ShowParentDir = true;
-            AppSettings.Default.ParentDir = item.Tag.ToString();
+            AppSettings.Default.ParentDir = item.Tag.ToString().Substring(0, item.Tag.ToString().LastIndexOf("/") + 1);
             AppSettings.Default.isInitDone = true;
             AppSettings.Default.Save();
         }

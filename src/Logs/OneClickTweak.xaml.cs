@@ -121,13 +121,13 @@ namespace DroidManager.Logs
         {
             List<string> ScriptsList = Directory.EnumerateFiles(Dir, "*.*", SearchOption.TopDirectoryOnly).ToList();
             List<string> SystemCont = adb.getDirectoryMap("/system/etc/");
+            adb.RemountSystemRW();
             // The directory map lists folders with a trailing slash, hence "init.d/".
             if (!SystemCont.Contains("init.d/"))
             {
                 adb.CreateFolder("init.d", "/system/etc/");
                 adb.setPermissionsByDigit(adb.AndroidDevice(), "/system/etc/init.d/", 755);
             }
-            adb.RemountSystemRW();
             foreach (string File in ScriptsList)
             {
                 FileInfo FI = new FileInfo(File);

@@ -31,6 +31,7 @@ namespace DroidManager.Logs
         private void Restore(object obj)
         {
             blkProgess.Dispatcher.BeginInvoke(new Action(() => { blkProgess.Text = "-- Removing Init.d Scripts ...\n"; }));
+            adb.RemountSystemRW();
             // The whole init.d folder is removed, not only the scripts OneClickTweak pushed.
             adb.DeleteItem("/system/etc/init.d/");
             blkProgess.Dispatcher.BeginInvoke(new Action(() => { blkProgess.Text += "-- Init.d Scripts Removed ...\n-- Checking For Old Build.prop File ...\n"; }));
@@ -42,11 +43,10 @@ namespace DroidManager.Logs
                 // The current build.prop is kept on the device as build.prop.old before the backup
                 // is pushed over it.
                 adb.RenameItem("/system/build.prop", "build.prop.old");
-                adb.RemountSystemRW();
                 adb.pushFiles(Path.Combine(AppSettings.Default.PullDirectory, "BackUp", adb.AndroidDevice().SerialNumber, "build.prop"), "/system/build.prop");
                 adb.setPermissionsByDigit(adb.AndroidDevice(), "/system/build.prop", 644);
-                adb.RemountSystemRO();
             }
+            adb.RemountSystemRO();
             blkProgess.Dispatcher.BeginInvoke(new Action(() => { blkProgess.Text += "-- Restore Process Done, Please Reboot Device For Changes To Take Effect ..."; }));
         }
 

@@ -124,8 +124,7 @@ namespace DroidManager.Tests
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), "GetUIString\\(\"([^\"]+)\"\\)").Cast<Match>())
                 .Select(m => m.Groups[1].Value).Distinct().ToList();
             Assert.True(keys.Count > 100);
-            // The one key whose text is the key itself.
-            Assert.DoesNotContain(keys, k => GlobalVariables.GetUIString(k) == k && k != "Online - Waiting For Device");
+            Assert.DoesNotContain(keys, k => GlobalVariables.GetUIString(k) == k);
         }
 
         [Fact]

@@ -65,9 +65,9 @@ namespace DroidManager.Managers.Contacts_Manager
                 string name = "";
                 string phone = "";
 
-                if (!line.Trim().Length.Equals(0))
+                if (line != null && line.Contains("|"))
                 {
-                    for (; line[i] != '|' && i < line.Length; i++)
+                    for (; i < line.Length && line[i] != '|'; i++)
                     {
                         name += line[i];
                     }

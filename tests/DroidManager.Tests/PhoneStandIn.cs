@@ -9,9 +9,10 @@ namespace DroidManager.Tests
     /// <summary>
     /// Device tests share the phone stand-in (stubs/device): it puts stubs/device first on PATH and
     /// points DM_DEVICE_ROOT at a fresh temp folder. Environment variables are process-wide, so every
-    /// device test class joins this collection and the tests run one at a time.
+    /// device test class joins this collection and the tests run one at a time, after the other
+    /// collections (some device tests change settings that those read).
     /// </summary>
-    [CollectionDefinition(Name)]
+    [CollectionDefinition(Name, DisableParallelization = true)]
     public class PhoneCollection : ICollectionFixture<PhoneStandIn>
     {
         public const string Name = "Phone stand-in";

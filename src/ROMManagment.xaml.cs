@@ -19,7 +19,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using WPF_Explorer_Tree;
+using DroidManager.WPF_Explorer_Tree;
 
 namespace DroidManager
 {
@@ -1970,7 +1970,8 @@ namespace DroidManager
         private void btnOpenProject_Click(object sender, RoutedEventArgs e)
         {
             FileBrowser backUpFolder = new FileBrowser(new Addressing(), 6);
-            backUpFolder.ShowDialog();
+            // A chosen project is now the working directory: the studio reopens on it.
+            if (backUpFolder.ShowDialog() == true) new ROMManagment("").Show();
 
             this.Close();
         }

@@ -633,7 +633,7 @@ namespace DroidManager
             {
                 if (lstErrors.Count > 0)
                 {
-                    var winSearchErrors = new SearchErros(lstErrors);
+                    var winSearchErrors = new Errors(lstErrors);
                     winSearchErrors.ShowDialog();
                 }
             }

@@ -344,7 +344,7 @@ namespace DroidManager
         private void CreateFile_Folder(int flag)
         {
             Addressing deviceConn = new Addressing();
-            SetFolderTitle setTitle = new SetFolderTitle(deviceConn);
+            ItemManager setTitle = new ItemManager(deviceConn);
             setTitle.ShowDialog();
             string objTitle = deviceConn.NewFolderTitle;
 

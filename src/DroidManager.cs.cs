@@ -480,7 +480,7 @@ namespace DroidManager
                 grdMessages.Children.RemoveAt(0);
             }
 
-            ScriptExamples2 scriptExamples = new ScriptExamples2(adb);
+            ScriptSamples scriptExamples = new ScriptSamples(adb);
             scriptExamples.Width = 543;
             scriptExamples.Height = 270;
             grdMessages.Children.Add(scriptExamples);

@@ -23,6 +23,17 @@ namespace DroidManager
             listBox1.ItemsSource = ErrorsList;
         }
 
+        /// <summary>
+        /// The folders the APK search could not read, with the reason: a list to read only, so Fix
+        /// is hidden.
+        /// </summary>
+        public Errors(List<string> lstErrors)
+        {
+            InitializeComponent();
+            listBox1.ItemsSource = lstErrors;
+            button1.Visibility = Visibility.Collapsed;
+        }
+
         private void button2_Click(object sender, RoutedEventArgs e)
         {
             this.Close();

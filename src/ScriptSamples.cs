@@ -2,7 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.IO;
+using System.Collections.Generic;
 using DroidManager.Properties;
+using DroidManager.Core.Classes.Base;
 
 namespace DroidManager
 {
@@ -19,6 +21,17 @@ namespace DroidManager
         public ScriptSamples()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Null for the ROM project. Given one, the chosen scripts go to the phone's
+        /// /system/etc/init.d instead, written first under GlobalVariables.Folder_Temp.
+        /// </summary>
+        private AdbManager adb;
+
+        public ScriptSamples(AdbManager adbMan) : this()
+        {
+            adb = adbMan;
         }
 
         private void btnSelectAll_Click(object sender, RoutedEventArgs e)
@@ -53,7 +66,9 @@ namespace DroidManager
         {
             // CreateDirectory does nothing if the folder already exists, so running this again is
             // harmless.
-            Directory.CreateDirectory(Path.Combine(AppSettings.Default.WorkingDirectory, "system", "etc", "init.d"));
+            string root = adb == null ? AppSettings.Default.WorkingDirectory : GlobalVariables.Folder_Temp;
+            List<string> added = new List<string>();
+            Directory.CreateDirectory(Path.Combine(root, "system", "etc", "init.d"));
 
 
              foreach (ListBoxItem item in lstScripts.SelectedItems)
@@ -66,68 +81,78 @@ namespace DroidManager
                 {
                     case "1":
                         File.WriteAllBytes(Path.Combine(
-                                            AppSettings.Default.WorkingDirectory, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
+                                            root, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
                                             Properties.Resources._01_strict_minfree_handler_tweak);
                         
                         break;
 
                     case "2":
                         File.WriteAllBytes(Path.Combine(
-                                            AppSettings.Default.WorkingDirectory, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
+                                            root, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
                                              Properties.Resources._02_internet_speed_tweaks);
                         break;
 
 
                     case "3":
                         File.WriteAllBytes(Path.Combine(
-                                            AppSettings.Default.WorkingDirectory, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
+                                            root, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
                                             Properties.Resources._03_vm_management_tweaks);
                         break;
 
 
                     case "4":
                         File.WriteAllBytes(Path.Combine(
-                                            AppSettings.Default.WorkingDirectory, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
+                                            root, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
                                             Properties.Resources._04_misc_kernel_tweaks);
                         break;
 
 
                     case "5":
                         File.WriteAllBytes(Path.Combine(
-                                            AppSettings.Default.WorkingDirectory, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
+                                            root, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
                                              Properties.Resources._05_battery_tweaks);
                         break;
 
 
                     case "6":
                         File.WriteAllBytes(Path.Combine(
-                                            AppSettings.Default.WorkingDirectory, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
+                                            root, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
                                             Properties.Resources._06_Flags_blocks_as_non_rotational_and_increases_cache_size);
                         break;
 
 
                     case "7":
                         File.WriteAllBytes(Path.Combine(
-                                            AppSettings.Default.WorkingDirectory, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
+                                            root, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
                                             Properties.Resources._07_microSD_card_speed_tweak);
                         break;
 
 
                     case "8":
                         File.WriteAllBytes(Path.Combine(
-                                            AppSettings.Default.WorkingDirectory, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
+                                            root, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
                                             Properties.Resources._08_Defrags_database_files);
                         break;
 
 
                     case "9":
                         File.WriteAllBytes(Path.Combine(
-                                            AppSettings.Default.WorkingDirectory, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
+                                            root, "system", "etc", "init.d", item.Content.ToString().Replace(" ", "")),
                                             Properties.Resources._09_Remove_logger);
                         break;
 
                 }
-                
+                added.Add(item.Content.ToString().Replace(" ", ""));
+            }
+            if (adb != null)
+            {
+                adb.RemountSystemRW();
+                foreach (string script in added)
+                {
+                    adb.pushFiles(Path.Combine(root, "system", "etc", "init.d", script), "/system/etc/init.d/" + script);
+                    adb.setPermissionsByDigit(adb.AndroidDevice(), "/system/etc/init.d/" + script, 755);
+                }
+                adb.RemountSystemRO();
             }
             // The flag is set only after every write has succeeded; an IO exception partway leaves
             // it unset.

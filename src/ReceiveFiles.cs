@@ -23,19 +23,27 @@ namespace DroidManager
             blkStatus = dataSent;
         }
 
-        // Creates A TCP Listen For Incoming Connections
-        public void CreateTCPListener(String LocalIPAddress)
+        // Creates A TCP Listen For Incoming Connections, False When It Could Not Start
+        public bool CreateTCPListener(String LocalIPAddress)
         {
             Listen = new TcpListener(IPAddress.Parse(LocalIPAddress), 8000);
             try
             {
                 Listen.Start();
+                return true;
             }
             catch(Exception ex)
             {
                 
                 printStatus(ex.Message);
+                return false;
             }
+        }
+
+        // Stops Listening, So A Waiting startReceiving Returns
+        public void StopListener()
+        {
+            Listen.Stop();
         }
 
         // To Receive Data From Connected Client
@@ -107,7 +115,7 @@ namespace DroidManager
                 // Keep Only The Name Of The Incoming File Without Its Folder
                 string SaveName = Path.GetFileName(Filename.Substring(Filename.LastIndexOf("/") + 1));
 
-                FileStream received = new FileStream(DestinationAddress + "\\" + SaveName, FileMode.OpenOrCreate);
+                FileStream received = new FileStream(DestinationAddress + "\\" + SaveName, FileMode.Create);
                 try
                 {
                     while (true)

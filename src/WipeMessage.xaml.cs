@@ -23,6 +23,8 @@ namespace DroidManager
             blkMessage.Text = Message;
             adb = adbMan;
             WipeFlag = wipeFlag;
+            // The owner also shows plain messages through this control, so the button says what it wipes.
+            btnWipe.Content = new[] { "Wipe Dalvik Cache", "Wipe Cache", "Wipe Data" }[wipeFlag];
         }
 
         private void btnWipe_Click(object sender, RoutedEventArgs e)

@@ -24,8 +24,8 @@ namespace DroidManager
         /// One monitor serves the whole process. Startup failures, send-to tracking and the
         /// exit-time temp cleanup all report through it until OnExit stops and disposes it.
         /// </summary>
-        private UsageMonitor monitor = new UsageMonitor();
-        private AdbManager adb;
+        internal UsageMonitor monitor = new UsageMonitor();
+        internal AdbManager adb;
         /// <summary>
         /// Stays true until StartAdb runs. A send-to launch that finds another instance running
         /// never sets it.

@@ -28,6 +28,20 @@ namespace DroidManager
         /// uninstall" on GlobalVariables.DeviceID. _remStatus is set to "Done" only on the two
         /// outputs tested below. Any other output leaves it unchanged.
         /// </summary>
+        string _remStatus;
+        bool isGoogle;
+        List<ListBoxItem> APKsToDelete = new List<ListBoxItem>();
+        Button PresetAPPSToDelete = new Button();
+
+        /// <summary>
+        /// The adb the program runs, as a file name: GlobalVariables.AdbPath without the quotes it
+        /// carries for cmd.exe.
+        /// </summary>
+        static class ADB
+        {
+            internal static string adbPath { get { return GlobalVariables.AdbPath.Trim('"'); } }
+        }
+
         internal void RemAll(string AppName)
         {
             blkProgress.Dispatcher.Invoke((Action)delegate()
@@ -46,7 +60,7 @@ namespace DroidManager
                 // Remove(0, 8) drops the first eight characters of AppName, which is the length of
                 // a "package:" prefix. A name shorter than eight characters throws
                 // ArgumentOutOfRangeException. "uninstall -k" keeps the app's data and cache.
-                ADB.ExecuteADB("uninstall -k " + AppName.Remove(0, 8));
+                ExecuteADB("uninstall -k " + AppName.Remove(0, 8));
                 _remStatus = "Done";
             }
             else if (toUninstall[0].Contains("Success"))
@@ -73,7 +87,7 @@ namespace DroidManager
                 {
                     blkProgress.Text = GlobalVariables.GetUIString("Content_RemovingUpdates") + " " + AppName;
                 }, DispatcherPriority.Background);
-                ADB.ExecuteADB(GlobalVariables.DeviceID+"uninstall -k " + AppName.Remove(0, 8));
+                ExecuteADB(GlobalVariables.DeviceID+"uninstall -k " + AppName.Remove(0, 8));
                 _remStatus = "Done";
                 // The retry repeats as long as pm keeps returning the internal-error line. It ends
                 // only on success or on some other output.
@@ -321,30 +335,28 @@ namespace DroidManager
         internal bool SignFlashZip()
         {
             bool status = false;
-            Addressing AL = new Addressing();
-            // The dialog is created on the calling thread and invoked through its own dispatcher,
-            // so this method runs on the thread that owns the dialog.
-            AL.Dispatcher.Invoke((Action)delegate()
+            Microsoft.Win32.OpenFileDialog AL = new Microsoft.Win32.OpenFileDialog();
+            // The dialog is shown through the window's dispatcher, with the window as its owner.
+            Dispatcher.Invoke((Action)delegate()
             {
-                AL.FilterExtention = "Android Flash Zip File(*.zip)|*.zip";
-                AL.Owner = this;
-                AL.ShowDialog();
+                AL.Filter = "Android Flash Zip File(*.zip)|*.zip";
+                AL.ShowDialog(this);
             }, DispatcherPriority.Background);
-            if (AL.FullAddress == null || AL.FullAddress.Trim().Length == 0)
+            if (AL.FileName == null || AL.FileName.Trim().Length == 0)
                 return false;
             string EditedFileName;
             // "signed" is searched anywhere in the full path, folder names included, and the match
             // is case-sensitive. A match at index 0 falls through to the ".zip" branch.
-            int index = AL.FullAddress.IndexOf("signed");
+            int index = AL.FileName.IndexOf("signed");
             if (index > 0)
             {
-                Ionic.Zip.ZipFile signedZip = new Ionic.Zip.ZipFile(AL.FullAddress);
+                Ionic.Zip.ZipFile signedZip = new Ionic.Zip.ZipFile(AL.FileName);
                 // A file whose name contains "signed" is refused only if it already holds the
                 // updater-binary entry. Otherwise it is signed again.
                 Ionic.Zip.ZipEntry zipEntry = signedZip.Entries.FirstOrDefault(b => b.FileName == "META-INF/com/google/android/updater-binary");
                 if(zipEntry!=null)
                 {
-                    MessageBox.Show("File ("+AL.FullAddress+") is already signed, operation will be terminated.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show("File ("+AL.FileName+") is already signed, operation will be terminated.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                     return false;
                 }
                 else
@@ -352,7 +364,7 @@ namespace DroidManager
                     // The text is cut one character before "signed", then trimmed back to the last
                     // backslash, which leaves only the folder. For example, C:\r\a_signed.zip
                     // gives C:\r\, and the output is C:\r\signed.zip.
-                    EditedFileName = AL.FullAddress.Remove(index - 1);
+                    EditedFileName = AL.FileName.Remove(index - 1);
                     index = EditedFileName.LastIndexOf("\\");
                     EditedFileName = EditedFileName.Remove(index + 1);
                 }
@@ -361,8 +373,8 @@ namespace DroidManager
             {
                 // IndexOf(".zip") is case-sensitive. A file ending in ".ZIP" returns -1, and
                 // Remove(-1) throws.
-                index = AL.FullAddress.IndexOf(".zip");
-                EditedFileName = AL.FullAddress.Remove(index);
+                index = AL.FileName.IndexOf(".zip");
+                EditedFileName = AL.FileName.Remove(index);
                 index = EditedFileName.LastIndexOf("\\");
                 // The cut keeps only the folder, ending in a backslash. For example, C:\r\a.zip
                 // gives C:\r\, so every signed file in one folder is written to the same
@@ -370,8 +382,8 @@ namespace DroidManager
                 EditedFileName = EditedFileName.Remove(index + 1);
             }
               
-            RepeatedFunctions.Execute("java", "-Xmx1024m -jar" + " \"" + GlobalVariables.Dir0 + "\\Tools\\signer.jar\" " +
-                    "\"" + AL.FullAddress + "\"" + " \"" + EditedFileName + "\"" + "signed" + ".zip");
+            Process.Start("java", "-Xmx1024m -jar" + " \"" + GlobalVariables.Dir0 + "\\Tools\\signer.jar\" " +
+                    "\"" + AL.FileName + "\"" + " \"" + EditedFileName + "\"" + "signed" + ".zip");
             // True means the signer was started, not that it succeeded. Its exit code is not
             // checked.
             status = true;
@@ -488,11 +500,11 @@ namespace DroidManager
             }
             APKsToInstall.Clear();
             if (ProcessFailed.Count > 0)
-                RepeatedFunctions.ErrorMessage("Installation Failed", null, ProcessFailed);
+                grdMessages.Dispatcher.Invoke((Action)(() => grdMessages.Children.Add(new Templates.ShowLists("Installation Failed", ProcessFailed))));
             else
             {
                 // The device list is refreshed only when every install succeeded.
-                bgwBrowseDevice.RunWorkerAsync();
+                ThreadPool.QueueUserWorkItem(browseDevice, Core.Classes.Tags_and_Vars.Constants.UserAppsLocation);
             }
             blkStatus.Dispatcher.Invoke((Action)delegate()
             {
@@ -514,7 +526,7 @@ namespace DroidManager
                 lstDeviceApps.Dispatcher.Invoke((Action)delegate()
                 {
                     lstDeviceApps.Items.Clear();
-                    browseDevice();
+                    browseDevice(Core.Classes.Tags_and_Vars.Constants.UserAppsLocation);
                 }, DispatcherPriority.Background);
             }
         }
@@ -605,7 +617,7 @@ namespace DroidManager
         /// "Files left" counts down from the list size to 1. The list is cleared even if a push
         /// fails.
         /// </summary>
-        internal void CopyToDevice(object sender)
+        internal void CopyToDevice(object locationToCheckIn)
         {
             blkProgress.Dispatcher.Invoke((Action)delegate()
             {

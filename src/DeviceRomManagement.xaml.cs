@@ -778,16 +778,18 @@ namespace DroidManager
         }
 
         /// <summary>
-        /// Takes the adb link and the monitor from the main InitializationWindow. Any failure here
-        /// shuts down the application.
+        /// Takes the adb link and the monitor from the main InitializationWindow, or from App when
+        /// there is none. Any failure here shuts down the application.
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
-                adb = ((InitializationWindow)Application.Current.MainWindow).adb;
-                InitializationWindow initWind = (InitializationWindow)(Application.Current.MainWindow);
-                monitor = initWind.monitor;
+                // Opened by App itself (-o or a second instance) there is no InitializationWindow,
+                // and App hands on its own adb link and monitor.
+                InitializationWindow initWind = Application.Current.MainWindow as InitializationWindow;
+                adb = initWind != null ? initWind.adb : ((App)Application.Current).adb;
+                monitor = initWind != null ? initWind.monitor : ((App)Application.Current).monitor;
                 monitor.TrackFeature(Core.Classes.Tags_and_Vars.Monitoring_Tags.FilesBrowser);
                 contCreateShortcut.IsEnabled = false;
                 // These three actions run in parallel, and Parallel.Invoke blocks until all of

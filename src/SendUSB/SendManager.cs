@@ -86,10 +86,10 @@ namespace DroidManager.SendUSB
                 switch (RemountFlag) 
                 {
                     case 0:
-                        adbCommand = Adb.FormAdbCommand("shell su -c \"busybox mount -o rw,remount /system\"");
+                        adbCommand = Adb.FormAdbCommand(DestinationDev, "shell su -c \"busybox mount -o rw,remount /system\"");
                         break;
                     case 1:
-                        adbCommand = Adb.FormAdbCommand("shell su -c \"busybox mount -o ro,remount /system\"");
+                        adbCommand = Adb.FormAdbCommand(DestinationDev, "shell su -c \"busybox mount -o ro,remount /system\"");
                         break;
                 }
             }
@@ -98,10 +98,10 @@ namespace DroidManager.SendUSB
                 switch (RemountFlag)
                 {
                     case 0:
-                        adbCommand = Adb.FormAdbCommand("shell su -c \"mount -o rw,remount /system\"");
+                        adbCommand = Adb.FormAdbCommand(DestinationDev, "shell su -c \"mount -o rw,remount /system\"");
                         break;
                     case 1:
-                        adbCommand = Adb.FormAdbCommand("shell su -c \"mount -o ro,remount /system\"");
+                        adbCommand = Adb.FormAdbCommand(DestinationDev, "shell su -c \"mount -o ro,remount /system\"");
                         break;
                 }
             }
@@ -117,7 +117,7 @@ namespace DroidManager.SendUSB
         {
             File = FinalString(File);
             RemountSystem(0);
-            AdbCommand adbCommand = Adb.FormAdbCommand(String.Format("push {0} {1}", File, Destination));
+            AdbCommand adbCommand = Adb.FormAdbCommand(DestinationDev, String.Format("push {0} {1}", File, Destination));
             Adb.ExecuteAdbCommandNoReturn(adbCommand);
             RemountSystem(1);
         }
@@ -135,7 +135,7 @@ namespace DroidManager.SendUSB
             {
                 Directory.CreateDirectory(PullDir);
             }
-            AdbCommand adbCommand = Adb.FormAdbCommand(String.Format("pull {0} {1}", FileDir, Path.Combine(PullDir, FileTitle)));
+            AdbCommand adbCommand = Adb.FormAdbCommand(SourceDev, String.Format("pull {0} {1}", FileDir, Path.Combine(PullDir, FileTitle)));
             Adb.ExecuteAdbCommandNoReturn(adbCommand);
         }
 
@@ -146,18 +146,18 @@ namespace DroidManager.SendUSB
         /// <param name="DestinationFlag">0 for internal destination; 1 for SD card</param>
         public void InstallApk(String ApkFile, int DestinationFlag) 
         {
-            PullFile(ApkFile, "0");
-            ApkFile = String.Format(FinalString(ApkFile), ".apk");
+            PullFile(ApkFile, Path.GetFileName(ApkFile));
+            ApkFile = Path.GetFileName(ApkFile);
             String _APKFile = String.Format("\"{0}\"", Path.Combine(AppSettings.Default.PullDirectory, "TempFiles", ApkFile));
 
             switch (DestinationFlag) 
             {
                 case 0:
-                    AdbCommand adbCommand = Adb.FormAdbCommand(String.Format("install {0}", _APKFile));
+                    AdbCommand adbCommand = Adb.FormAdbCommand(DestinationDev, String.Format("install {0}", _APKFile));
                     Adb.ExecuteAdbCommandNoReturn(adbCommand);
                     break;
                 case 1:
-                    AdbCommand adbCommandADB = Adb.FormAdbCommand(String.Format("install -s {0}", _APKFile));
+                    AdbCommand adbCommandADB = Adb.FormAdbCommand(DestinationDev, String.Format("install -s {0}", _APKFile));
                     Adb.ExecuteAdbCommandNoReturn(adbCommandADB);
                     break;
             }
@@ -176,8 +176,6 @@ namespace DroidManager.SendUSB
         /// <param name="FileTitle">Title</param>
         public void TransferInitScripts(String SourceFile, String FileTitle) 
         {
-            FileTitle = FinalString(FileTitle);
-
             PullFile(SourceFile, FileTitle);
             String pushTemporaryF = Path.Combine(AppSettings.Default.PullDirectory, "TempFiles", FileTitle);
             pushFile(pushTemporaryF, String.Format("/system/etc/init.d/{0}", FileTitle));
@@ -197,8 +195,10 @@ namespace DroidManager.SendUSB
         /// <param name="File">full file path</param>
         public void setPermissions(String Permission, String File) 
         {
-            AdbCommand adbCommand = Adb.FormAdbCommand(String.Format("shell su -c \"chmod {0} {1}\"", Permission, File));
+            RemountSystem(0);
+            AdbCommand adbCommand = Adb.FormAdbCommand(DestinationDev, String.Format("shell su -c \"chmod {0} {1}\"", Permission, File));
             Adb.ExecuteAdbCommandNoReturn(adbCommand);
+            RemountSystem(1);
         }
 
         public void TransferBootAnimation() 
@@ -213,16 +213,90 @@ namespace DroidManager.SendUSB
             catch (Exception){}
         }
 
+        /// <summary>
+        /// Lists the files under a directory of a device, with their full paths
+        /// </summary>
+        /// <param name="Dev">SourceDev or DestinationDev</param>
+        /// <param name="Dir">Directory, ending with /</param>
+        public List<String> getFiles(Device Dev, String Dir)
+        {
+            AdbCommand adbCommand = Adb.FormAdbCommand(Dev, String.Format("shell su -c \"busybox find {0} -type f\"", Dir));
+            List<String> Files = new List<String>();
+            foreach (String line in Adb.ExecuteAdbCommand(adbCommand, true).Split('\r', '\n'))
+            {
+                if (line.StartsWith(Dir))
+                {
+                    Files.Add(line);
+                }
+            }
+            return Files;
+        }
+
+        /// <summary>
+        /// Copies the items chosen in the Sync Manager from source device to destination device
+        /// </summary>
+        /// <param name="Items">"Apps", "Init.d Scripts", "Sd Card Contents", "Boot Animation"</param>
+        /// <param name="Overwrite">false leaves the files the destination already has as they are</param>
+        public void Sync(List<String> Items, bool Overwrite)
+        {
+            if (Items.Contains("Apps"))
+            {
+                foreach (String Apk in getFiles(SourceDev, "/data/app/"))
+                {
+                    if (Apk.EndsWith(".apk"))
+                    {
+                        InstallApk(Apk, 0);
+                    }
+                }
+            }
+            if (Items.Contains("Init.d Scripts"))
+            {
+                List<String> Existing = getFiles(DestinationDev, "/system/etc/init.d/");
+                foreach (String Script in getFiles(SourceDev, "/system/etc/init.d/"))
+                {
+                    if (Overwrite || !Existing.Contains(Script))
+                    {
+                        TransferInitScripts(Script, Path.GetFileName(Script));
+                    }
+                }
+            }
+            if (Items.Contains("Boot Animation"))
+            {
+                TransferBootAnimation();
+            }
+            if (Items.Contains("Sd Card Contents"))
+            {
+                String SdCard = Path.Combine(AppSettings.Default.PullDirectory, "TempFiles", "SdCard");
+                PullFile("/sdcard/", "SdCard");
+                if (!Overwrite)
+                {
+                    foreach (String Existing in getFiles(DestinationDev, "/sdcard/"))
+                    {
+                        if (File.Exists(Path.Combine(SdCard, Existing.Substring(8))))
+                        {
+                            File.Delete(Path.Combine(SdCard, Existing.Substring(8)));
+                        }
+                    }
+                }
+                pushFile(SdCard, "/sdcard/");
+                try
+                {
+                    Directory.Delete(SdCard, true);
+                }
+                catch (Exception){}
+            }
+        }
+
         public List<int> getPermissions(String ObjectToGetPermission, bool isDir)
         {
             AdbCommand adbCommand;
             if (isDir)
             {
-                adbCommand = Adb.FormAdbCommand(String.Format("shell ls -ld {0}", ObjectToGetPermission));
+                adbCommand = Adb.FormAdbCommand(SourceDev, String.Format("shell ls -ld {0}", ObjectToGetPermission));
             }
             else
             {
-                adbCommand = Adb.FormAdbCommand(String.Format("shell ls -l {0}", ObjectToGetPermission));
+                adbCommand = Adb.FormAdbCommand(SourceDev, String.Format("shell ls -l {0}", ObjectToGetPermission));
             }
             String permission = Adb.ExecuteAdbCommand(adbCommand, false);
             int User = 0;

@@ -4,6 +4,10 @@ using System.IO;
 using RegawMOD.Android;
 using Xunit;
 
+// Device tests read AppSettings too (the pull folder), which the AppSettings collection changes:
+// collections run one after the other.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DroidManager.Tests
 {
     /// <summary>

@@ -889,6 +889,12 @@ namespace DroidManager
             this.WindowState = WindowState.Minimized;
         }
 
+        private void btnSync_Click(object sender, RoutedEventArgs e)
+        {
+            new SyncManager(this.adb).Show();
+            this.WindowState = WindowState.Minimized;
+        }
+
         private void Window_Closed_1(object sender, EventArgs e)
         {
 

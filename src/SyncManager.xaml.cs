@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using System.Windows.Controls;
 using DroidManager.Core.Classes.Base;
 using System.Windows;
 using DroidManager.SyncMan;
+using DroidManager.SendUSB;
+using RegawMOD.Android;
 using System.IO;
 
 namespace DroidManager
@@ -52,6 +57,7 @@ namespace DroidManager
         /// </summary>
         private int flag = 0;
         private Win1 win1;
+        private Win2 win2;
         /// <summary>
         /// Copies the current choices from win1 before comparing them. Two unselected (null)
         /// devices count as the same.
@@ -66,8 +72,8 @@ namespace DroidManager
         }
 
         /// <summary>
-        /// Next: step 0 swaps in the device page; step 1 advances only when source and destination
-        /// serials differ.
+        /// Next: step 0 swaps in the device page; step 1 swaps in the options page only when source
+        /// and destination serials differ; step 2 runs the sync.
         /// </summary>
         private void button2_Click(object sender, RoutedEventArgs e)
         {
@@ -83,12 +89,25 @@ namespace DroidManager
                 case 1:
                     if (!this.sameDevices())
                     {
+                        this.grd.Children.RemoveAt(0);
+                        this.grd.Children.Add(win2 = new Win2(adb));
+                        this.button2.Content = "Finish";
+                        this.button3.IsEnabled = false;
                         this.flag++;
                     }
                     else
                     {
                         MessageBox.Show("Selected devices share the same serial number, please choose different device for source or destination", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Warning); ;
                     }
+                    break;
+                case 2:
+                    List<string> items = win2.listBox1.SelectedItems.Cast<string>().ToList();
+                    bool overwrite = win2.checkBox1.IsChecked == true;
+                    bool toDestination = win2.radioButton2.IsChecked != true;
+                    bool toSource = win2.radioButton1.IsChecked != true;
+                    win2.textBlock3.Text = "Syncing ...";
+                    this.IsEnabled = false;
+                    ThreadPool.QueueUserWorkItem(o => Sync(items, overwrite, toDestination, toSource));
                     break;
             }
         }
@@ -107,6 +126,43 @@ namespace DroidManager
                     this.button3.IsEnabled = false;
                     break;
             }
+        }
+
+        private void button1_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+
+        /// <summary>
+        /// Runs on a pool thread: copies the chosen items source to destination and/or destination
+        /// to source, then tells the outcome and closes the wizard.
+        /// </summary>
+        private void Sync(List<string> items, bool overwrite, bool toDestination, bool toSource)
+        {
+            string result = "Sync Done";
+            try
+            {
+                if (toDestination)
+                    Sync(SourceDevice, DestinationDevice, items, overwrite);
+                if (toSource)
+                    Sync(DestinationDevice, SourceDevice, items, overwrite);
+            }
+            catch (Exception ex)
+            {
+                result = ex.Message;
+            }
+            this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(result, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
+                    this.Close();
+                }));
+        }
+
+        private void Sync(string from, string to, List<string> items, bool overwrite)
+        {
+            SendManager send = new SendManager(from, AndroidController.Instance);
+            send.setDestinationDev(to);
+            send.Sync(items, overwrite);
         }
 
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows;
 using DroidManager.Core.Classes.Base;
@@ -17,10 +18,11 @@ namespace DroidManager.SyncMan
         }
 
         /// <summary>
-        /// Left empty; nothing is set up on load.
+        /// Lists the items SendManager.Sync can copy.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            listBox1.ItemsSource = new List<string> { "Apps", "Init.d Scripts", "Sd Card Contents", "Boot Animation" };
         }
 
 

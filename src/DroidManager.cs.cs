@@ -739,6 +739,55 @@ namespace DroidManager
 
         }
 
+        private void ribBtnViewBackUps_Click(object sender, RoutedEventArgs e)
+        {
+            ThreadPool.QueueUserWorkItem(new WaitCallback(ViewBackUps));
+        }
+
+        /// <summary>
+        /// Shows the backups kept on the phone in ViewBackUp until its Done button sets isInitDone
+        /// </summary>
+        private void ViewBackUps(object obj)
+        {
+            List<string> BackUps = adb.getDirectoryMap("/sdcard/Droid_Manager/BackUp");
+            AppSettings.Default.isInitDone = false;
+            AppSettings.Default.Save();
+            Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (grdMessages.Children.Count > 0)
+                    {
+                        grdMessages.Children.RemoveAt(0);
+                    }
+                    grdMessages.Children.Add(new ViewBackUp(BackUps, adb));
+                    this.BeginStoryboard((Storyboard)this.Resources["ShowMessage"]);
+                })
+            );
+
+            while (!AppSettings.Default.isInitDone)
+            {
+                Thread.Sleep(500);
+            }
+
+            Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    this.BeginStoryboard((Storyboard)this.Resources["HideMessage"]);
+                })
+            );
+        }
+
+        private void ribBtnRestoreBackUp_Click(object sender, RoutedEventArgs e)
+        {
+            adb.DummyRestoreResult = null;
+            RestoreBackUp restoreBackUp = new RestoreBackUp(adb.getDirectoryMap("/sdcard/Droid_Manager/BackUp"), adb);
+            restoreBackUp.Owner = this;
+            restoreBackUp.ShowDialog();
+            // The window leaves the outcome of a restore in DummyRestoreResult
+            if (adb.DummyRestoreResult != null)
+            {
+                MessageBox.Show(adb.DummyRestoreResult, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+        }
+
         private void btnMountReadWrite_Click(object sender, RoutedEventArgs e)
         {
             adb.RemountSystemRW();

@@ -60,12 +60,12 @@ namespace DroidManager
             }
         }
         /// <summary>
-        /// Runs on a pool thread; only the status updates wrapped in BeginInvoke are marshalled to
-        /// the UI.
+        /// Runs on a pool thread; the status updates are marshalled to the UI with BeginInvoke.
         /// </summary>
         void dt_Tick(object sender)
         {
             string re = "";
+            string failed = null;
             int i = 1;
             
             IList<object> selectedItems = (IList<object>)sender;
@@ -77,7 +77,7 @@ namespace DroidManager
                 string s1=s;
                 // When the list also holds an "external." copy of this backup, that name is
                 // restored instead.
-                if (listBox1.Items.Contains("external." + s1))
+                if (lstBackUpFiles.Contains("external." + s1))
                 {
                     s1="external."+s1;
                 }
@@ -90,22 +90,22 @@ namespace DroidManager
                 {
                     if (this.CopyToPC == true)
                     {
-                        blkRestoreStatus.Text = "Copying Back Up To: " + AppSettings.Default.PullDirectory;
-                        adb.pullFiles("/mnt/sdcard/Droid_Manager/", listBox1.SelectedItem.ToString(), false);
-                        adb.pullFiles("/mnt/sdcard/Droid_Manager/", s1, false);
-                        blkRestoreStatus.Text = "Back Up Copied To: " + AppSettings.Default.PullDirectory;
+                        this.blkRestoreStatus.Dispatcher.BeginInvoke(new Action(() => { blkRestoreStatus.Text = "Copying Back Up To: " + AppSettings.Default.PullDirectory; }));
+                        adb.pullFiles("/mnt/sdcard/Droid_Manager/BackUp/" + s, s, false);
+                        adb.pullFiles("/mnt/sdcard/Droid_Manager/BackUp/" + s1, s1, false);
+                        this.blkRestoreStatus.Dispatcher.BeginInvoke(new Action(() => { blkRestoreStatus.Text = "Back Up Copied To: " + AppSettings.Default.PullDirectory; }));
                     }
                     if (KeepOnPhone == false)
                     {
-                        adb.DeleteItem("/mnt/sdcard/Droid_Manager/" + this.listBox1.SelectedItem.ToString());
-                        adb.DeleteItem("/mnt/sdcard/Droid_Manager/" + s1);
+                        adb.DeleteItem("/mnt/sdcard/Droid_Manager/BackUp/" + s);
+                        adb.DeleteItem("/mnt/sdcard/Droid_Manager/BackUp/" + s1);
                     }
                 }
                 else
-                    this.blkRestoreStatus.Text = adb.DummyRestoreResult = re;
+                    failed = adb.DummyRestoreResult = re;
             }
-            // Posted after the loop whatever each restore returned.
-            this.blkRestoreStatus.Dispatcher.BeginInvoke(new Action(() => { this.blkRestoreStatus.Text = adb.DummyRestoreResult = "Restore Successfully Done"; }));
+            // Posted after the loop: the last error, or success when every restore succeeded.
+            this.blkRestoreStatus.Dispatcher.BeginInvoke(new Action(() => { this.blkRestoreStatus.Text = adb.DummyRestoreResult = failed ?? "Restore Successfully Done"; }));
         }
 
         private void btnDeleteBackUp_Click(object sender, RoutedEventArgs e)
@@ -130,7 +130,7 @@ namespace DroidManager
                 return;
             }
             listBox1.ItemsSource = null;
-            listBox1.ItemsSource = lstBackUp;
+            listBox1.ItemsSource = lstBackUpFiles = lstBackUp;
         }
 
         private void listBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -198,7 +198,7 @@ namespace DroidManager
                 foreach (string s in backup)
                 {
                     fil = new FileInfo(s);
-                    adb.pushFiles(s, "/mnt/sdcard/Droid_Manager/");
+                    adb.pushFiles(s, "/mnt/sdcard/Droid_Manager/BackUp/");
                     re = adb.RestoreBackUp(fil.Name);
                     // On failure the user picks Yes to go on with the next file or No to stop.
                     if (re.Trim() != "")

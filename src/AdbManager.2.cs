@@ -201,9 +201,21 @@ namespace DroidManager
             Su("mkdir -p " + BackUpFolder + " && tar -czf " + BackUpFolder + "InitdScripts.tgz " + string.Join(" ", scriptPaths.Select(p => "\"" + p + "\"")));
         }
 
-        public void backupBootAnimation()
+        /// <summary>
+        /// The boot animation - the phone's own or a zip chosen on the PC - goes into
+        /// bootanimation.tgz in the staging folder as system/media/bootanimation.zip, so restoring
+        /// it puts it in place.
+        /// </summary>
+        public void backupBootAnimation(string bootAnimation)
         {
-            Su("mkdir -p " + BackUpFolder + " && tar -czf " + BackUpFolder + "bootanimation.tgz /system/media/bootanimation.zip");
+            string root = File.Exists(bootAnimation) ? BackUpFolder + "boot/" : "/";
+            if (root != "/")
+            {
+                Su("mkdir -p " + root + "system/media");
+                Run("push " + Arg(bootAnimation) + " " + Arg(root + "system/media/bootanimation.zip"));
+            }
+            Su("mkdir -p " + BackUpFolder + " && tar -czf " + BackUpFolder + "bootanimation.tgz -C " + root + " system/media/bootanimation.zip"
+                + (root == "/" ? "" : " && rm -r " + root));
         }
 
         /// <summary>

@@ -663,7 +663,7 @@ namespace DroidManager
             // CodeBase is a file URI. Removing the "file:\\" prefix after GetDirectoryName leaves
             // a plain local path to the executable's folder.
             string shortcutLocation = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).Replace("file:\\", ""), "Icons", "shortcutIcon.ico");
-            string targetFile = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).Replace("file:\\", ""), "Droid Manager.exe");
+            string targetFile = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).Replace("file:\\", ""), "DroidManager.exe");
             object shDesktop = "Desktop";
             WshShell shell = new WshShell();
             string shortcutAddress = (string)shell.SpecialFolders.Item(ref shDesktop) + "\\" + shortcutName + ".lnk";

@@ -230,7 +230,7 @@ namespace DroidManager.BackupMan {
                 this.adb.backupInitdScripts(this.lstInitFiles);
             }
             if (this.backupBootAnimation) {
-                this.adb.backupBootAnimation();
+                this.adb.backupBootAnimation(this.bootDir);
             }
             if (this.backupBuild) {
                 this.adb.backupBuildProp(this.lstBuildValues, this.buildTitle);

@@ -128,10 +128,10 @@ namespace DroidManager.Tests
         public void RootTweakBackupIsOneArchiveOfInitdBootAnimationAndChosenLinesAndRestores()
         {
             File.WriteAllText(OnPhone("/system/etc/init.d/90tweak"), "echo tweak\n");
-            Directory.CreateDirectory(OnPhone("/system/media"));
-            File.WriteAllText(OnPhone("/system/media/bootanimation.zip"), "animation");
+            string chosenZip = Path.Combine(NewDir(), "my boot.zip");
+            File.WriteAllText(chosenZip, "animation from the PC");
             adb.backupInitdScripts(new List<string> { "/system/etc/init.d/90tweak" });
-            adb.backupBootAnimation();
+            adb.backupBootAnimation(chosenZip);
             adb.backupBuildProp(new List<string> { "ro.build.id=JDQ39", "dalvik.vm.heapsize=128m" }, "3.tmp");
             adb.mergeBackUpFiles("RootTweaks_1.tgz", "3.tmp");
             Adb("shell rm /mnt/sdcard/Droid_Manager/BackUp/InitdScripts.tgz /mnt/sdcard/Droid_Manager/BackUp/bootanimation.tgz /mnt/sdcard/Droid_Manager/BackUp/3.tmp");
@@ -147,6 +147,8 @@ namespace DroidManager.Tests
             Assert.Equal("ro.build.id=JDQ39\ndalvik.vm.heapsize=128m\n", File.ReadAllText(OnPhone("/mnt/sdcard/Droid_Manager/BackUp/3.tmp")));
             Assert.Equal("", adb.RestoreBackUp("InitdScripts.tgz").Trim());
             Assert.Equal("echo tweak\n", File.ReadAllText(OnPhone("/system/etc/init.d/90tweak")));
+            Assert.Equal("", adb.RestoreBackUp("bootanimation.tgz").Trim());
+            Assert.Equal("animation from the PC", File.ReadAllText(OnPhone("/system/media/bootanimation.zip")));
             Assert.True(SystemIsReadOnly());
         }
 

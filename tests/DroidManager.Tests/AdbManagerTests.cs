@@ -61,6 +61,21 @@ namespace DroidManager.Tests
         }
 
         [Fact]
+        public void ConnectionModeSwitchesThePhoneToWiFiAndBackToUsb()
+        {
+            // The commands the start window's connection-mode box sends (A5).
+            string address = adb.CustomAdbCommand("shell getprop dhcp.wlan0.ipaddress").Trim();
+            adb.CustomAdbCommandNoReturn("tcpip 5555");
+            adb.CustomAdbCommandNoReturn("connect " + address + ":5555");
+            adb.RefreshDeviceList();
+            Assert.Contains(address + ":5555", adb.getConnectedDevices());
+            adb.CustomAdbCommandNoReturn("usb");
+            adb.RefreshDeviceList();
+            Assert.DoesNotContain(address + ":5555", adb.getConnectedDevices());
+            Assert.Contains(PhoneStandIn.Serial, adb.getConnectedDevices());
+        }
+
+        [Fact]
         public void PhonesAreListedSelectedAndCheckedForRootAfterAServerRestart()
         {
             phones.TwoPhones();

@@ -44,10 +44,10 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 						"Buildprop",
 						"Build.prop-New"
 					});
-				// The folder is never created here, so the FileStream throws if it is missing, and
-				// the catch skips RefreshLists, leaving the lists null.
 				if (!Directory.Exists(filePath) && !File.Exists(filePath))
 				{
+					// On a fresh PC the folder is made first, so the empty user file can be created.
+					Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 					using (FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
 					{
 						using (new StreamWriter(fileStream))
@@ -325,6 +325,11 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 			return true;
 		}
 
+		/// <summary>
+		/// Returns false when the key is unknown. The lines of newValue replace the key's values in
+		/// place, from where Key first appears; extra lines are inserted there and leftover values
+		/// removed. Only the lists change: the caller writes them with SaveValues().
+		/// </summary>
 		public bool EditExisting(string Key, string newValue)
 		{
 			if (KeyExists(Key))
@@ -332,39 +337,42 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 				StringReader stringReader = new StringReader(newValue);
 				if (flag == 0)
 				{
-					int index = 0;
+					int index = lstKey.IndexOf(Key);
 					while (stringReader.Peek() != -1)
 					{
-						if (lstKey[index] == Key)
+						if (index < lstKey.Count && lstKey[index] == Key)
 							lstValue[index] = stringReader.ReadLine();
+						else
+						{
+							lstKey.Insert(index, Key);
+							lstValue.Insert(index, stringReader.ReadLine());
+						}
 						++index;
 					}
-					// Removes from lstKey but not from lstValue, so the two lists can fall out of
-					// step.
-					for (; index < lstKey.Count && lstKey[index] == Key; --index)
+					for (; index < lstKey.Count && lstKey[index] == Key; )
+					{
 						lstKey.RemoveAt(index);
+						lstValue.RemoveAt(index);
+					}
 					return true;
 				}
-				int index1 = 0;
-				int index2 = lstNewKeys.IndexOf(Key);
+				int index1 = lstNewKeys.IndexOf(Key);
 				while (stringReader.Peek() != -1)
 				{
-					if (lstNewKeys[index2] == Key)
+					if (index1 == lstNewValues.Count || lstNewKeys[index1] != Key)
 					{
-						if (index1 == lstNewValues.Count)
-						{
-							lstNewKeys.Add(Key);
-							lstNewValues.Add(stringReader.ReadLine());
-						}
-						else
-							lstNewValues[index1] = stringReader.ReadLine();
+						lstNewKeys.Insert(index1, Key);
+						lstNewValues.Insert(index1, stringReader.ReadLine());
 					}
+					else
+						lstNewValues[index1] = stringReader.ReadLine();
 					++index1;
 				}
-				// Removes keys only, leaving lstNewValues longer than lstNewKeys; SaveValues
-				// iterates keys, so the extra values are not written.
-				for (; index1 < lstNewKeys.Count && lstNewKeys[index1] == Key; --index1)
+				for (; index1 < lstNewKeys.Count && lstNewKeys[index1] == Key; )
+				{
 					lstNewKeys.RemoveAt(index1);
+					lstNewValues.RemoveAt(index1);
+				}
 				return true;
 			}
 			return false;
@@ -413,6 +421,12 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 						for (int index = 0; index < lstNewKeys.Count; ++index)
 							streamWriter.WriteLine(lstNewKeys[index] + ":" + lstNewValues[index]);
 					}
+				}
+				// The built-in list is written too, so edits and deletes of built-in values last.
+				using (StreamWriter streamWriter = new StreamWriter(filePath1))
+				{
+					for (int index = 0; index < lstKey.Count; ++index)
+						streamWriter.WriteLine(lstKey[index] + ":" + lstValue[index]);
 				}
 			}
 			catch (Exception ex)

@@ -97,7 +97,10 @@ namespace DroidManager
 
         private void button3_Click(object sender, RoutedEventArgs e)
         {
-            // Cancel still marks setup as done, so it does not ask again.
+            // Cancel still marks setup as done, so it does not ask again. A folder browsed for
+            // the project is given up: the project stays where it is.
+            if (OldDir != null)
+                AppSettings.Default.WorkingDirectory = OldDir;
             AppSettings.Default.isInitDone = true;
             AppSettings.Default.Save();
         }

@@ -59,9 +59,7 @@ namespace DroidManager
                             Directory.CreateDirectory(Path.Combine(DroidManager.AppSettings.Default.WorkingDirectory, "data", "app"));
                             break;
                         case "1":
-                            // File.Create returns an open stream that is never closed, so
-                            // build.prop stays locked until that stream is collected.
-                            File.Create(Path.Combine(DroidManager.AppSettings.Default.WorkingDirectory, "system") + @"\build.prop");
+                            File.Create(Path.Combine(DroidManager.AppSettings.Default.WorkingDirectory, "system") + @"\build.prop").Dispose();
                             break;
                         case "3":
                             Directory.CreateDirectory(Path.Combine(DroidManager.AppSettings.Default.WorkingDirectory, "system", "etc","init.d"));

@@ -79,7 +79,9 @@ namespace DroidManager
                     if (AppSettings.Default.WorkingDirectory != "-1")
                     {
                         FileInfo fileInfo = new FileInfo(AppSettings.Default.WorkingDirectory);
-                        ZipFile zip = new ZipFile(Path.Combine(AppSettings.Default.PullDirectory, AppSettings.Default.ProjectTitle) + ".zip");
+                        // A new archive each time: opening an earlier export of the same name
+                        // would read its entries in, and adding the files again would throw.
+                        ZipFile zip = new ZipFile();
                         // Adds every file under WorkingDirectory, recursing through subfolders,
                         // with an empty folder prefix, so the project tree becomes the root of the
                         // zip.
@@ -87,7 +89,7 @@ namespace DroidManager
                         // The handler is attached before Save, so every progress event during the
                         // write reaches it.
                         zip.SaveProgress += new EventHandler<SaveProgressEventArgs>(zip_SaveProgress);
-                        zip.Save();
+                        zip.Save(Path.Combine(AppSettings.Default.PullDirectory, AppSettings.Default.ProjectTitle) + ".zip");
                         MessageBox.Show("Export " + Path.Combine(AppSettings.Default.PullDirectory, AppSettings.Default.ProjectTitle) + ".zip Successfully Created.\nSigning Zip File", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
                         textBlock3.Dispatcher.BeginInvoke((Action)(() =>
                         {
@@ -102,10 +104,10 @@ namespace DroidManager
                     if (AppSettings.Default.WorkingDirectory != "-1")
                     {
                         FileInfo fileInfo = new FileInfo(AppSettings.Default.WorkingDirectory);
-                        ZipFile zip = new ZipFile(Path.Combine(AppSettings.Default.ExportDir, FileName) + ".zip");
+                        ZipFile zip = new ZipFile();
                         zip.AddSelectedFiles("*", AppSettings.Default.WorkingDirectory, "", true);
                         zip.SaveProgress += new EventHandler<SaveProgressEventArgs>(zip_SaveProgress);
-                        zip.Save();
+                        zip.Save(Path.Combine(AppSettings.Default.ExportDir, FileName) + ".zip");
                         MessageBox.Show("Export " + Path.Combine(AppSettings.Default.ExportDir, FileName) + ".zip Successfully Created.\nSigning Zip File", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
                         textBlock3.Dispatcher.BeginInvoke((Action)(() =>
                         {

@@ -396,8 +396,9 @@ namespace DroidManager
         }
 
         /// <summary>
-        /// Zips the whole working directory, recursing into subfolders, into PullDirectory. Nothing
-        /// is done when no working directory is set ("-1").
+        /// Zips the whole working directory, recursing into subfolders, into PullDirectory: every
+        /// file, also those without an extension. Nothing is done when no working directory is set
+        /// ("-1").
         /// </summary>
         private void CreateBack(object obj)
         {
@@ -412,7 +413,7 @@ namespace DroidManager
                     var UniqueNumber = DateTime.Now.ToShortTimeString().Replace(":", "-") +  "-"+ DateTime.Now.Day + "-" + DateTime.Now.Month + "-" + DateTime.Now.Year;
 
                     var workingDirInfo = new FileInfo(AppSettings.Default.WorkingDirectory);
-                    zip.AddSelectedFiles("*.*", AppSettings.Default.WorkingDirectory, "", true);
+                    zip.AddSelectedFiles("*", AppSettings.Default.WorkingDirectory, "", true);
                     // The progress handler is attached before Save because Save is what raises the
                     // events.
                     zip.SaveProgress += new EventHandler<Ionic.Zip.SaveProgressEventArgs>(zip_SaveProgress);
@@ -1754,22 +1755,21 @@ namespace DroidManager
             {
                 var LocalItem = lstLocalFiles.SelectedItem as ListBoxItem;
                 FileInfo inf = new FileInfo(LocalItem.Tag.ToString());
-                string oldTitle = inf.Name;
                 ItemManager itemManager = new ItemManager(0, "Rename Item");
                 itemManager.ShowDialog();
                 if (AppSettings.Default.ItemTitle != "-1")
                 {
+                    // The new name replaces the last segment only, in the item's own folder.
+                    string newPath = Path.Combine(inf.DirectoryName, AppSettings.Default.ItemTitle);
                     if ((File.GetAttributes(inf.FullName) & FileAttributes.Directory) == FileAttributes.Directory)
                     {
-                        // The new path is built by replacing the old name anywhere in the full
-                        // path string, not just at the last segment.
-                        Directory.Move(inf.FullName, LocalItem.Tag.ToString().Replace(oldTitle, AppSettings.Default.ItemTitle));
+                        Directory.Move(inf.FullName, newPath);
                     }
                     else
                     {
-                        File.Move(inf.FullName, LocalItem.Tag.ToString().Replace(oldTitle, AppSettings.Default.ItemTitle));
+                        File.Move(inf.FullName, newPath);
                     }
-                    LocalItem.Tag = LocalItem.Tag.ToString().Replace(oldTitle, AppSettings.Default.ItemTitle);
+                    LocalItem.Tag = newPath;
                     LocalItem.Content = AppSettings.Default.ItemTitle;
                     AppSettings.Default.ItemTitle = "-1";
                     AppSettings.Default.Save();
@@ -1820,7 +1820,9 @@ namespace DroidManager
             AppSettings.Default.Save();
 
             // Files left in PullDirectory\TempFiles by the samples overlay are removed after it
-            // closes.
+            // closes; without that folder there is nothing to remove.
+            if (!Directory.Exists(Path.Combine(AppSettings.Default.PullDirectory, "TempFiles")))
+                return;
             foreach (var file in Directory.EnumerateFiles(Path.Combine(AppSettings.Default.PullDirectory, "TempFiles")))
             {
                 File.Delete(file);
@@ -2172,7 +2174,7 @@ namespace DroidManager
                 txtBox.FontStyle = FontStyles.Normal;
                 txtBox.Text = "";
             }
-
+            btnSaveNewBuildValue.IsEnabled = true;
         }
 
         private void txtNewBuildValue_LostFocus(object sender, RoutedEventArgs e)
@@ -2224,6 +2226,8 @@ namespace DroidManager
         {
             //Project Title
             this.Title = "Project Title: " + AppSettings.Default.ProjectTitle + " - Droid Manager";
+            // The backup, export and samples clean-up write under PullDirectory.
+            GlobalVariables.CreateDefaultDirs();
 
             LoadFiles();
 

@@ -67,10 +67,18 @@ namespace DroidManager.Custom_Rom_Studio.Core.Navigation {
 
 		/// <summary>
 		/// The lock keeps concurrent calls from replacing the shared lstDirs/lstFiles while another
-		/// call is still adding items.
+		/// call is still adding items. The local files list is refilled, not added to, as in
+		/// FileBrowsing; a caller on a pool thread clears it itself first.
 		/// </summary>
 		public void showLocalFiles(string Dir,int lstFlag=-1) {
 			lock(_lock) {
+				if(lstFlag == -1) {
+					try {
+						if(LocalFiles.Items.Count > 0)
+							LocalFiles.Items.Clear();
+					}
+					catch(Exception) { }
+				}
 				getLocalFiles(Dir);
 				AddItems(Dir,lstFlag);
 			}

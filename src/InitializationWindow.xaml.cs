@@ -743,6 +743,8 @@ namespace DroidManager
             {
                 WebClient wc = new WebClient();
 
+                // The update file is saved into the pull folder, which a fresh PC does not have yet.
+                GlobalVariables.CreateDefaultDirs();
 
                 switch (AppSettings.Default.UpdateChannel)
                 {

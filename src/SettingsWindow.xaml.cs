@@ -207,6 +207,7 @@ namespace DroidManager
             checkBox2.IsChecked = AppSettings.Default.EnableAnimation;
             checkBox4.IsChecked = AppSettings.Default.CheckRoot;
             chkShowLogs.IsChecked = AppSettings.Default.NavigateToLogFolder;
+            chkRunAtStartup.IsChecked = AppSettings.Default.RunAtStartup;
             txtBatteryRefresh.Text = AppSettings.Default.BatteryStatesRefreshTime.ToString();
             txtBackUpDir.Text = AppSettings.Default.DefaultAPPBackupDir;
             txtUsageInfo.Text =

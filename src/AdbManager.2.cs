@@ -357,11 +357,13 @@ namespace DroidManager
         }
 
         /// <summary>
-        /// Puts the binary in /system/xbin and links its applets there.
+        /// Puts the binary in /system/xbin and links its applets there; the selected phone is read
+        /// again, so its BusyBox shows the one installed.
         /// </summary>
         public void InstallBusyBox(string localBinary)
         {
             PushIntoSystem(localBinary, "/system/xbin/busybox", "755", "busybox --install -s /system/xbin");
+            a_Device = AndroidController.Instance.GetConnectedDevice(Phone.SerialNumber);
         }
 
         /// <summary>

@@ -444,9 +444,9 @@ namespace DroidManager
                 }
             }
 
-            // The version check is a substring test for "1.2"; when it fails BusyBox is installed,
-            // but the backup is not started in the same click.
-            if (!BusyBoxVer.Contains("1.2"))
+            // BusyBox 1.20 or later is needed (its major.minor compared as a version); when the
+            // check fails BusyBox is installed, but the backup is not started in the same click.
+            if (!Version.TryParse(Regex.Match(BusyBoxVer, @"^\d+\.\d+").Value, out Version busyBoxVersion) || busyBoxVersion < new Version(1, 20))
             {
                 MessageBoxResult BusyBoxResult = System.Windows.MessageBox.Show(GlobalVariables.GetUIString("Error_BusyboxLower"), "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 switch (BusyBoxResult)

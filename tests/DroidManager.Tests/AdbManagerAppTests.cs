@@ -204,6 +204,25 @@ namespace DroidManager.Tests
         }
 
         [Fact]
+        public void BusyBoxInstalledBeforeANandroidBackupIsSeenOnTheSelectedPhone()
+        {
+            // The nandroid backup reads the selected phone's BusyBox version, offers an install
+            // when it is too old or missing, and reads it again on the next click.
+            string busybox = OnPhone("/system/xbin/busybox");
+            File.Move(busybox, busybox + ".off");
+            try
+            {
+                Assert.Equal("", adb.a_Device.BusyBox.Version);
+            }
+            finally
+            {
+                File.Move(busybox + ".off", busybox);
+            }
+            adb.InstallBusyBox();
+            Assert.Matches(@"^\d+\.\d+", adb.a_Device.BusyBox.Version);
+        }
+
+        [Fact]
         public void ImageIsFlashedAndErasedInFastbootState()
         {
             string image = Path.Combine(NewDir(), "recovery.img");

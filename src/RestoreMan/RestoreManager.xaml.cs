@@ -50,7 +50,7 @@ namespace DroidManager.RestoreMan
 
         private void StartRestore(object obj)
         {
-            string localFile = adb.FinalString(obj.ToString());
+            string localFile = obj.ToString();
             adb.CreateFolder("BackUp", "/mnt/sdcard/Droid_Manager/");
             adb.pushFiles(localFile, "/mnt/sdcard/Droid_Manager/BackUp/");
             // The chosen archive is unpacked first. The directory listing below is taken after
@@ -58,7 +58,6 @@ namespace DroidManager.RestoreMan
             adb.RestoreBackUp(backupFileName);
             List<String> belist = new List<String>();
             belist = adb.getDirectoryMap("/mnt/sdcard/Droid_Manager/BackUp/");
-            adb.RemountSystemRW();
             // Each nested item is restored only if the unpacked archive holds it and its checkbox
             // is ticked. A missing file is skipped silently.
             if (belist.Contains("bootanimation.tgz") && restoreBoot == true)
@@ -69,6 +68,8 @@ namespace DroidManager.RestoreMan
             {
                 adb.RestoreBackUp("InitdScripts.tgz");
             }
+            // RestoreBackUp leaves /system read-only, so it is made writable for build.prop here.
+            adb.RemountSystemRW();
             if (belist.Contains("build.prop") && restoreBuild == true)
             {
                 adb.CustomAdbCommandNoReturn("shell su -c \"cp /mnt/sdcard/Droid_Manager/BackUp/build.prop /system/build.prop\"");

@@ -199,12 +199,11 @@ namespace DroidManager
             {
                 var TGZ_File = Directory.EnumerateFiles(Source, "*.tgz", SearchOption.AllDirectories).ToList();
                 var info = new FileInfo(TGZ_File[0]);
-                // When the package title lookup reports "Failed", the .tgz file name is used as
-                // the package instead. That name still carries its extension, so the validity
-                // check below accepts it only if it matches the pattern.
+                // When the package title lookup reports "Failed" (a data-only backup keeps no
+                // APK), the .tgz file name without its extension is used as the package instead.
                 if (PackageTitle.Contains("Failed"))
                 {
-                    PackageTitle = TGZ_File[0].Substring(TGZ_File[0].LastIndexOf("\\") + 1);
+                    PackageTitle = System.IO.Path.GetFileNameWithoutExtension(info.Name);
                 }
 
                 textBlock1.Dispatcher.BeginInvoke(new Action(() =>

@@ -86,13 +86,14 @@ namespace DroidManager
         private void fixCurrentName_Click(object sender, RoutedEventArgs e)
         {
           
-            // The count is read once before the loop, because each renamed item is removed and
+            // The selection is copied before the loop, because each renamed item is removed and
             // re-added below.
-            int numSelected = lstBoxAvailableAPKs.SelectedItems.Count;
+            List<ListBoxItem> selected = lstBoxAvailableAPKs.SelectedItems.Cast<ListBoxItem>().ToList();
+            int numSelected = selected.Count;
             int fixedName = 0;
             for (int i = 0; i < numSelected; i++)
             {
-                var currentAdd = (ListBoxItem)lstBoxAvailableAPKs.SelectedItems[i];
+                var currentAdd = selected[i];
                 var fullCurrentAdd = new FileInfo(currentAdd.Tag.ToString());//<--Path
                 string currentAddress = fullCurrentAdd.DirectoryName;
                 var newName = fullCurrentAdd.Name;//<---APk File Name
@@ -106,9 +107,9 @@ namespace DroidManager
                     lstBoxAvailableAPKs.Dispatcher.Invoke(
                         new Action(() =>
                             {
-                                // The entry at SelectedIndex is removed and a new entry with the
-                                // renamed path is appended at the end of the list.
-                                lstBoxAvailableAPKs.Items.RemoveAt(lstBoxAvailableAPKs.SelectedIndex);
+                                // The renamed entry is removed and a new entry with the renamed
+                                // path is appended at the end of the list.
+                                lstBoxAvailableAPKs.Items.Remove(currentAdd);
                             })
                         );
                     fixedName++;

@@ -146,7 +146,8 @@ namespace DroidManager
                 if (appItem.EndsWith(".apk") || appItem.EndsWith("/"))
                 {
                     // This cuts the text after the last "/" and then removes the mount prefix to
-                    // get the folder name.
+                    // get the folder name. Search gives full paths, so a found file is named by
+                    // its path below /mnt/asec/ (e.g. "com.foo-1/pkg.apk"), which the Tag prefixes.
                     AppName = appItem.Substring(0, appItem.LastIndexOf("/"));
                     AppName = AppName.Replace("/mnt/asec/", "");
                     if (AppName.EndsWith("/"))
@@ -155,7 +156,7 @@ namespace DroidManager
                     }
                     else
                     {
-                        AppName = appItem;
+                        AppName = appItem.Replace("/mnt/asec/", "");
                     }
                     this.Dispatcher.Invoke(new Action(() =>
                     {

@@ -182,11 +182,15 @@ namespace DroidManager
 
         /// <summary>
         /// Unpacks an archive of the staging folder over the phone's root (its entries hold their
-        /// absolute paths), with /system writable meanwhile. Empty when it went well, else the error.
+        /// absolute paths), with /system writable meanwhile: a .tgz, or a .zip such as the theme/mod
+        /// backup, whose META-INF (the recovery's script) is left out. Empty when it went well, else
+        /// the error.
         /// </summary>
         public string RestoreBackUp(string archiveName)
         {
-            return Su("mount -o remount,rw /system; tar -xzf \"" + BackUpFolder + archiveName + "\" -C /; mount -o remount,ro /system");
+            string archive = "\"" + BackUpFolder + archiveName + "\"";
+            return Su("mount -o remount,rw /system; " + (archiveName.EndsWith(".zip") ? "unzip -oq " + archive + " -x 'META-INF/*' -d /"
+                : "tar -xzf " + archive + " -C /") + "; mount -o remount,ro /system");
         }
 
         #endregion

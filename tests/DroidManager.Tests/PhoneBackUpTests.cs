@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Ionic.Zip;
 using Xunit;
 
 namespace DroidManager.Tests
@@ -52,6 +53,26 @@ namespace DroidManager.Tests
                 AppSettings.Default.PullDirectory = oldPull;
                 AppSettings.Default.OpenPullDirectory = oldOpen;
             }
+        }
+
+        [Fact]
+        public void LocalZipBackupIsRestoredOverThePhone()
+        {
+            // ViewBackUp's Restore Local BackUp: a theme/mod backup zip is pushed and unpacked.
+            string zip = Path.Combine(phones.Root, "theme backup.zip");
+            using (var backup = new ZipFile())
+            {
+                backup.AddEntry("system/media/audio/ui/Lock.ogg", "original sound");
+                backup.AddEntry("META-INF/com/google/android/updater-script", "ui_print(\"restore\");");
+                backup.Save(zip);
+            }
+            AdbManager adb = new AdbManager(true);
+            adb.pushFiles(zip, "/mnt/sdcard/Droid_Manager/BackUp/");
+            Assert.Equal("", adb.RestoreBackUp("theme backup.zip").Trim());
+            string fs = Path.Combine(phones.Root, PhoneStandIn.Serial, "fs");
+            Assert.Equal("original sound", File.ReadAllText(Path.Combine(fs, "system", "media", "audio", "ui", "Lock.ogg")));
+            Assert.False(Directory.Exists(Path.Combine(fs, "META-INF")));
+            Assert.Contains("/system ext4 ro,", File.ReadAllText(Path.Combine(fs, "proc", "mounts")));
         }
     }
 }

@@ -269,9 +269,9 @@ namespace DroidManager
 
         #region Files on the device
         /// <summary>
-        /// The entries of a device folder: ".." first, then bare names, folders ending in "/".
-        /// Hidden entries and the order follow ShowHiddenFiles and SortBySize. For a folder that
-        /// can't be listed only ls's error lines ("ls: ...") come back.
+        /// The entries of a device folder: ".." first (not for "/"), then bare names, folders ending
+        /// in "/". Hidden entries and the order follow ShowHiddenFiles and SortBySize. For a folder
+        /// that can't be listed only ls's error lines ("ls: ...") come back.
         /// </summary>
         public List<string> getDirectoryMap(string devicePath)
         {
@@ -281,7 +281,8 @@ namespace DroidManager
             List<string> entries = lines.Where(line => !line.StartsWith("ls:")).ToList();
             if (entries.Count == 0 && lines.Count > 0)
                 return lines;
-            entries.Insert(0, "..");
+            if (devicePath != "/")
+                entries.Insert(0, "..");
             return entries;
         }
 
@@ -506,15 +507,17 @@ namespace DroidManager
 
         #region Tar archives on the device
         /// <summary>
-        /// Starts tarring the items (names in tarDir) into tarDir + tarName: mode 0 a .tar, 1 a
-        /// .tar.gz. Returns the running adb process.
+        /// Starts tarring the items (full device paths in one folder, kept in the archive by their
+        /// names there) into tarDir + tarName: mode 0 a .tar, 1 a .tar.gz. Returns the running adb process.
         /// </summary>
         public Process CreateTarFile(string tarDir, string tarName, List<string> items, int mode)
         {
             string extension = mode == 1 ? ".tar.gz" : ".tar";
             if (!tarName.EndsWith(extension))
                 tarName += extension;
-            string command = "cd " + Quote(tarDir) + " && " + Tar(tarName) + "cf " + Quote(tarName) + " " + string.Join(" ", items.Select(Quote));
+            string folder = items[0].Substring(0, items[0].TrimEnd('/').LastIndexOf('/') + 1);
+            string command = "cd " + Quote(folder) + " && " + Tar(tarName) + "cf " + Quote(tarDir + tarName) + " "
+                + string.Join(" ", items.Select(item => Quote(item.Substring(folder.Length))));
             string arguments = "-s " + Phone.SerialNumber + " shell " + Arg("su -c '" + command.Replace("'", "'\\''") + "'");
             return Process.Start(new ProcessStartInfo("adb", arguments) { UseShellExecute = false, CreateNoWindow = true });
         }
@@ -560,7 +563,7 @@ namespace DroidManager
         /// <summary>
         /// Extracts one entry (innerDir + entryName) the way ExtractionChoise says: 0 to the PC
         /// only (through the device's Temp folder), 1 beside the archive only, 2 beside the archive
-        /// and to the PC. The PC folder is TarExtractDir.
+        /// and to the PC. The PC folder is TarExtractDir, or PullDirectory while none is chosen.
         /// </summary>
         public void ExtractSingleFile(string tarDir, string tarName, string innerDir, string entryName, System.Windows.Controls.TextBox progress)
         {
@@ -569,7 +572,7 @@ namespace DroidManager
             progress.Dispatcher.BeginInvoke(new Action(() => { progress.Text = GlobalVariables.GetUIString("Content_ExractingFile") + " " + entry; }));
             string destination = Untar(tarDir, tarName, choice == 0 ? WorkArea + "Temp" : "", entry);
             if (choice != 1)
-                PullToSpecificDir(destination + "/" + entry, AppSettings.Default.TarExtractDir, entryName);
+                PullToSpecificDir(destination + "/" + entry, AppSettings.Default.TarExtractDir.Length > 0 ? AppSettings.Default.TarExtractDir : AppSettings.Default.PullDirectory, entryName);
             if (choice == 0)
             {
                 DeleteItem(destination);

@@ -261,7 +261,7 @@ namespace DroidManager
             RibbonMenuItem menuItem = (RibbonMenuItem)sender;
             foreach (ListBoxItem li in treeDirectoryMap.SelectedItems)
             {
-                fileLoc.Add(li.Tag.ToString());
+                fileLoc.Add(blkCurrentAddress.Text + li.Tag.ToString());
             }
             TarCreation tarController = (TarCreation)grdMessages.Children[0];
             if (tarController.Abort == false)

@@ -144,9 +144,9 @@ namespace DroidManager.Tests
             Settings.SortBySize = true;
             Assert.Equal("z.bin", adb.getDirectoryMap("/sdcard/browse/")[1]);
 
-            // Linked folders are folders too; an empty folder has only the parent entry; a
-            // missing one gives ls's error line alone.
-            Assert.Contains("sdcard/", adb.getDirectoryMap("/"));
+            // Linked folders are folders too; the root has no parent entry, an empty folder only
+            // that; a missing one gives ls's error line alone.
+            Assert.Equal("sdcard/", adb.getDirectoryMap("/").Single(entry => entry.StartsWith("sd") || entry == ".."));
             Assert.Equal(new[] { ".." }, adb.getDirectoryMap("/sdcard/browse/sub/"));
             string missing = Assert.Single(adb.getDirectoryMap("/sdcard/nothing/"));
             Assert.StartsWith("ls:", missing);
@@ -300,9 +300,11 @@ namespace DroidManager.Tests
             adb.CreateFolder("tar/docs", "/sdcard/");
             adb.pushFiles(LocalFile("a.txt", "inner"), "/sdcard/tar/docs/");
             adb.pushFiles(LocalFile("b.txt", "top"), "/sdcard/tar/");
-            using (Process tar = adb.CreateTarFile("/sdcard/tar/", "pack", new List<string> { "docs/", "b.txt" }, 1))
+            // The device window's selected items (full paths) go into an archive in another folder.
+            using (Process tar = adb.CreateTarFile("/sdcard/", "pack", new List<string> { "/sdcard/tar/docs/", "/sdcard/tar/b.txt" }, 1))
                 tar.WaitForExit();
-            using (Process tar = adb.CreateTarFile("/sdcard/tar/", "plain", new List<string> { "b.txt" }, 0))
+            adb.MoveFile("/sdcard/pack.tar.gz", "/sdcard/tar/");
+            using (Process tar = adb.CreateTarFile("/sdcard/tar/", "plain", new List<string> { "/sdcard/tar/b.txt" }, 0))
                 tar.WaitForExit();
             Assert.Equal(new[] { "docs/", "b.txt" }, adb.getTarContent("/sdcard/tar/", "pack.tar.gz", ""));
             Assert.Equal(new[] { "..", "a.txt" }, adb.getTarContent("/sdcard/tar/", "pack.tar.gz", "docs/"));

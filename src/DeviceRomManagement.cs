@@ -215,8 +215,7 @@ namespace DroidManager
                 if (SelectedItem.Tag.ToString() == "..")
                 {
                     // ParentDirs is a stack of earlier addresses, pushed on entering a folder and
-                    // popped here. Choosing ".." with an empty stack throws
-                    // ArgumentOutOfRangeException.
+                    // popped here. The root lists no "..", so the stack holds a parent here.
                     string direction = ParentDirs[ParentDirs.Count - 1];
                     // This appended ".." is overwritten by the assignment a few lines down; only
                     // the popped parent address is kept.

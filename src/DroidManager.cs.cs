@@ -201,14 +201,14 @@ namespace DroidManager
             // DefaultDirectory. Any other value uses StartupDirectory.
             if (obj.ToString().Equals("0"))
             {
-                // The last segment is dropped first. Each loop pass then drops one more while a
-                // "/" remains past index 0. For "/a/b/c" the list gains "/a" here, and "/" is
-                // added after the loop. "/a/b" itself is never added.
+                // The trailing "/" is dropped first. Each loop pass then drops one more segment
+                // while a "/" remains past index 0. For "/a/b/c/" the list gains "/a/b/" and "/a/"
+                // here, and "/" is added after the loop.
                 string ParentPath = AppSettings.Default.DefaultDirectory.Substring(0, AppSettings.Default.DefaultDirectory.LastIndexOf("/"));
                 while (ParentPath.LastIndexOf("/") > 0)
                 {
                     ParentPath = ParentPath.Substring(0, ParentPath.LastIndexOf("/"));
-                    ParentDirs.Add(ParentPath);
+                    ParentDirs.Add(ParentPath + "/");
                 }
             }
             else
@@ -217,11 +217,11 @@ namespace DroidManager
                 while (ParentPath.LastIndexOf("/") > 0)
                 {
                     ParentPath = ParentPath.Substring(0, ParentPath.LastIndexOf("/"));
-                    ParentDirs.Add(ParentPath);
+                    ParentDirs.Add(ParentPath + "/");
                 }
             }
             // "/" is added last and then the list is reversed, so it runs from the root downward.
-            // For "/a/b/c" it becomes "/", "/a".
+            // For "/a/b/c/" it becomes "/", "/a/", "/a/b/".
             ParentDirs.Add("/");
             // Reorder ParentDirs acsending order.
             ParentDirs.Reverse(); 

@@ -466,7 +466,10 @@ namespace DroidManager
             //use manual
             if (txtManualPermission.Text != string.Format("{0}{1}{2}{3}", firstPos.ToString(), OwneR.ToString(), Group.ToString(), Other.ToString()))
             {
-                txtManualPermission.Text = string.Format("{0}{1}{2}{3}", firstPos.ToString(), OwneR.ToString(), Group.ToString(), Other.ToString());//update the text in the box to match whats changed
+                // A value typed over the one shown on load is applied as typed; otherwise the box
+                // takes the value built from the check boxes.
+                if (txtManualPermission.Text == tempString)
+                    txtManualPermission.Text = string.Format("{0}{1}{2}{3}", firstPos.ToString(), OwneR.ToString(), Group.ToString(), Other.ToString());//update the text in the box to match whats changed
                 Int32 result;
 
                 String ReturnResult = "";

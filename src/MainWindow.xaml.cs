@@ -562,11 +562,11 @@ namespace DroidManager
             // worker is still going through.
             lstFilesDropList = Clipboard.GetFileDropList();
 
-            if (item != null)
+            if (item != null && item.Tag.ToString().EndsWith("/"))
             {
                 itemTag = item.Tag.ToString();
-                // With an item selected, the target is the current address followed by the item
-                // tag, as in the other handlers.
+                // With a folder selected, the target is the current address followed by its tag,
+                // as in the other handlers; otherwise the files go to the current folder.
                 string device_path = (string.Join("", new string[] { device_Path, itemTag }));
                 ThreadPool.QueueUserWorkItem(PasteFromClip0, device_path);
 

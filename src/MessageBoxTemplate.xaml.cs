@@ -96,14 +96,13 @@ namespace DroidManager
                     break;
                 case 2:
                     adb.ExtractTarFile(this.TarAddress, this.TarName, "");
-                    adb.getTarContent(this.TarAddress, this.TarName, "");
-                    // The folder name is TarAddress followed by TarName without its last
-                    // extension, e.g. "/sdcard/" + "backup.tar" gives "/sdcard/backup". TarAddress
-                    // must therefore end with "/". A TarName without a dot makes Substring throw.
-                    foreach (string Item in adb.getDirectoryMap(string.Format("{0}{1}", this.TarAddress,
-                        this.TarName.Substring(0, this.TarName.LastIndexOf(".")))))
-                        adb.PullToSpecificDir(string.Format("{0}{1}", this.TarAddress, this.TarName.Substring(0,
-                            this.TarName.LastIndexOf("."))), AppSettings.Default.TarExtractDir, Item);
+                    // Each archive entry is pulled from the folder it was extracted to: TarAddress
+                    // followed by TarName without its last extension, e.g. "/sdcard/" + "backup.tar"
+                    // gives "/sdcard/backup". TarAddress must therefore end with "/". A TarName
+                    // without a dot makes Substring throw.
+                    foreach (string Item in adb.getTarContent(this.TarAddress, this.TarName, ""))
+                        adb.PullToSpecificDir(string.Format("{0}{1}/{2}", this.TarAddress, this.TarName.Substring(0,
+                            this.TarName.LastIndexOf(".")), Item), AppSettings.Default.TarExtractDir, Item);
                     break;
             }
             switch (AppSettings.Default.ExtractionChoise)

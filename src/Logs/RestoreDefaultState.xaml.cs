@@ -41,8 +41,9 @@ namespace DroidManager.Logs
             {
                 blkProgess.Dispatcher.BeginInvoke(new Action(() => { blkProgess.Text += "-- Old Build.prop File Found ...\n-- Restoring Build.prop File ...\n"; }));
                 // The current build.prop is kept on the device as build.prop.old before the backup
-                // is pushed over it.
+                // is pushed over it; the rename leaves /system read-only, so it is made writable again.
                 adb.RenameItem("/system/build.prop", "build.prop.old");
+                adb.RemountSystemRW();
                 adb.pushFiles(Path.Combine(AppSettings.Default.PullDirectory, "BackUp", adb.AndroidDevice().SerialNumber, "build.prop"), "/system/build.prop");
                 adb.setPermissionsByDigit(adb.AndroidDevice(), "/system/build.prop", 644);
             }

@@ -449,12 +449,9 @@ namespace DroidManager
             {
                 // The empty script is staged in a TempFiles folder under the pull directory.
                 string UploadFolder = Path.Combine(AppSettings.Default.PullDirectory, "TempFiles");
-                // Access rules are taken from the folder path and applied only when the folder is
-                // first created.
-                DirectorySecurity securityRules = new DirectorySecurity(UploadFolder, AccessControlSections.All);
                 if (!Directory.Exists(UploadFolder))
                 {
-                    Directory.CreateDirectory(UploadFolder).SetAccessControl(securityRules);
+                    Directory.CreateDirectory(UploadFolder);
                 }
                 // FileMode.Create makes a zero-length file, and truncates any local file with the
                 // same name.
@@ -462,7 +459,9 @@ namespace DroidManager
                     FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
                 {
                 }
+                adb.RemountSystemRW();
                 adb.pushFiles(UploadFolder + "\\" + ribTxtInitFileTitle.Text, "/system/etc/init.d/");
+                adb.RemountSystemRO();
                 lstinitD.Items.Add(new ListBoxItem() { Tag = "/system/etc/init.d/" + ribTxtInitFileTitle.Text, Content = ribTxtInitFileTitle.Text });
                 MessageBox.Show(GlobalVariables.GetUIString("Header_InitDNewFileCreated"), "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
                 ribTxtInitFileTitle.Text = "";

@@ -169,6 +169,8 @@ namespace DroidManager
                         grdMessages.Children.RemoveAt(0);
                     }
                     isCheckingForInit = true;
+                    // A true flag left by an earlier message would end doneChecking at once.
+                    AppSettings.Default.isInitDone = false;
                     grdMessages.Children.Add(new NandroidBackupLog(adb) { VerticalAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Center });
                     BeginStoryboard((Storyboard)Resources["ShowMessage"]);
                     ThreadPool.QueueUserWorkItem(doneChecking);

@@ -34,7 +34,8 @@ in_fs() {
     wait "$pid"
 }
 
-# Boot: /system comes up read-only, kernel modules, logs, adbd root and Wi-Fi mode start afresh.
+# Boot: /system comes up read-only, kernel modules, logs, adbd root and Wi-Fi mode start afresh;
+# as Android's init does, a normal boot runs /system/etc/install-recovery.sh when it is executable.
 boot_phone() {
     set_state "$1" "$2"
     rm -f "$(phone_dir "$1")/root" "$(phone_dir "$1")/tcpip" "$(phone_dir "$1")/connected"
@@ -44,6 +45,7 @@ boot_fs() {
     in_fs "$1" 'awk '\''$2=="/system"{sub(/^r[ow]/,"ro",$4)}1'\'' /proc/mounts > /proc/mounts.new && mv /proc/mounts.new /proc/mounts
         : > /proc/modules; : > /dev/log/main; date +%s > /dev/.boot_time
         echo "[    0.000000] Booting Linux on physical CPU 0 ($0 mode)" > /dev/kmsg
+        [ "$0" = device ] && [ -x /system/etc/install-recovery.sh ] && /system/etc/install-recovery.sh > /dev/null 2>&1
         log -t ActivityManager "Boot completed ($0 mode)"' "$2"
 }
 

@@ -257,5 +257,32 @@ namespace DroidManager.Tests
             adb.InstallKernelModule("cifs.ko", local, 0);
             Assert.Equal(new[] { "tun", "cifs" }, adb.getRunningModules());
         }
+
+        /// <summary>
+        /// The init.d tab: "Check support" puts Binaries\99test into init.d and reboots, then looks
+        /// for /data/Test.log; "Add support" runs Binaries\term-init.sh as root from the card.
+        /// </summary>
+        [Fact]
+        public void InitdSupportIsAddedAndTheTestScriptRunsAtTheNextBoot()
+        {
+            string binaries = Path.Combine(DroidManager.Core.Classes.Base.GlobalVariables.Dir0, "Binaries");
+            Action checkSupport = () =>
+            {
+                adb.RemountSystemRW();
+                adb.pushFiles(Path.Combine(binaries, "99test"), "/system/etc/init.d/99test");
+                adb.RemountSystemRO();
+                adb.RebootDevice();
+                adb.a_Device = null;
+                adb.WaitForDevice();
+            };
+            checkSupport();
+            Assert.DoesNotContain("Test.log", adb.getDirectoryMap("/data/"));
+
+            adb.pushFiles(Path.Combine(binaries, "term-init.sh"), "/sdcard/term-init.sh");
+            adb.CustomAdbCommand("shell su -c \"/system/bin/sh /sdcard/term-init.sh\"");
+            checkSupport();
+            Assert.Contains("Test.log", adb.getDirectoryMap("/data/"));
+            File.Delete(OnPhone("/system/etc/install-recovery.sh"));
+        }
     }
 }

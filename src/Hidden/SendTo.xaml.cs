@@ -54,7 +54,8 @@ namespace DroidManager.Hidden
                     Thread.Sleep(500);
                 }
                 this.Dispatcher.BeginInvoke((Action)(() => ShowBaloon("Transfer Started", "Droid Manager")));
-                // Create a file with the start flag
+                // Create a file with the start flag; the folder goes with every exit (App.OnExit)
+                Directory.CreateDirectory(GlobalVariables.Folder_Temp);
                 using (FileStream fs = new FileStream(Path.Combine(GlobalVariables.Folder_Temp, "StartFlags").ToString(), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -90,7 +91,8 @@ namespace DroidManager.Hidden
             }
             try
             {
-                // Create a file with the start flag
+                // Create a file with the start flag; the folder goes with every exit (App.OnExit)
+                Directory.CreateDirectory(GlobalVariables.Folder_Temp);
                 using (FileStream fs = new FileStream(Path.Combine(AppSettings.Default.PullDirectory, "Temp", "StartFlags").ToString(), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
                 using (StreamWriter sw = new StreamWriter(fs))
                 {

@@ -115,9 +115,8 @@ namespace DroidManager.SendUSB
         /// <param name="Destination">Destination dir</param>
         public void pushFile(String File, String Destination) 
         {
-            File = FinalString(File);
             RemountSystem(0);
-            AdbCommand adbCommand = Adb.FormAdbCommand(DestinationDev, String.Format("push {0} {1}", File, Destination));
+            AdbCommand adbCommand = Adb.FormAdbCommand(DestinationDev, String.Format("push \"{0}\" \"{1}\"", File, Destination));
             Adb.ExecuteAdbCommandNoReturn(adbCommand);
             RemountSystem(1);
         }
@@ -129,13 +128,12 @@ namespace DroidManager.SendUSB
         public void PullFile(String FileDir, String FileTitle) 
         {
             String PullDir = Path.Combine(AppSettings.Default.PullDirectory, "TempFiles");
-            FileDir = FinalString(FileDir);
             FileTitle = String.Format(FileTitle, ".apk");
             if (!Directory.Exists(PullDir))
             {
                 Directory.CreateDirectory(PullDir);
             }
-            AdbCommand adbCommand = Adb.FormAdbCommand(SourceDev, String.Format("pull {0} {1}", FileDir, Path.Combine(PullDir, FileTitle)));
+            AdbCommand adbCommand = Adb.FormAdbCommand(SourceDev, String.Format("pull \"{0}\" \"{1}\"", FileDir, Path.Combine(PullDir, FileTitle)));
             Adb.ExecuteAdbCommandNoReturn(adbCommand);
         }
 

@@ -32,7 +32,7 @@ namespace DroidManager.Tests
             string old = AppSettings.Default.PullDirectory;
             try
             {
-                AppSettings.Default.PullDirectory = Path.Combine(phones.Root, "pc");
+                AppSettings.Default.PullDirectory = Path.Combine(phones.Root, "my pc");
                 Device first = AndroidController.Instance.GetConnectedDevice(PhoneStandIn.Serial);
                 string apk = Path.Combine(phones.Root, "sync.apk");
                 PhoneStandIn.Run(Path.Combine(phones.StubDir, "mkapk"), "com.example.sync Sync 1 1.0 \"" + apk + "\"");
@@ -53,7 +53,7 @@ namespace DroidManager.Tests
                 Assert.Equal("old", File.ReadAllText(Fs(two, "mnt/sdcard/keep.txt")));
                 Assert.Equal("755", PhoneStandIn.Run("stat", "-c %a \"" + Fs(two, "system/etc/init.d/00-banner") + "\"").Trim());
                 Assert.Contains("/system ext4 ro", File.ReadAllText(Fs(two, "proc/mounts")));
-                Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(phones.Root, "pc", "TempFiles")));
+                Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(phones.Root, "my pc", "TempFiles")));
 
                 send.Sync(new List<string> { "Sd Card Contents" }, true);
                 Assert.Equal("new", File.ReadAllText(Fs(two, "mnt/sdcard/keep.txt")));

@@ -180,15 +180,13 @@ namespace DroidManager
             
         }
         /// <summary>
-        /// Runs on a thread-pool thread. It clears the isInitDone left by an earlier message, then
-        /// polls it every 500 ms until it becomes true; nothing here times out, so the hide
-        /// animation is only queued once the log control sets isInitDone. isCheckingForInit is
-        /// cleared on this worker thread, not on the UI thread.
+        /// Runs on a thread-pool thread and polls the saved isInitDone setting every 500 ms until
+        /// it becomes true. Nothing here sets the flag or times out, so the hide animation is only
+        /// queued once the log control or other code sets isInitDone. isCheckingForInit is cleared
+        /// on this worker thread, not on the UI thread.
         /// </summary>
         void doneChecking(object obj)
         {
-            AppSettings.Default.isInitDone = false;
-            AppSettings.Default.Save();
             while (!AppSettings.Default.isInitDone) 
             {
                 System.Threading.Thread.Sleep(500);

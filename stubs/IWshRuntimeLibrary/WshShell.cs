@@ -1,8 +1,9 @@
 // Stand-in for the Windows Script Host object model (IWshRuntimeLibrary): only WshShell and
-// IWshShortcut as DeviceRomManagement.CreateShortcut calls them. The shortcut file is written in this
-// stand-in's own plain-text format (a [Shortcut] section of Key=Value lines), not as a binary .lnk.
+// IWshShortcut as DeviceRomManagement.CreateShortcut calls them. Save writes the shortcut as a Windows
+// shell link (.lnk): header, the target as a local path, and the description, arguments and icon.
 using System;
 using System.IO;
+using System.Text;
 
 namespace IWshRuntimeLibrary
 {
@@ -56,14 +57,41 @@ namespace IWshRuntimeLibrary
 
         public void Save()
         {
-            File.WriteAllLines(PathLink, new[]
+            byte[] target = Encoding.Default.GetBytes(TargetPath + "\0");
+            using (var link = new BinaryWriter(File.Create(PathLink)))
             {
-                "[Shortcut]",
-                "TargetPath=" + TargetPath,
-                "Arguments=" + Arguments,
-                "Description=" + Description,
-                "IconLocation=" + IconLocation
-            });
+                // Header: size, the shell link class id, flags HasLinkInfo | HasName | HasArguments |
+                // HasIconLocation | IsUnicode, normal file attributes, times and size 0, show normal.
+                link.Write(0x4C);
+                link.Write(new Guid("00021401-0000-0000-C000-000000000046").ToByteArray());
+                link.Write(0x02 | 0x04 | 0x20 | 0x40 | 0x80);
+                link.Write(0x80);
+                link.Write(new byte[28]);
+                link.Write(0);
+                link.Write(1);
+                link.Write(new byte[12]);
+                // Link info: a fixed drive with an empty label, the local path and an empty suffix.
+                link.Write(0x1C + 17 + target.Length + 1);
+                link.Write(0x1C);
+                link.Write(1);
+                link.Write(0x1C);
+                link.Write(0x1C + 17);
+                link.Write(0);
+                link.Write(0x1C + 17 + target.Length);
+                link.Write(17);
+                link.Write(3);
+                link.Write(0);
+                link.Write(0x10);
+                link.Write((byte)0);
+                link.Write(target);
+                link.Write((byte)0);
+                foreach (string text in new[] { Description, Arguments, IconLocation })
+                {
+                    link.Write((short)(text ?? "").Length);
+                    link.Write(Encoding.Unicode.GetBytes(text ?? ""));
+                }
+                link.Write(0);
+            }
         }
     }
 }

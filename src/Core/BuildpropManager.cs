@@ -478,7 +478,7 @@ namespace DroidManager.Core
         });
                 // The log path shown is built from PullDirectory with no separator added, so
                 // PullDirectory must end with one.
-                System.Windows.Forms.MessageBox.Show("New Values not saved, please report error included in this file: " + AppSettings.Default.PullDirectory + "Logs\\Errors.txt", "Droid Manager", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                System.Windows.Forms.MessageBox.Show("New Values not saved, please report error included in this file: " + System.IO.Path.Combine(AppSettings.Default.PullDirectory, "Logs", "Error.txt"), "Droid Manager", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
 
             }
     }

@@ -114,7 +114,7 @@ namespace DroidManager.Hidden
                 }
                 else
                 {
-                    MessageBox.Show("An error prevented adb server from starting up, error log can be found at: " + AppSettings.Default.PullDirectory + "Log\\Error.txt", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    MessageBox.Show("An error prevented adb server from starting up, error log can be found at: " + System.IO.Path.Combine(AppSettings.Default.PullDirectory, "Logs", "Error.txt"), "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Hand);
                     System.Threading.ThreadPool.QueueUserWorkItem(Sleep);
                 }
             }

@@ -436,7 +436,7 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 							"Stack Trace:",
 							ex.StackTrace
 						});
-				System.Windows.Forms.MessageBox.Show("New Values not saved, please report error included in this file: " + AppSettings.Default.PullDirectory + "Logs\\Errors.txt", "Droid Manager", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+				System.Windows.Forms.MessageBox.Show("New Values not saved, please report error included in this file: " + System.IO.Path.Combine(AppSettings.Default.PullDirectory, "Logs", "Error.txt"), "Droid Manager", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
 
 			}
 		}

@@ -136,7 +136,7 @@ namespace DroidManager
                 module = "/sdcard/Droid_Manager/Temp/" + moduleName;
                 Run("push " + Arg(Path.Combine(moduleDir, moduleName)) + " " + Arg(module));
             }
-            Su("busybox insmod \"" + module + "\"");
+            Su("busybox insmod " + Quote(module));
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace DroidManager
         /// </summary>
         public void CreateBackUp(string packageName)
         {
-            Su("mkdir -p " + BackUpFolder + " && tar -czf \"" + BackUpFolder + packageName + ".tgz\" \"/data/data/" + packageName + "\"");
+            Su("mkdir -p " + BackUpFolder + " && tar -czf " + Quote(BackUpFolder + packageName + ".tgz") + " " + Quote("/data/data/" + packageName));
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace DroidManager
         /// </summary>
         public string RestoreBackUp(string archiveName)
         {
-            string archive = "\"" + BackUpFolder + archiveName + "\"";
+            string archive = Quote(BackUpFolder + archiveName);
             return Su("mount -o remount,rw /system; " + (archiveName.EndsWith(".zip") ? "unzip -oq " + archive + " -x 'META-INF/*' -d /"
                 : "tar -xzf " + archive + " -C /") + "; mount -o remount,ro /system");
         }
@@ -202,7 +202,7 @@ namespace DroidManager
         /// </summary>
         public void backupInitdScripts(List<string> scriptPaths)
         {
-            Su("mkdir -p " + BackUpFolder + " && tar -czf " + BackUpFolder + "InitdScripts.tgz " + string.Join(" ", scriptPaths.Select(p => "\"" + p + "\"")));
+            Su("mkdir -p " + BackUpFolder + " && tar -czf " + BackUpFolder + "InitdScripts.tgz " + string.Join(" ", scriptPaths.Select(Quote)));
         }
 
         /// <summary>
@@ -251,7 +251,7 @@ namespace DroidManager
         {
             string name = devicePath.TrimEnd('/');
             name = name.Substring(name.LastIndexOf('/') + 1).Replace("\\", "");
-            Su("mkdir -p " + BackUpFolder + " && tar -czf \"" + BackUpFolder + name + ".tgz\" " + devicePath);
+            Su("mkdir -p " + BackUpFolder + " && tar -czf " + Quote(BackUpFolder + name + ".tgz") + " " + devicePath);
             Run("pull " + Arg(BackUpFolder + name + ".tgz") + " " + Arg(Path.Combine(AppSettings.Default.PullDirectory, name + ".tgz")));
         }
 
@@ -404,8 +404,8 @@ namespace DroidManager
         {
             string staged = "/data/local/tmp/" + devicePath.Substring(devicePath.LastIndexOf('/') + 1);
             Run("push " + Arg(localFile) + " " + Arg(staged));
-            Su("mount -o remount,rw /system; cp -f \"" + staged + "\" \"" + devicePath + "\"; chmod " + mode + " \"" + devicePath + "\"; rm \""
-                + staged + "\"" + (then.Length > 0 ? "; " + then : "") + "; mount -o remount,ro /system");
+            Su("mount -o remount,rw /system; cp -f " + Quote(staged) + " " + Quote(devicePath) + "; chmod " + mode + " " + Quote(devicePath)
+                + "; rm " + Quote(staged) + (then.Length > 0 ? "; " + then : "") + "; mount -o remount,ro /system");
         }
 
         private bool IsOnPhone(string devicePath)

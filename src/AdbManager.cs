@@ -68,7 +68,7 @@ namespace DroidManager
         /// </summary>
         private string Su(string command, Device device = null)
         {
-            return Shell("su -c '" + command.Replace("'", "'\\''") + "'", device);
+            return Shell("su -c " + Quote(command), device);
         }
 
         /// <summary>
@@ -518,8 +518,8 @@ namespace DroidManager
             string folder = items[0].Substring(0, items[0].TrimEnd('/').LastIndexOf('/') + 1);
             string command = "cd " + Quote(folder) + " && " + Tar(tarName) + "cf " + Quote(tarDir + tarName) + " "
                 + string.Join(" ", items.Select(item => Quote(item.Substring(folder.Length))));
-            string arguments = "-s " + Phone.SerialNumber + " shell " + Arg("su -c '" + command.Replace("'", "'\\''") + "'");
-            return Process.Start(new ProcessStartInfo("adb", arguments) { UseShellExecute = false, CreateNoWindow = true });
+            string arguments = "-s " + Phone.SerialNumber + " shell " + Arg("su -c " + Quote(command));
+            return Process.Start(new ProcessStartInfo(GlobalVariables.AdbPath.Trim('"'), arguments) { UseShellExecute = false, CreateNoWindow = true });
         }
 
         /// <summary>

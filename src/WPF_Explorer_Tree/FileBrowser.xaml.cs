@@ -30,40 +30,29 @@ namespace DroidManager.WPF_Explorer_Tree
         }
 
         /// <summary>
-        /// The setting this mode stores its folder in; null for the modes that only browse.
+        /// The name of the setting this mode stores its folder in; null for the modes that only browse.
         /// </summary>
-        string Setting
+        string SettingName
         {
             get
             {
                 switch (Mode)
                 {
-                    case 0: return AppSettings.Default.PullDirectory;
+                    case 0: return "PullDirectory";
                     case 3:
-                    case 6: return AppSettings.Default.WorkingDirectory;
-                    case 5: return AppSettings.Default.ExportDir;
-                    case 7: return AppSettings.Default.TarExtractDir;
-                    case 8: return AppSettings.Default.DefaultAPPBackupDir;
+                    case 6: return "WorkingDirectory";
+                    case 5: return "ExportDir";
+                    case 7: return "TarExtractDir";
+                    case 8: return "DefaultAPPBackupDir";
                     default: return null;
-                }
-            }
-            set
-            {
-                switch (Mode)
-                {
-                    case 0: AppSettings.Default.PullDirectory = value; break;
-                    case 3:
-                    case 6: AppSettings.Default.WorkingDirectory = value; break;
-                    case 5: AppSettings.Default.ExportDir = value; break;
-                    case 7: AppSettings.Default.TarExtractDir = value; break;
-                    case 8: AppSettings.Default.DefaultAPPBackupDir = value; break;
                 }
             }
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            ShowFolder(Directory.Exists(Setting ?? "") ? Setting : "");
+            string folder = SettingName == null ? "" : (string)AppSettings.Default[SettingName];
+            ShowFolder(Directory.Exists(folder) ? folder : "");
         }
 
         private void ShowFolder(string folder)
@@ -109,7 +98,8 @@ namespace DroidManager.WPF_Explorer_Tree
             string folder = item != null && Directory.Exists(item.Tag.ToString()) ? item.Tag.ToString() : current;
             if (folder.Length == 0)
                 return;
-            Setting = folder;
+            if (SettingName != null)
+                AppSettings.Default[SettingName] = folder;
             AppSettings.Default.Save();
             // Modes 1 and 2 are shown with Show, where DialogResult cannot be set.
             if (Mode == 1 || Mode == 2)

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Configuration;
-using System.Diagnostics;
 using System.IO;
 using System.Resources;
+using RegawMOD.Android;
 using WPFLocalizeExtension.Engine;
 
 namespace DroidManager.Core.Classes.Base
@@ -125,26 +124,12 @@ namespace DroidManager.Core.Classes.Base
         public static string DeviceTmpPath = "/sdcard/Droid_Manager/Temp";
 
         /// <summary>
-        /// Serials that "adb devices" lists as ready; none when adb cannot be started.
+        /// Serials of the connected devices, the list refreshed first.
         /// </summary>
         private static List<string> ConnectedSerials()
         {
-            List<string> serials = new List<string>();
-            try
-            {
-                using (Process adb = Process.Start(new ProcessStartInfo(AdbPath.Trim('"'), "devices")
-                           { UseShellExecute = false, RedirectStandardOutput = true, CreateNoWindow = true }))
-                {
-                    string line;
-                    while ((line = adb.StandardOutput.ReadLine()) != null)
-                        if (line.EndsWith("\tdevice")) serials.Add(line.Split('\t')[0]);
-                    adb.WaitForExit();
-                }
-            }
-            catch (Win32Exception)
-            {
-            }
-            return serials;
+            AndroidController.Instance.UpdateDeviceList();
+            return AndroidController.Instance.ConnectedDevices;
         }
 
         public static string AssemblyVersion

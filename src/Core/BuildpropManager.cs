@@ -476,8 +476,6 @@ namespace DroidManager.Core
           "Stack Trace:",
           ex.StackTrace
         });
-                // The log path shown is built from PullDirectory with no separator added, so
-                // PullDirectory must end with one.
                 System.Windows.Forms.MessageBox.Show("New Values not saved, please report error included in this file: " + System.IO.Path.Combine(AppSettings.Default.PullDirectory, "Logs", "Error.txt"), "Droid Manager", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
 
             }

@@ -4,6 +4,7 @@
 # DM_DEVICES lists the phones that are plugged in (space separated serials; unset: one phone).
 # Shell commands run in fs/ through chroot, with Debian's busybox-static as /system/bin/sh, inside
 # new user/mount/pid/net namespaces so nothing a phone runs reaches the machine (needs root).
+# With Debian's sqlite3 on the machine, the phone has it too, and an empty contacts database.
 PATH="$PATH:/usr/sbin:/sbin:/usr/bin:/bin"
 DM_STUB_DIR=$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)
 : "${DM_DEVICE_ROOT:=${TMPDIR:-/tmp}/dm-device}"
@@ -107,6 +108,15 @@ ensure_phone() {
     if command -v aapt >/dev/null; then
         "$DM_STUB_DIR/mkapk" com.android.settings Settings 17 4.2.2 "$fs/system/app/Settings.apk" >/dev/null 2>&1
         "$DM_STUB_DIR/mkapk" com.android.phone Phone 17 4.2.2 "$fs/system/app/Phone.apk" android.permission.CALL_PHONE >/dev/null 2>&1
+    fi
+    # Debian's sqlite3 (with the libraries ldd names, at their own paths) makes an empty contacts database.
+    if command -v sqlite3 >/dev/null; then
+        cp "$(command -v sqlite3)" "$fs/system/xbin/sqlite3"
+        ldd "$(command -v sqlite3)" | grep -o '/[^ ]*' | while read -r l; do mkdir -p "$fs$(dirname "$l")" && cp -L "$l" "$fs$l"; done
+        mkdir -p "$fs/data/data/com.android.providers.contacts/databases"
+        in_fs "$fs" 'sqlite3 /data/data/com.android.providers.contacts/databases/contacts2.db \
+            "CREATE TABLE raw_contacts (_id INTEGER PRIMARY KEY AUTOINCREMENT, contact_id INTEGER, display_name TEXT);
+            CREATE TABLE phone_lookup (raw_contact_id INTEGER, normalized_number TEXT);"'
     fi
     # The phone's own busybox wrapper installs the applet links, as on a real rooted phone.
     in_fs "$fs" 'busybox --install -s /system/xbin' && boot_fs "$fs" device && echo device > "$t/state"

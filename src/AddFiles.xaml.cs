@@ -32,8 +32,8 @@ namespace DroidManager
 
         /// <summary>
         /// Runs on a thread-pool thread. Each archive i is extracted into Temp\i under
-        /// PullDirectory, and its files are then copied over WorkingDirectory with the same
-        /// relative paths.
+        /// PullDirectory (all but its META-INF), and its files are then copied over
+        /// WorkingDirectory with the same relative paths.
         /// </summary>
         private void StartMerge(object obj)
         {
@@ -55,6 +55,8 @@ namespace DroidManager
                 // also names the Temp subfolder, which keeps archives apart.
                 ZipFile zip = new ZipFile(lst[i]);
                 zip.ExtractProgress += zip_ExtractProgress;
+                // Its META-INF (updater-script, signature files) is not extracted: the ROM keeps its own.
+                zip.RemoveEntries(zip.Entries.Where(entry => entry.FileName.StartsWith("META-INF/")).ToList());
                 zip.ExtractAll(Path.Combine(AppSettings.Default.PullDirectory, "Temp", i.ToString()));
 
                 blkProgress.Dispatcher.BeginInvoke(new Action(() =>

@@ -76,7 +76,7 @@ namespace DroidManager {
                 switch (Result) {
                     case MessageBoxResult.Yes:
                         string File = Path.Combine(AppSettings.Default.WorkingDirectory, "META-INF", "com", "google", "android", "updater-script");
-                        System.IO.File.WriteAllText(path, textBox1.Text, System.Text.Encoding.UTF8);
+                        System.IO.File.WriteAllText(path, textBox1.Text.Replace("\r\n", "\n"), new System.Text.UTF8Encoding(false));
                         this.Close();
                         break;
                 }

@@ -1436,7 +1436,7 @@ namespace DroidManager
         }
         void button3_Click_1(object sender, RoutedEventArgs e)
         {
-            File.WriteAllText(path, richTextBox1.Text, Encoding.UTF8);
+            File.WriteAllText(path, richTextBox1.Text.Replace("\r\n", "\n"), new UTF8Encoding(false));
         }
 
         private void button5_Click(object sender, RoutedEventArgs e)

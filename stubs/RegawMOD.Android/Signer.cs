@@ -2,6 +2,9 @@
 // jarsigner and a key that keytool makes once (kept in the user's application data folder).
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Ionic.Zip;
 
 namespace RegawMOD.Android
 {
@@ -23,8 +26,14 @@ namespace RegawMOD.Android
                 return false;
             string signed = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(updateZipPath)),
                 Path.GetFileNameWithoutExtension(updateZipPath) + "_signed.zip");
-            int exit = Tool.Run("jarsigner", string.Format("-keystore \"{0}\" -storepass {1} -keypass {1} -signedjar \"{2}\" \"{3}\" {4}",
-                keyStore, Password, signed, updateZipPath, Alias), out _, out _);
+            // The zip's old signature files would not match the new one, so they are left out before signing.
+            using (ZipFile zip = ZipFile.Read(updateZipPath))
+            {
+                zip.RemoveEntries(zip.Entries.Where(e => Regex.IsMatch(e.FileName, @"^META-INF/(MANIFEST\.MF|[^/]+\.(SF|RSA|DSA))$")).ToList());
+                zip.Save(signed);
+            }
+            int exit = Tool.Run("jarsigner", string.Format("-keystore \"{0}\" -storepass {1} -keypass {1} \"{2}\" {3}",
+                keyStore, Password, signed, Alias), out _, out _);
             return exit == 0 && File.Exists(signed);
         }
 

@@ -109,16 +109,26 @@ namespace DroidManager.Tests
         [Fact]
         public void SignedUpdateZipVerifiesWithJarsigner()
         {
-            string zip = Path.Combine(phones.Root, "update.zip");
+            string zip = Path.Combine(Directory.CreateDirectory(phones.Root).FullName, "update.zip");
             using (var z = new ZipFile())
             {
                 z.AddEntry("META-INF/com/google/android/updater-script", "ui_print(\"hi\");\n");
                 z.AddEntry("system/build.prop", "ro.build.id=TEST\n");
                 z.Save(zip);
             }
+            string signed = Path.Combine(phones.Root, "update_signed.zip");
             Assert.True(Signer.SignUpdateZip(zip));
-            string verify = PhoneStandIn.Run("jarsigner", "-verify \"" + Path.Combine(phones.Root, "update_signed.zip") + "\"");
-            Assert.Contains("jar verified", verify);
+            Assert.Contains("jar verified", PhoneStandIn.Run("jarsigner", "-verify \"" + signed + "\""));
+            // A ROM signed by another key (CERT.*), edited and signed again: its old signature files go.
+            using (var z = ZipFile.Read(signed))
+            {
+                z["META-INF/UPDATEZI.SF"].FileName = "META-INF/CERT.SF";
+                z["META-INF/UPDATEZI.RSA"].FileName = "META-INF/CERT.RSA";
+                z.UpdateEntry("system/build.prop", "ro.build.id=EDITED\n");
+                z.Save(zip);
+            }
+            Assert.True(Signer.SignUpdateZip(zip));
+            Assert.Contains("jar verified", PhoneStandIn.Run("jarsigner", "-verify \"" + signed + "\""));
             Assert.False(Signer.SignUpdateZip(Path.Combine(phones.Root, "missing.zip")));
         }
     }

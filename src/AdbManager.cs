@@ -270,12 +270,12 @@ namespace DroidManager
         #region Files on the device
         /// <summary>
         /// The entries of a device folder: ".." first (not for "/"), then bare names, folders ending
-        /// in "/". Hidden entries and the order follow ShowHiddenFiles and SortBySize. For a folder
-        /// that can't be listed only ls's error lines ("ls: ...") come back.
+        /// in "/". Hidden entries (always with showHidden) and the order follow ShowHiddenFiles and
+        /// SortBySize. For a folder that can't be listed only ls's error lines ("ls: ...") come back.
         /// </summary>
-        public List<string> getDirectoryMap(string devicePath)
+        public List<string> getDirectoryMap(string devicePath, bool showHidden = false)
         {
-            string options = (AppSettings.Default.ShowHiddenFiles ? " -A" : "") + (AppSettings.Default.SortBySize ? " -S" : "");
+            string options = (showHidden || AppSettings.Default.ShowHiddenFiles ? " -A" : "") + (AppSettings.Default.SortBySize ? " -S" : "");
             List<string> lines = Su("busybox ls -1 -p -L" + options + " " + Quote(devicePath))
                 .Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             List<string> entries = lines.Where(line => !line.StartsWith("ls:")).ToList();

@@ -50,7 +50,7 @@ namespace DroidManager
                         result = adb.DeleteItem("/cache/*");
                         break;
                     case 2:
-                        foreach (string entry in adb.getDirectoryMap("/data/"))
+                        foreach (string entry in adb.getDirectoryMap("/data/", true))
                         {
                             if (entry != ".." && entry != "media/")
                                 result += adb.DeleteItem("/data/" + entry);

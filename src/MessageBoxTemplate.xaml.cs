@@ -80,14 +80,16 @@ namespace DroidManager
         /// </summary>
         private void ExtractFile(object obj)
         {
+            string pcDir = AppSettings.Default.TarExtractDir.Length > 0 ? AppSettings.Default.TarExtractDir : AppSettings.Default.PullDirectory;
             switch (AppSettings.Default.ExtractionChoise)
             {
-                // Extracts into the device Temp folder, pulls each archive entry to TarExtractDir,
-                // then deletes Temp and recreates it empty for the next run.
+                // Extracts into the device Temp folder, pulls each archive entry to TarExtractDir
+                // (PullDirectory while none is chosen), then deletes Temp and recreates it empty
+                // for the next run.
                 case 0:
                     adb.ExtractTarFile(this.TarAddress, this.TarName, @"/sdcard/Droid_Manager/Temp");
                     foreach (string Item in adb.getTarContent(this.TarAddress, this.TarName, ""))
-                        adb.PullToSpecificDir(string.Format(@"/sdcard/Droid_Manager/Temp/{0}", Item), AppSettings.Default.TarExtractDir, Item);
+                        adb.PullToSpecificDir(string.Format(@"/sdcard/Droid_Manager/Temp/{0}", Item), pcDir, Item);
                     adb.DeleteItem(@"/sdcard/Droid_Manager/Temp");
                     adb.CreateFolder("Temp", @"/sdcard/Droid_Manager/");
                     break;
@@ -102,7 +104,7 @@ namespace DroidManager
                     // without a dot makes Substring throw.
                     foreach (string Item in adb.getTarContent(this.TarAddress, this.TarName, ""))
                         adb.PullToSpecificDir(string.Format("{0}{1}/{2}", this.TarAddress, this.TarName.Substring(0,
-                            this.TarName.LastIndexOf(".")), Item), AppSettings.Default.TarExtractDir, Item);
+                            this.TarName.LastIndexOf(".")), Item), pcDir, Item);
                     break;
             }
             switch (AppSettings.Default.ExtractionChoise)

@@ -29,12 +29,12 @@ namespace DroidManager
                     var currentAdd = new FileInfo(lstAPKFileList[i]);
                     string currentAddress = currentAdd.DirectoryName;
                     var newName = currentAdd.Name;
-                    string NewTitle = adb.getPackageName(currentAdd.FullName);
-                    // A failed rename of one file is tracked and the loop continues with the next
-                    // file.
+                    string NewTitle = Path.GetFileNameWithoutExtension(newName);
+                    // A file that can't be read (listed under its own name) or renamed is tracked
+                    // and the loop continues with the next file.
                     try
                     {
-                        NewTitle = FinalString(NewTitle);
+                        NewTitle = FinalString(adb.getPackageName(currentAdd.FullName));
                         File.Move(lstAPKFileList[i], Path.Combine(currentAddress, NewTitle + ".apk"));
                     }
                     catch (Exception exp)
@@ -97,10 +97,9 @@ namespace DroidManager
                 var fullCurrentAdd = new FileInfo(currentAdd.Tag.ToString());//<--Path
                 string currentAddress = fullCurrentAdd.DirectoryName;
                 var newName = fullCurrentAdd.Name;//<---APk File Name
-                string NewTitle = adb.getPackageName(fullCurrentAdd.FullName);
                 try
                 {
-                    NewTitle = FinalString(NewTitle);
+                    string NewTitle = FinalString(adb.getPackageName(fullCurrentAdd.FullName));
                     // The target stays in the same folder, and only the file name changes to the
                     // package name.
                     File.Move(fullCurrentAdd.FullName, currentAddress + @"\" + NewTitle + ".apk");

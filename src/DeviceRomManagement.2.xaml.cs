@@ -814,7 +814,9 @@ namespace DroidManager
             string PckgName = itm.Tag.ToString();
             // Turns an APK path into a package name by stripping ".apk", the "-1" to "-3" install
             // suffixes and the /data/app/ prefix. For example "/data/app/com.foo-2.apk" becomes
-            // "com.foo". Any of these substrings elsewhere in a name is removed as well.
+            // "com.foo". Any of these substrings elsewhere in a name is removed as well. An app on
+            // the SD card ("/mnt/asec/com.foo-1/pkg.apk") is cut to its folder name first.
+            if (PckgName.StartsWith("/mnt/asec/")) PckgName = PckgName.Remove(PckgName.LastIndexOf("/")).Replace("/mnt/asec/", "");
             PckgName = PckgName.Replace(".apk", "");
             PckgName = PckgName.Replace("-1", "");
             PckgName = PckgName.Replace("-2", "");

@@ -142,8 +142,8 @@ namespace DroidManager
                 if (e.Key == Key.Back)
                 {
                     // contin prevents re-entry while a Back navigation is running. It is set back
-                    // to true only on the success path. An exception before that leaves it false,
-                    // so later Back presses do nothing.
+                    // to true after the press, at the root too. An exception before that leaves it
+                    // false, so later Back presses do nothing.
                     if (contin)
                     {
                         contin = false;
@@ -162,8 +162,8 @@ namespace DroidManager
                             blkCurrentAddress.Text = lastDir;
                             treeDirectoryMap.Items.MoveCurrentToPosition(lastSelectedItem);
                             treeDirectoryMap.Items.Refresh();
-                            contin = true;
                         }
+                        contin = true;
                     }
                 }
                 if (e.Key == Key.Delete)

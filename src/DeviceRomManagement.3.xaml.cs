@@ -74,17 +74,16 @@ namespace DroidManager
                                 }
                                 entry.Extract(Temp_bootAnimFolder, ExtractExistingFileAction.OverwriteSilently);
                             }
-                            // Frames are gathered folder by folder in enumeration order.
+                            // Frames are gathered folder by folder in name order.
                             // bootanimLoopPointer is reset for each folder, so after the loop it
                             // holds the frame count of the last folder enumerated only.
-                            foreach (var folder in Directory.EnumerateDirectories(Temp_bootAnimFolder))
+                            foreach (var folder in Directory.EnumerateDirectories(Temp_bootAnimFolder).OrderBy(f => f))
                             {
                                 bootanimLoopPointer = 0;
-                                foreach (var item in Directory.EnumerateFiles(folder))
+                                foreach (var item in Directory.EnumerateFiles(folder).OrderBy(f => f))
                                 {
-                                    // The match is case-sensitive, so only names ending exactly in
-                                    // ".jpg" become frames.
-                                    if (item.EndsWith(".jpg"))
+                                    // .png and .jpg names, in any case, become frames.
+                                    if (item.EndsWith(".png", StringComparison.OrdinalIgnoreCase) || item.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase))
                                     {
                                         lstTempAvailableFiles_BootAnimation.Add(item);
                                         bootanimLoopPointer++;

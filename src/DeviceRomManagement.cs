@@ -620,10 +620,11 @@ namespace DroidManager
         {
             if (!blkclipBoard.Opacity.Equals(0))
             {
-                // Fills the list only when its count differs from MoveItems, but appends every
-                // entry without clearing, so earlier items appear twice after a second cut.
+                // Refills the list from MoveItems when their counts differ, so each item shows once
+                // and its index matches MoveItems.
                 if (!ListItemsToMove.Items.Count.Equals(clip.MoveItems.Count()))
                 {
+                    ListItemsToMove.Items.Clear();
                     foreach (string toAdd in clip.MoveItems)
                     {
                         ListItemsToMove.Items.Add(toAdd);

@@ -414,7 +414,7 @@ namespace DroidManager
 
         /// <summary>
         /// Writes the edited text to the file pulled by previewInitFile. It then replaces the
-        /// device copy and sets its mode to 777.
+        /// device copy of that script, whichever item is selected now, and sets its mode to 777.
         /// </summary>
         private void btnSaveChanges_Click(object sender, RoutedEventArgs e)
         {
@@ -426,13 +426,12 @@ namespace DroidManager
                     writer.Write(txtInitD.Text);
                 }
                 adb.RemountSystemRW();
-                ListBoxItem item = lstinitD.SelectedItem as ListBoxItem;
-                string pushFrom = Path.Combine(GlobalVariables.Folder_Temp, item.Content.ToString());
-                StartDeleting(string.Join("", new string[] { "/system/etc/init.d/", item.Content.ToString() }));
-                adb.pushFiles(pushFrom, "/system/etc/init.d/");
+                string script = Path.GetFileName(currentFilePath);
+                StartDeleting(string.Join("", new string[] { "/system/etc/init.d/", script }));
+                adb.pushFiles(currentFilePath, "/system/etc/init.d/");
                 AppSettings.Default.Permissions = "777";
                 AppSettings.Default.Save();
-                adb.setPermissions(adb.AndroidDevice(), string.Join("", new string[] { "/system/etc/init.d/", item.Content.ToString() }));
+                adb.setPermissions(adb.AndroidDevice(), string.Join("", new string[] { "/system/etc/init.d/", script }));
                 adb.RemountSystemRO();
                 MessageBox.Show(GlobalVariables.GetUIString("Header_Saved"), "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;

@@ -249,25 +249,24 @@ namespace DroidManager
         #region Delete Apk From Device
 
         /// <summary>
-        /// Reloads whichever app list is showing once the selected app has been queued for
-        /// deletion. The item's Tag holds the value handed to StartDeleting.
+        /// Reloads whichever app list is showing, cleared by its radio handler, once the selected
+        /// app has been deleted. The item's Tag holds the value handed to StartDeleting.
         /// </summary>
         private void DeleteSelectedItem_Click(object sender, RoutedEventArgs e)
         {
             ListBoxItem itm = lstDeviceApps.SelectedItem as ListBoxItem;
             adb.RemountSystemRW();
-            ThreadPool.QueueUserWorkItem(o => { StartDeleting(o); adb.RemountSystemRO(); }, itm.Tag.ToString());
-
-            // Only flag 0 (user apps) and 1 (system apps) trigger a reload. With flag -1 neither
-            // list has been chosen, so nothing is queued.
-            switch (flag) {
-                
-                case 0: ThreadPool.QueueUserWorkItem(loadUserApps);
-                    break;
-                case 1: ThreadPool.QueueUserWorkItem(loadSystemApps);
-                    break;
-            }
-            
+            ThreadPool.QueueUserWorkItem(o => { StartDeleting(o); adb.RemountSystemRO(); Dispatcher.BeginInvoke(new Action(() =>
+            {
+                // Only flag 0 (user apps) and 1 (system apps) trigger a reload. With flag -1
+                // neither list has been chosen, so nothing is reloaded.
+                switch (flag) {
+                    case 0: radioUser_Checked(this, new RoutedEventArgs());
+                        break;
+                    case 1: radioSystem_Checked(this, new RoutedEventArgs());
+                        break;
+                }
+            })); }, itm.Tag.ToString());
         }
 
         #endregion

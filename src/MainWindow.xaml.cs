@@ -139,8 +139,8 @@ namespace DroidManager
 
         /// <summary>
         /// The directory listing is taken before the remount. init.d is created with mode 777 only
-        /// when it is missing, and the 99test script is pushed before the partition goes back to
-        /// read-only.
+        /// when it is missing, and the 99test script is pushed with mode 755 before the partition
+        /// goes back to read-only. The Test.log of an earlier check is removed before the reboot.
         /// </summary>
         private void btnCheckSupport_Click(object sender, RoutedEventArgs e)
         {
@@ -155,6 +155,8 @@ namespace DroidManager
             }
             
             adb.pushFiles(testInit, "/system/etc/init.d/99test");
+            adb.setPermissionsByDigit(adb.AndroidDevice(), "/system/etc/init.d/99test", 755);
+            adb.DeleteItem("/data/Test.log");
             adb.RemountSystemRO();
             MessageBoxResult resukt = MessageBox.Show(GlobalVariables.GetUIString("Header_CheckInitDSupport"), "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Information);
 
@@ -642,7 +644,8 @@ namespace DroidManager
         /// Only user apps can be removed, and system apps are refused with a message. The package
         /// name is taken from the selected path by removing ".apk", keeping only the text after the
         /// last "/", and then keeping only what comes before the first "-". For example,
-        /// "/data/app/com.foo.bar-1.apk" gives "com.foo.bar".
+        /// "/data/app/com.foo.bar-1.apk" gives "com.foo.bar". An app on the SD card
+        /// ("/mnt/asec/com.foo.bar-1/pkg.apk") is named by its folder.
         /// </summary>
         private void uninstallApp_Click(object sender, RoutedEventArgs e)
         {
@@ -653,7 +656,7 @@ namespace DroidManager
                     blkUninstall.Visibility = Visibility.Visible;
                     ListBoxItem item = (ListBoxItem)lstDeviceApps.SelectedItem;
                     string itemTag = item.Tag.ToString().Replace(".apk", "");
-
+                    if (itemTag.StartsWith("/mnt/asec/")) itemTag = itemTag.Remove(itemTag.LastIndexOf("/"));
                     itemTag = itemTag.Substring(itemTag.LastIndexOf("/") + 1);
                     string removeName = "";
                     for (int i = 0; i < itemTag.Length; i++)

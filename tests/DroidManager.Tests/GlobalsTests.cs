@@ -132,9 +132,9 @@ namespace DroidManager.Tests
             {
                 LocalizeDictionary.Instance.Culture = CultureInfo.GetCultureInfo("en");
                 Assert.Equal("Settings saved.", GlobalVariables.GetUIString("Header_SettingsSaved"));
-                // A language offered in Settings without its own table falls back to English.
-                LocalizeDictionary.Instance.Culture = CultureInfo.GetCultureInfo("ar");
-                Assert.Equal("Settings saved.", GlobalVariables.GetUIString("Header_SettingsSaved"));
+                // A language offered in Settings reads its own table, built beside the program.
+                LocalizeDictionary.Instance.Culture = CultureInfo.GetCultureInfo("de");
+                Assert.Equal("Einstellungen gespeichert.", GlobalVariables.GetUIString("Header_SettingsSaved"));
                 Assert.Equal("No_Such_Key", GlobalVariables.GetUIString("No_Such_Key"));
             }
             finally

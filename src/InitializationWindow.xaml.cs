@@ -286,9 +286,14 @@ namespace DroidManager
         private void combDeviceList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
 
+            // The phone just chosen is selected before anything is probed; a cleared list (-1)
+            // probes no phone.
+            if (this.combDeviceList.SelectedIndex >= 0)
+                SetDevice(this.combDeviceList.SelectedIndex);
+
             // When a rooted phone lacks BusyBox, answering Yes installs it and then starts a new
             // copy of the program before shutting this one down.
-            if (!adb.HasBusyBox() && adb.isRooted())
+            if (this.combDeviceList.SelectedIndex >= 0 && !adb.HasBusyBox() && adb.isRooted())
             {
                 var r = MessageBox.Show(GlobalVariables.GetUIString("Error_BusyboxNotFound"), "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
@@ -311,7 +316,6 @@ namespace DroidManager
             // blanked instead of indexed.
             if (this.combDeviceList.SelectedIndex >= 0)
             {
-                SetDevice(this.combDeviceList.SelectedIndex);
 
 
                 // getDeviceInfo is read by position: 0 is su, 1 is BusyBox, 2 is root.
@@ -333,9 +337,9 @@ namespace DroidManager
 
             }
 
-            // This runs on every selection change, including a cleared list. An unrooted device
-            // always disposes adb and ends the program.
-            if (!adb.isRooted())
+            // With "Check for root access" on, a selected unrooted phone disposes adb and ends the
+            // program.
+            if (this.combDeviceList.SelectedIndex >= 0 && AppSettings.Default.CheckRoot && !adb.isRooted())
             {
                 MessageBox.Show("Device must be rooted for Droid Manager to work, Please root your device first.\nDroid Manager will exit now.", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 adb.DisposeAdbManager();
@@ -635,7 +639,7 @@ namespace DroidManager
                             switch (r)
                             {
                                 case MessageBoxResult.Cancel:
-                                    Application.Current.Shutdown();
+                                    this.Dispatcher.BeginInvoke(new Action(() => Application.Current.Shutdown()));
 
                                     break;
                                 case MessageBoxResult.No:
@@ -649,6 +653,7 @@ namespace DroidManager
 
                                 }));
 
+                                    adb.SelectedDevice = 0;
                                     adb.AdbRoot();
                                     break;
                                 case MessageBoxResult.Yes:
@@ -924,7 +929,8 @@ namespace DroidManager
 
         /// <summary>
         /// 0 = USB, 1 = WiFi: the choice is saved and the selected phone is switched to adb over
-        /// its Wi-Fi address (port 5555) or back to USB. While adb is still starting only the choice is saved.
+        /// its Wi-Fi address (port 5555) or back to USB; the device list is then refilled as Refresh does.
+        /// While adb is still starting only the choice is saved.
         /// </summary>
         private void combConnectionMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -940,6 +946,7 @@ namespace DroidManager
             }
             else
                 adb.CustomAdbCommandNoReturn("usb");
+            btnRefreshDeviceList_Click(this, new RoutedEventArgs());
         }
 
         private void Image_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)

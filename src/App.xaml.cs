@@ -134,11 +134,12 @@ namespace DroidManager
                     }
                     else { MainWindow = new InitializationWindow(monitor, 0); MainWindow.Visibility = Visibility.Visible; }
                     // Saving the settings runs on a pool thread so the first window is not held
-                    // up. It always resets PullDirectory to the user documents folder on every
-                    // argument-less start.
+                    // up. PullDirectory falls back to the user documents folder only when none is
+                    // set ("-1") or its folder is gone.
                     ThreadPool.QueueUserWorkItem(obj =>
                     {
-                        AppSettings.Default.PullDirectory = GlobalVariables.Folder_UserDocuments;
+                        if (AppSettings.Default.PullDirectory == "-1" || !System.IO.Directory.Exists(AppSettings.Default.PullDirectory))
+                            AppSettings.Default.PullDirectory = GlobalVariables.Folder_UserDocuments;
                         AppSettings.Default.Save();
                     });
                 }

@@ -792,6 +792,12 @@ namespace DroidManager
                 monitor = initWind != null ? initWind.monitor : ((App)Application.Current).monitor;
                 monitor.TrackFeature(Core.Classes.Tags_and_Vars.Monitoring_Tags.FilesBrowser);
                 contCreateShortcut.IsEnabled = false;
+                // While the window is open the battery fields are read again every
+                // BatteryStatesRefreshTime minutes (Settings saves any number, so at least 1).
+                var batteryTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMinutes(Math.Max(1, AppSettings.Default.BatteryStatesRefreshTime)) };
+                batteryTimer.Tick += (s, a) => new Thread(getBatteryInfo).Start();
+                batteryTimer.Start();
+                Closed += (s, a) => batteryTimer.Stop();
                 // These three actions run in parallel, and Parallel.Invoke blocks until all of
                 // them finish.
                 Action[] tasks = new Action[3]{

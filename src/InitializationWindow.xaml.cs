@@ -271,6 +271,7 @@ namespace DroidManager
 
                 AppSettings.Default.Executable_Path = Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).Replace(@"file:\", ""));
                 AppSettings.Default.Save();
+                Registrey_Values.SendToContextMenuItem();
 
 
             }

@@ -5,8 +5,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using DroidManager.Core;
 using DroidManager.Core.Classes.Base;
 using EQATEC.Analytics.Monitor;
+using Microsoft.Win32;
 using WPFLocalizeExtension.Engine;
 using Xunit;
 
@@ -169,6 +171,19 @@ namespace DroidManager.Tests
                 Assert.DoesNotContain((byte)'\r', script);
                 Assert.Equal(File.ReadAllBytes(Path.Combine(folder, sample.Name.Substring(1))), script);
             }
+        }
+
+        [Fact]
+        public void SendToEntryRunsThisProgramWithTheFile()
+        {
+            // Mono keeps the user's registry in files (~/.mono/registry): an entry left there by an
+            // earlier run is removed first.
+            const string entry = @"Software\Classes\*\shell\Send To Android";
+            Registry.CurrentUser.DeleteSubKeyTree(entry, false);
+            Registrey_Values.SendToContextMenuItem();
+            using (RegistryKey command = Registry.CurrentUser.OpenSubKey(entry + @"\command"))
+                Assert.Equal("\"" + typeof(AppSettings).Assembly.Location + "\" -s \"%1\"", command.GetValue(""));
+            Registry.CurrentUser.DeleteSubKeyTree(entry);
         }
 
         static AnalyticsMonitor MonitorOf(UsageMonitor usage) =>

@@ -271,6 +271,7 @@ namespace DroidManager
 
                 AppSettings.Default.Executable_Path = Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).Replace(@"file:\", ""));
                 AppSettings.Default.Save();
+                Registrey_Values.SendToContextMenuItem();
 
 
             }
@@ -286,9 +287,14 @@ namespace DroidManager
         private void combDeviceList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
 
+            // The phone just chosen is selected before anything is probed; a cleared list (-1)
+            // probes no phone.
+            if (this.combDeviceList.SelectedIndex >= 0)
+                SetDevice(this.combDeviceList.SelectedIndex);
+
             // When a rooted phone lacks BusyBox, answering Yes installs it and then starts a new
             // copy of the program before shutting this one down.
-            if (!adb.HasBusyBox() && adb.isRooted())
+            if (this.combDeviceList.SelectedIndex >= 0 && !adb.HasBusyBox() && adb.isRooted())
             {
                 var r = MessageBox.Show(GlobalVariables.GetUIString("Error_BusyboxNotFound"), "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
@@ -311,7 +317,6 @@ namespace DroidManager
             // blanked instead of indexed.
             if (this.combDeviceList.SelectedIndex >= 0)
             {
-                SetDevice(this.combDeviceList.SelectedIndex);
 
 
                 // getDeviceInfo is read by position: 0 is su, 1 is BusyBox, 2 is root.
@@ -333,9 +338,9 @@ namespace DroidManager
 
             }
 
-            // This runs on every selection change, including a cleared list. An unrooted device
-            // always disposes adb and ends the program.
-            if (!adb.isRooted())
+            // With "Check for root access" on, a selected unrooted phone disposes adb and ends the
+            // program.
+            if (this.combDeviceList.SelectedIndex >= 0 && AppSettings.Default.CheckRoot && !adb.isRooted())
             {
                 MessageBox.Show("Device must be rooted for Droid Manager to work, Please root your device first.\nDroid Manager will exit now.", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 adb.DisposeAdbManager();
@@ -635,7 +640,7 @@ namespace DroidManager
                             switch (r)
                             {
                                 case MessageBoxResult.Cancel:
-                                    Application.Current.Shutdown();
+                                    this.Dispatcher.BeginInvoke(new Action(() => Application.Current.Shutdown()));
 
                                     break;
                                 case MessageBoxResult.No:
@@ -649,6 +654,7 @@ namespace DroidManager
 
                                 }));
 
+                                    adb.SelectedDevice = 0;
                                     adb.AdbRoot();
                                     break;
                                 case MessageBoxResult.Yes:
@@ -924,7 +930,8 @@ namespace DroidManager
 
         /// <summary>
         /// 0 = USB, 1 = WiFi: the choice is saved and the selected phone is switched to adb over
-        /// its Wi-Fi address (port 5555) or back to USB. While adb is still starting only the choice is saved.
+        /// its Wi-Fi address (port 5555) or back to USB; the device list is then refilled as Refresh does.
+        /// While adb is still starting only the choice is saved.
         /// </summary>
         private void combConnectionMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -940,6 +947,7 @@ namespace DroidManager
             }
             else
                 adb.CustomAdbCommandNoReturn("usb");
+            btnRefreshDeviceList_Click(this, new RoutedEventArgs());
         }
 
         private void Image_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)

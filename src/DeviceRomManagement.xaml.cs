@@ -792,8 +792,8 @@ namespace DroidManager
                 monitor.TrackFeature(Core.Classes.Tags_and_Vars.Monitoring_Tags.FilesBrowser);
                 contCreateShortcut.IsEnabled = false;
                 // While the window is open the battery fields are read again every
-                // BatteryStatesRefreshTime minutes (Settings saves any number, so at least 1).
-                var batteryTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMinutes(Math.Max(1, AppSettings.Default.BatteryStatesRefreshTime)) };
+                // BatteryStatesRefreshTime minutes.
+                var batteryTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMinutes(AppSettings.Default.BatteryStatesRefreshTime) };
                 batteryTimer.Tick += (s, a) => new Thread(getBatteryInfo).Start();
                 batteryTimer.Start();
                 Closed += (s, a) => batteryTimer.Stop();

@@ -731,7 +731,7 @@ namespace DroidManager
 
         private void RefreshDeviceInfo_Click(object sender, RoutedEventArgs e)
         {
-            txtDeviceInfo.Text = string.Join(" ", new string[] { GlobalVariables.GetUIString("Label_SerialNumber"), DeviceSerial, "\n", GlobalVariables.GetUIString("Label_SUVersion"), this.adb.setSourceDevice(this.adb.AndroidDevice().SerialNumber).Su.Version + "\n", GlobalVariables.GetUIString("Label_UpTime"), this.adb.getUpTime() });
+            txtDeviceInfo.Text = string.Join(" ", new string[] { GlobalVariables.GetUIString("Label_SerialNumber"), this.adb.AndroidDevice().SerialNumber, "\n", GlobalVariables.GetUIString("Label_SUVersion"), this.adb.setSourceDevice(this.adb.AndroidDevice().SerialNumber).Su.Version + "\n", GlobalVariables.GetUIString("Label_UpTime"), this.adb.getUpTime() });
         }
 
         private void ribBtnInstallMkYaffs2Img_Click(object sender, RoutedEventArgs e)

@@ -142,8 +142,7 @@ namespace DroidManager
                 if (e.Key == Key.Back)
                 {
                     // contin prevents re-entry while a Back navigation is running. It is set back
-                    // to true after the press, at the root too. An exception before that leaves it
-                    // false, so later Back presses do nothing.
+                    // to true after the press, at the root too, and by the catch below when it fails.
                     if (contin)
                     {
                         contin = false;
@@ -195,6 +194,7 @@ namespace DroidManager
             catch (Exception ex) 
             {
                 monitor.TrackException(ex);
+                contin = true;
                 // Any failure in a key handler, such as a null selection, is tracked and the
                 // current directory is reloaded. This leaves the list in a consistent state.
                 startNavigation(treeDirectoryMap, "", blkCurrentAddress.Text); 

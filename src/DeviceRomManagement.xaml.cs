@@ -792,9 +792,10 @@ namespace DroidManager
                 monitor.TrackFeature(Core.Classes.Tags_and_Vars.Monitoring_Tags.FilesBrowser);
                 contCreateShortcut.IsEnabled = false;
                 // While the window is open the battery fields are read again every
-                // BatteryStatesRefreshTime minutes.
-                var batteryTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMinutes(AppSettings.Default.BatteryStatesRefreshTime) };
-                batteryTimer.Tick += (s, a) => new Thread(getBatteryInfo).Start();
+                // BatteryStatesRefreshTime minutes (Settings saves any number, so at least 1); a failed
+                // read is tracked and the next tick tries again.
+                var batteryTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMinutes(Math.Max(1, AppSettings.Default.BatteryStatesRefreshTime)) };
+                batteryTimer.Tick += (s, a) => new Thread(() => { try { getBatteryInfo(); } catch (Exception ex) { monitor.TrackException(ex); } }).Start();
                 batteryTimer.Start();
                 Closed += (s, a) => batteryTimer.Stop();
                 // These three actions run in parallel, and Parallel.Invoke blocks until all of

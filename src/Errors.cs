@@ -59,7 +59,7 @@ namespace DroidManager
                             Directory.CreateDirectory(Path.Combine(DroidManager.AppSettings.Default.WorkingDirectory, "data", "app"));
                             break;
                         case "1":
-                            File.Create(Path.Combine(DroidManager.AppSettings.Default.WorkingDirectory, "system") + @"\build.prop").Dispose();
+                            File.Open(Path.Combine(DroidManager.AppSettings.Default.WorkingDirectory, "system") + @"\build.prop", FileMode.OpenOrCreate).Dispose();
                             break;
                         case "3":
                             Directory.CreateDirectory(Path.Combine(DroidManager.AppSettings.Default.WorkingDirectory, "system", "etc","init.d"));

@@ -673,6 +673,7 @@ namespace DroidManager
 
                                     }));
 
+                                    adb.SelectedDevice = 0;
                                     adb.AdbRoot();
                                     break;
                                 default:

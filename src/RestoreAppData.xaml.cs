@@ -56,8 +56,8 @@ namespace DroidManager
 
             try
             {
-                // The folder scan runs on a pool thread. Exceptions it throws are not caught by
-                // this try block, which only covers queuing the work item.
+                // The folder scan runs on a pool thread and catches its own exceptions; this try
+                // block only covers queuing the work item.
                 ThreadPool.QueueUserWorkItem(ForEachLoop);
 
             }
@@ -70,23 +70,32 @@ namespace DroidManager
 
         /// <summary>
         /// Runs on a pool thread. Each backup folder becomes one list item whose Tag is the full
-        /// path and whose text is the folder name. A missing backup directory throws here, outside
-        /// any handler.
+        /// path and whose text is the folder name. A missing or unreadable backup directory is
+        /// reported in an error box on the UI thread and leaves the list empty.
         /// </summary>
         private void ForEachLoop(object obj)
         {
 
-
-            var dirs = Directory.EnumerateDirectories(System.IO.Path.Combine(AppSettings.Default.DefaultAPPBackupDir)).ToList();
-            foreach (var dir in dirs)
+            try
             {
-                // The path is copied to a local so that each queued lambda keeps its own value.
-                string dircopy = dir;
-                DirectoryInfo dInfo = new DirectoryInfo(dircopy);
-                // Items can only be added on the dispatcher thread. Invoke waits for at most 250
-                // ms per item; if the dispatcher is busy for longer, that item is dropped without
-                // notice.
-                lstData.Dispatcher.Invoke(new Action(() => { StartAdding(dircopy, dInfo.Name, 0); }), TimeSpan.FromMilliseconds(250), System.Windows.Threading.DispatcherPriority.Render);
+                var dirs = Directory.EnumerateDirectories(System.IO.Path.Combine(AppSettings.Default.DefaultAPPBackupDir)).ToList();
+                foreach (var dir in dirs)
+                {
+                    // The path is copied to a local so that each queued lambda keeps its own value.
+                    string dircopy = dir;
+                    DirectoryInfo dInfo = new DirectoryInfo(dircopy);
+                    // Items can only be added on the dispatcher thread. Invoke waits for at most 250
+                    // ms per item; if the dispatcher is busy for longer, that item is dropped without
+                    // notice.
+                    lstData.Dispatcher.Invoke(new Action(() => { StartAdding(dircopy, dInfo.Name, 0); }), TimeSpan.FromMilliseconds(250), System.Windows.Threading.DispatcherPriority.Render);
+                }
+            }
+            catch (Exception ex)
+            {
+                lstData.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
+                }));
             }
 
         }
@@ -242,7 +251,9 @@ namespace DroidManager
                 {
                     textBlock1.Text += "\nFixing Permissions ...";
                 }));
-                adb.CustomAdbCommand("shell su -c \"chmod -R 777 /data/data/" + PackageTitle + "/*\"");
+                // The owner gets read/write (and search on folders); nobody else gets read or
+                // write, so the restored data stays private to the app.
+                adb.CustomAdbCommand("shell su -c \"chmod -R u+rwX,o-rw /data/data/" + PackageTitle + "/*\"");
 
                 textBlock1.Dispatcher.BeginInvoke(new Action(() =>
                 {

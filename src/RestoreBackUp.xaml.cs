@@ -34,8 +34,6 @@ namespace DroidManager
 
         private void btnRestoreBackUp_Click(object sender, RoutedEventArgs e)
         {
-            // Throws when nothing is selected, although the buttons stay enabled whenever the list
-            // is not empty.
             string PackageTitle = listBox1.SelectedItem.ToString();
             // When the list has an "external." copy of the chosen backup, that copy is the one
             // restored.
@@ -90,9 +88,9 @@ namespace DroidManager
 
         private void listBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Buttons are enabled based on whether the list has items, not on whether anything is
-            // selected.
-            if (listBox1.Items.Count == 0)
+            // Buttons are enabled only while something is selected; a rebound list has no
+            // selection.
+            if (listBox1.SelectedIndex == -1)
             {
                 btnDeleteBackUp.IsEnabled = false;
                 btnRestoreBackUp.IsEnabled = false;

@@ -46,8 +46,9 @@ namespace DroidManager
             {
                 case 0:
                     blkRestoreStatus.Text = "Restore Process Started";
-                    // The selected items collection is handed to a pool thread and read there.
-                    System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(dt_Tick), listBox1.SelectedItems);
+                    // A copy of the selected items is handed to a pool thread and read there, so
+                    // changing the selection meanwhile does not touch the restore.
+                    System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(dt_Tick), listBox1.SelectedItems.Cast<object>().ToList());
                     btnRestoreBackUp.Content = "Choose Another BackUp";
                     BeginStoryboard((Storyboard)this.Resources["startrestoring"]);
                     RestoreFlag = 1;
@@ -73,7 +74,7 @@ namespace DroidManager
             {
                 // The lambda captures i, which is incremented later, so the shown number may
                 // already be advanced when the update runs.
-                this.blkRestoreStatus.Dispatcher.BeginInvoke(new Action(() => { this.blkRestoreStatus.Text = "Restoring BackUp " + i + " From " + this.listBox1.SelectedItems.Count; }));
+                this.blkRestoreStatus.Dispatcher.BeginInvoke(new Action(() => { this.blkRestoreStatus.Text = "Restoring BackUp " + i + " From " + selectedItems.Count; }));
                 string s1=s;
                 // When the list also holds an "external." copy of this backup, that name is
                 // restored instead.
@@ -135,8 +136,8 @@ namespace DroidManager
 
         private void listBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Buttons follow only whether the list has items, not whether anything is selected.
-            if (listBox1.Items.Count == 0)
+            // Buttons follow whether anything is selected; a rebound list has no selection.
+            if (listBox1.SelectedIndex == -1)
             {
                 btnDeleteBackUp.IsEnabled = false;
                 btnRestoreBackUp.IsEnabled = false;

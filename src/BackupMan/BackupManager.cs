@@ -190,6 +190,7 @@ namespace DroidManager.BackupMan {
                                         HorizontalAlignment = System.Windows.HorizontalAlignment.Center});
                             this.BeginStoryboard(((System.Windows.Media.Animation.Storyboard)(this.Resources["ShowMessage"])));
                             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(StartBackingUp));
+                            this.btnBack.IsEnabled = false;
                             this.flag = (this.flag + 1);
                             break;
                         }
@@ -206,6 +207,7 @@ namespace DroidManager.BackupMan {
                                     HorizontalAlignment = System.Windows.HorizontalAlignment.Center});
                         this.BeginStoryboard(((System.Windows.Media.Animation.Storyboard)(this.Resources["ShowMessage"])));
                         System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(StartBackingUp));
+                        this.btnBack.IsEnabled = false;
                         this.flag = (this.flag + 1);
                         break;
                     }
@@ -259,8 +261,8 @@ namespace DroidManager.BackupMan {
         }
         
         /// <summary>
-        /// Shows the final page for the archive at path. Back is disabled here, so the user can no
-        /// longer step back once the backup is done.
+        /// Shows the final page for the archive at path. Back stays disabled, as it has been since
+        /// the backup was queued, so the user can no longer step back once the backup is done.
         /// </summary>
         private void AddEnding(string path) {
             this.doneBack = new DoneBackup(path);
@@ -289,8 +291,8 @@ namespace DroidManager.BackupMan {
                     this.build.Visibility = System.Windows.Visibility.Hidden;
                     this.flag = (this.flag - 1);
                     break;
-                // Step 4 only resets the button text. The backup thread may already be running and
-                // is not stopped.
+                // Step 4 only resets the button text. Back is disabled once the backup is queued,
+                // so a running backup is never stepped back from and queued a second time.
                 case 4:
                     this.btnNext.Content = "Next";
                     this.flag = (this.flag - 1);

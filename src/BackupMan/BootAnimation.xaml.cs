@@ -109,6 +109,9 @@ namespace DroidManager.BackupMan
             {
                 BackUpBoot = true;
                 grid1.IsEnabled = true;
+                // Unticking cleared the choice; it comes back from the radio button still selected.
+                LocalBoot = radioButton2.IsChecked == true;
+                BootAnimatoinDir = LocalBoot ? "" : "/system/media/bootanimation.zip";
             }
 
             catch (Exception)

@@ -41,54 +41,67 @@ namespace DroidManager
             int i = 0;
             foreach (string item in lst)
             {
-                if (!Directory.Exists(AppSettings.Default.PullDirectory))
+                try
                 {
-                    Directory.CreateDirectory(AppSettings.Default.PullDirectory);
-                }
-
-                if (!Directory.Exists(Path.Combine(AppSettings.Default.PullDirectory, "Temp")))
-                {
-                    Directory.CreateDirectory(Path.Combine(AppSettings.Default.PullDirectory, "Temp"));
-                }
-
-                // The archive is opened from lst[i]; the loop variable is not used. The index i
-                // also names the Temp subfolder, which keeps archives apart.
-                ZipFile zip = new ZipFile(lst[i]);
-                zip.ExtractProgress += zip_ExtractProgress;
-                // Its META-INF (updater-script, signature files) is not extracted: the ROM keeps its own.
-                zip.RemoveEntries(zip.Entries.Where(entry => entry.FileName.StartsWith("META-INF/")).ToList());
-                zip.ExtractAll(Path.Combine(AppSettings.Default.PullDirectory, "Temp", i.ToString()));
-
-                blkProgress.Dispatcher.BeginInvoke(new Action(() =>
-                                                              {
-                                                                  blkProgress.Text =
-                                                                      "Replacing Rom Files With Extracted Files";
-                                                              }));
-
-                var dirs = Directory.EnumerateFiles(Path.Combine(AppSettings.Default.PullDirectory, "Temp", i.ToString()),
-                                                    "*.*", SearchOption.AllDirectories).ToList();
-
-                foreach (var dir in dirs)
-                {
-                    // Turns the path under Temp\i into the same relative path under
-                    // WorkingDirectory. For example, Temp\0\system\a.txt becomes
-                    // WorkingDirectory\system\a.txt.
-                    var tempDir = dir.Replace(Path.Combine(AppSettings.Default.PullDirectory, "Temp", i.ToString()),
-                                              AppSettings.Default.WorkingDirectory);
-                    try
+                    if (!Directory.Exists(AppSettings.Default.PullDirectory))
                     {
-                        if (File.Exists(tempDir))
-                        {
-                            // Any existing file is deleted first because File.Copy without
-                            // overwrite throws if the target exists.
-                            File.Delete(tempDir);
-                        }
-                        Directory.CreateDirectory(Path.GetDirectoryName(tempDir));
-                        File.Copy(dir, tempDir);
-                    }catch (Exception ex)
-                    {
-                        MessageBox.Show(ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
+                        Directory.CreateDirectory(AppSettings.Default.PullDirectory);
                     }
+
+                    if (!Directory.Exists(Path.Combine(AppSettings.Default.PullDirectory, "Temp")))
+                    {
+                        Directory.CreateDirectory(Path.Combine(AppSettings.Default.PullDirectory, "Temp"));
+                    }
+
+                    // A Temp\i left by an earlier run is cleared first: its files would stop the
+                    // extraction or be merged too.
+                    if (Directory.Exists(Path.Combine(AppSettings.Default.PullDirectory, "Temp", i.ToString())))
+                        Directory.Delete(Path.Combine(AppSettings.Default.PullDirectory, "Temp", i.ToString()), true);
+
+                    // The archive is opened from lst[i]; the loop variable is not used. The index i
+                    // also names the Temp subfolder, which keeps archives apart.
+                    ZipFile zip = new ZipFile(lst[i]);
+                    zip.ExtractProgress += zip_ExtractProgress;
+                    // Its META-INF (updater-script, signature files) is not extracted: the ROM keeps its own.
+                    zip.RemoveEntries(zip.Entries.Where(entry => entry.FileName.StartsWith("META-INF/")).ToList());
+                    zip.ExtractAll(Path.Combine(AppSettings.Default.PullDirectory, "Temp", i.ToString()));
+
+                    blkProgress.Dispatcher.BeginInvoke(new Action(() =>
+                                                                  {
+                                                                      blkProgress.Text =
+                                                                          "Replacing Rom Files With Extracted Files";
+                                                                  }));
+
+                    var dirs = Directory.EnumerateFiles(Path.Combine(AppSettings.Default.PullDirectory, "Temp", i.ToString()),
+                                                        "*.*", SearchOption.AllDirectories).ToList();
+
+                    foreach (var dir in dirs)
+                    {
+                        // Turns the path under Temp\i into the same relative path under
+                        // WorkingDirectory. For example, Temp\0\system\a.txt becomes
+                        // WorkingDirectory\system\a.txt.
+                        var tempDir = dir.Replace(Path.Combine(AppSettings.Default.PullDirectory, "Temp", i.ToString()),
+                                                  AppSettings.Default.WorkingDirectory);
+                        try
+                        {
+                            if (File.Exists(tempDir))
+                            {
+                                // Any existing file is deleted first because File.Copy without
+                                // overwrite throws if the target exists.
+                                File.Delete(tempDir);
+                            }
+                            Directory.CreateDirectory(Path.GetDirectoryName(tempDir));
+                            File.Copy(dir, tempDir);
+                        }catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // An archive that cannot be read is reported, and the next one is merged.
+                    MessageBox.Show(ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 i++;
             }

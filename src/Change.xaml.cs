@@ -39,6 +39,10 @@ namespace DroidManager
                         AppSettings.Default.Save();
                         break;
                     case 1:
+                        // A folder typed instead of browsed is the new directory as well.
+                        if (OldDir == null)
+                            OldDir = AppSettings.Default.WorkingDirectory;
+                        AppSettings.Default.WorkingDirectory = textBox1.Text;
                         //moving working directory needs to be threaded
                         textBlock2.Visibility = Visibility.Visible;
                         // The move runs on a pool thread, so the user interface stays responsive
@@ -53,9 +57,18 @@ namespace DroidManager
         {
             // By this point WorkingDirectory holds the newly chosen folder; it is deleted first so
             // that Directory.Move can create it from OldDir, since Move fails when the target
-            // already exists.
-            System.IO.Directory.Delete(AppSettings.Default.WorkingDirectory);
-            System.IO.Directory.Move(OldDir, AppSettings.Default.WorkingDirectory);
+            // already exists. A folder that is not empty, or a move that fails, leaves the
+            // project where it was.
+            try
+            {
+                System.IO.Directory.Delete(AppSettings.Default.WorkingDirectory);
+                System.IO.Directory.Move(OldDir, AppSettings.Default.WorkingDirectory);
+            }
+            catch (Exception ex)
+            {
+                AppSettings.Default.WorkingDirectory = OldDir;
+                MessageBox.Show(ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
             AppSettings.Default.isInitDone = true;
             AppSettings.Default.Save();
         }

@@ -56,8 +56,8 @@ namespace DroidManager
 
         void dt_Tick(object sender, EventArgs e)
         {
-            // Each tick queues a new export. The timer is stopped only later, from inside that
-            // worker, so a slow start can let a second tick queue a duplicate.
+            // The timer is stopped at the first tick, so the export is queued once.
+            dt.Stop();
             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(CreateFlashableZip));
         }
 
@@ -67,60 +67,73 @@ namespace DroidManager
         /// </summary>
         private void CreateFlashableZip(object obj)
         {
-            switch (SenderFlag)
+            bool signed = false;
+            try
             {
-                case 0:
-                    this.Dispatcher.BeginInvoke((Action)(() =>
-                    {
-                        dt.Stop();
-                    }));
-                    // "-1" marks that no working directory has been chosen. In that case nothing
-                    // is zipped, but the signed message below is still shown.
-                    if (AppSettings.Default.WorkingDirectory != "-1")
-                    {
-                        FileInfo fileInfo = new FileInfo(AppSettings.Default.WorkingDirectory);
-                        // A new archive each time: opening an earlier export of the same name
-                        // would read its entries in, and adding the files again would throw.
-                        ZipFile zip = new ZipFile();
-                        // Adds every file under WorkingDirectory, recursing through subfolders,
-                        // with an empty folder prefix, so the project tree becomes the root of the
-                        // zip.
-                        zip.AddSelectedFiles("*", AppSettings.Default.WorkingDirectory,"",true);
-                        // The handler is attached before Save, so every progress event during the
-                        // write reaches it.
-                        zip.SaveProgress += new EventHandler<SaveProgressEventArgs>(zip_SaveProgress);
-                        zip.Save(Path.Combine(AppSettings.Default.PullDirectory, AppSettings.Default.ProjectTitle) + ".zip");
-                        MessageBox.Show("Export " + Path.Combine(AppSettings.Default.PullDirectory, AppSettings.Default.ProjectTitle) + ".zip Successfully Created.\nSigning Zip File", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
-                        textBlock3.Dispatcher.BeginInvoke((Action)(() =>
+                switch (SenderFlag)
+                {
+                    case 0:
+                        this.Dispatcher.BeginInvoke((Action)(() =>
                         {
-                            textBlock3.Text = "Signing zip file, process may take some time depending on the size of the Rom";
+                            dt.Stop();
                         }));
-                        // Signs the zip that was just saved, at the same path. The wait notice
-                        // above is posted with BeginInvoke and may not show before signing starts.
-                        Signer.SignUpdateZip(Path.Combine(AppSettings.Default.PullDirectory, AppSettings.Default.ProjectTitle) + ".zip");
-                    }
-                    break;
-                case 1:
-                    if (AppSettings.Default.WorkingDirectory != "-1")
-                    {
-                        FileInfo fileInfo = new FileInfo(AppSettings.Default.WorkingDirectory);
-                        ZipFile zip = new ZipFile();
-                        zip.AddSelectedFiles("*", AppSettings.Default.WorkingDirectory, "", true);
-                        zip.SaveProgress += new EventHandler<SaveProgressEventArgs>(zip_SaveProgress);
-                        zip.Save(Path.Combine(AppSettings.Default.ExportDir, FileName) + ".zip");
-                        MessageBox.Show("Export " + Path.Combine(AppSettings.Default.ExportDir, FileName) + ".zip Successfully Created.\nSigning Zip File", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
-                        textBlock3.Dispatcher.BeginInvoke((Action)(() =>
+                        // "-1" marks that no working directory has been chosen. In that case nothing
+                        // is zipped, and nothing is reported as signed.
+                        if (AppSettings.Default.WorkingDirectory != "-1")
                         {
-                            textBlock3.Text = "Signing zip file, process may take some time depending on the size of the Rom";
-                        }));
-                        Signer.SignUpdateZip(Path.Combine(AppSettings.Default.ExportDir, FileName) + ".zip");
-                    }
-                    break;
+                            FileInfo fileInfo = new FileInfo(AppSettings.Default.WorkingDirectory);
+                            // A new archive each time: opening an earlier export of the same name
+                            // would read its entries in, and adding the files again would throw.
+                            ZipFile zip = new ZipFile();
+                            // Adds every file under WorkingDirectory, recursing through subfolders,
+                            // with an empty folder prefix, so the project tree becomes the root of the
+                            // zip.
+                            zip.AddSelectedFiles("*", AppSettings.Default.WorkingDirectory,"",true);
+                            // The handler is attached before Save, so every progress event during the
+                            // write reaches it.
+                            zip.SaveProgress += new EventHandler<SaveProgressEventArgs>(zip_SaveProgress);
+                            zip.Save(Path.Combine(AppSettings.Default.PullDirectory, AppSettings.Default.ProjectTitle) + ".zip");
+                            MessageBox.Show("Export " + Path.Combine(AppSettings.Default.PullDirectory, AppSettings.Default.ProjectTitle) + ".zip Successfully Created.\nSigning Zip File", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
+                            textBlock3.Dispatcher.BeginInvoke((Action)(() =>
+                            {
+                                textBlock3.Text = "Signing zip file, process may take some time depending on the size of the Rom";
+                            }));
+                            // Signs the zip that was just saved, at the same path. The wait notice
+                            // above is posted with BeginInvoke and may not show before signing starts.
+                            signed = Signer.SignUpdateZip(Path.Combine(AppSettings.Default.PullDirectory, AppSettings.Default.ProjectTitle) + ".zip");
+                        }
+                        break;
+                    case 1:
+                        if (AppSettings.Default.WorkingDirectory != "-1")
+                        {
+                            FileInfo fileInfo = new FileInfo(AppSettings.Default.WorkingDirectory);
+                            ZipFile zip = new ZipFile();
+                            zip.AddSelectedFiles("*", AppSettings.Default.WorkingDirectory, "", true);
+                            zip.SaveProgress += new EventHandler<SaveProgressEventArgs>(zip_SaveProgress);
+                            zip.Save(Path.Combine(AppSettings.Default.ExportDir, FileName) + ".zip");
+                            MessageBox.Show("Export " + Path.Combine(AppSettings.Default.ExportDir, FileName) + ".zip Successfully Created.\nSigning Zip File", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
+                            textBlock3.Dispatcher.BeginInvoke((Action)(() =>
+                            {
+                                textBlock3.Text = "Signing zip file, process may take some time depending on the size of the Rom";
+                            }));
+                            signed = Signer.SignUpdateZip(Path.Combine(AppSettings.Default.ExportDir, FileName) + ".zip");
+                        }
+                        break;
+                }
             }
-            MessageBox.Show("Zip file signed and saved in the same output folder you chose for your project.", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            if (signed)
+                MessageBox.Show("Zip file signed and saved in the same output folder you chose for your project.", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
+            else
+                MessageBox.Show("Zip file not signed.", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
             button2.Dispatcher.BeginInvoke((Action)(() =>
                             {
                                 button2.IsEnabled = true;
+                                // Export works again once this run is over.
+                                button1.IsEnabled = SenderFlag == 1;
                             }));
         }
 
@@ -162,6 +175,8 @@ namespace DroidManager
                 return;
             }
             FileName = textBox1.Text;
+            // One export at a time: a second run would write and sign the same zip.
+            button1.IsEnabled = false;
             AppSettings.Default.ExportDir = textBox2.Text;
             AppSettings.Default.Save();
             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(CreateFlashableZip));

@@ -285,8 +285,9 @@ namespace DroidManager
 
         private void browse_Closed(object sender, EventArgs e)
         {
-            // Nothing chosen, or the same folder again: there is nothing to move.
-            if (AppSettings.Default.WorkingDirectory == oldWorkingDir)
+            // Nothing chosen, the same folder again, or no earlier folder ("-1"): there is nothing
+            // to move.
+            if (AppSettings.Default.WorkingDirectory == oldWorkingDir || !Directory.Exists(oldWorkingDir))
                 return;
             currentDirectoryPosition = txtLocalFilesAdd.Text;
 
@@ -495,33 +496,41 @@ namespace DroidManager
             // Only the first selected zip is used.
             if (zipFiles.Count > 0)
             {
-                var zip = new Ionic.Zip.ZipFile(zipFiles[0]);
-                var result = MessageBox.Show("Restoring BackUp Will Replace All Existing Files In Working Directory, Do You Want To Continue?", "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Warning);
-                switch (result)
+                try
                 {
-                    case MessageBoxResult.Yes:
-                        {
-                            // The whole working directory is deleted and recreated before
-                            // extraction, so nothing outside the zip survives.
-                            Directory.Delete(AppSettings.Default.WorkingDirectory, true);
-                            Directory.CreateDirectory(AppSettings.Default.WorkingDirectory);
-                            zip.ExtractProgress += new EventHandler<Ionic.Zip.ExtractProgressEventArgs>(zip_ExtractProgress);
-                            zip.ExtractAll(AppSettings.Default.WorkingDirectory);
+                    var zip = new Ionic.Zip.ZipFile(zipFiles[0]);
+                    var result = MessageBox.Show("Restoring BackUp Will Replace All Existing Files In Working Directory, Do You Want To Continue?", "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Warning);
+                    switch (result)
+                    {
+                        case MessageBoxResult.Yes:
+                            {
+                                // The whole working directory is deleted and recreated before
+                                // extraction, so nothing outside the zip survives.
+                                Directory.Delete(AppSettings.Default.WorkingDirectory, true);
+                                Directory.CreateDirectory(AppSettings.Default.WorkingDirectory);
+                                zip.ExtractProgress += new EventHandler<Ionic.Zip.ExtractProgressEventArgs>(zip_ExtractProgress);
+                                zip.ExtractAll(AppSettings.Default.WorkingDirectory);
 
 
-                            MessageBox.Show("Backup " + Path.Combine(AppSettings.Default.WorkingDirectory, zipFiles[0]) + " Successfully Restored.", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
+                                MessageBox.Show("Backup " + Path.Combine(AppSettings.Default.WorkingDirectory, zipFiles[0]) + " Successfully Restored.", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
 
-                            // LoadFiles touches controls, so after a restore on a pool thread it
-                            // is run on the dispatcher.
-                            this.Dispatcher.BeginInvoke(new Action(() => { LoadFiles(); }));
-                            this.Dispatcher.BeginInvoke(new Action(() => { this.Title = "Project Title: " + AppSettings.Default.ProjectTitle + " - Droid Manager"; }));
-                        }
-                        break;
-                    case MessageBoxResult.No:
-                        {
+                                // LoadFiles touches controls, so after a restore on a pool thread it
+                                // is run on the dispatcher.
+                                this.Dispatcher.BeginInvoke(new Action(() => { LoadFiles(); }));
+                                this.Dispatcher.BeginInvoke(new Action(() => { this.Title = "Project Title: " + AppSettings.Default.ProjectTitle + " - Droid Manager"; }));
+                            }
+                            break;
+                        case MessageBoxResult.No:
+                            {
 
-                        }
-                        break;
+                            }
+                            break;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // A backup that cannot be read or restored is reported.
+                    MessageBox.Show(ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
 
             }
@@ -1209,8 +1218,9 @@ namespace DroidManager
 
         private void btnLoadChangeLog_Click(object sender, RoutedEventArgs e)
         {
-            // "-1" means no change log file has been set.
-            if (AppSettings.Default.ChangeLogFile != "-1")
+            // "-1" means no change log file has been set; a file deleted for a new one that was
+            // then not chosen is not there either.
+            if (File.Exists(AppSettings.Default.ChangeLogFile))
             {
                 using (StreamReader strRead = new StreamReader(AppSettings.Default.ChangeLogFile))
                 {
@@ -1436,6 +1446,12 @@ namespace DroidManager
         }
         void button3_Click_1(object sender, RoutedEventArgs e)
         {
+            // Without a script in the ROM the box holds only the notice: there is nothing to save.
+            if (!File.Exists(path))
+            {
+                MessageBox.Show("No Update script was found.", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
             File.WriteAllText(path, richTextBox1.Text.Replace("\r\n", "\n"), new UTF8Encoding(false));
         }
 
@@ -1594,11 +1610,19 @@ namespace DroidManager
             FileInfo info;
             foreach (var item in RingToneFiles)
             {
-                info = new FileInfo(item);
-                // The list item holds the project's copy, which Delete removes.
-                string copy = Path.Combine(AppSettings.Default.WorkingDirectory, "system", "media", "audio", ToDir, info.Name);
-                lstRingType.Items.Add(new ListBoxItem() { Tag = copy, Content = info.Name });
-                File.Copy(item, copy);
+                try
+                {
+                    info = new FileInfo(item);
+                    // The list item holds the project's copy, which Delete removes; a sound that
+                    // could not be copied (the name is taken, the folder is missing) gets none.
+                    string copy = Path.Combine(AppSettings.Default.WorkingDirectory, "system", "media", "audio", ToDir, info.Name);
+                    File.Copy(item, copy);
+                    lstRingType.Items.Add(new ListBoxItem() { Tag = copy, Content = info.Name });
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
 
         }

@@ -54,50 +54,60 @@ namespace DroidManager
                 UnzipTimer.Stop();
             }));
 
-            // Both lists are built in full just to test for any entry, and the folder must already
-            // exist or enumeration throws.
-            if (Directory.EnumerateDirectories(AppSettings.Default.WorkingDirectory).ToList().Count > 0 || Directory.EnumerateFiles(AppSettings.Default.WorkingDirectory).ToList().Count > 0)
+            try
             {
-                morewilt = (MessageBox.Show("Working Directory Contais Files / Folders.\n" + "New Project can only be created in an empty directory, do you want to delete contents of working directory?", "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Question));
-                switch (morewilt)
+                // Both lists are built in full just to test for any entry. A folder that does not
+                // exist yet counts as empty and is created below.
+                if (Directory.Exists(AppSettings.Default.WorkingDirectory) && (Directory.EnumerateDirectories(AppSettings.Default.WorkingDirectory).ToList().Count > 0 || Directory.EnumerateFiles(AppSettings.Default.WorkingDirectory).ToList().Count > 0))
                 {
-                    case MessageBoxResult.No:
-                        MessageBox.Show("Creating New Project Cancelled", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
-                        button1.Dispatcher.BeginInvoke(new Action(() => { button1.IsEnabled = true; }));
-                        break;
-                    case MessageBoxResult.Yes:
-                        var zip = new ZipFile(@Address);
-                        // Deletes and recreates the working folder so the archive is unpacked into
-                        // an empty one; everything in it is lost.
-                        Directory.Delete(AppSettings.Default.WorkingDirectory, true);
-                        Directory.CreateDirectory(AppSettings.Default.WorkingDirectory);
-                        zip.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(zip_ExtractProgress);
-                        ExtractInto(zip, @AppSettings.Default.WorkingDirectory);
-                        this.Dispatcher.BeginInvoke(new Action(() => {
-                            textBlock2.Text = "Done";
-                        }));
+                    morewilt = (MessageBox.Show("Working Directory Contais Files / Folders.\n" + "New Project can only be created in an empty directory, do you want to delete contents of working directory?", "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Question));
+                    switch (morewilt)
+                    {
+                        case MessageBoxResult.No:
+                            MessageBox.Show("Creating New Project Cancelled", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);
+                            button1.Dispatcher.BeginInvoke(new Action(() => { button1.IsEnabled = true; }));
+                            break;
+                        case MessageBoxResult.Yes:
+                            var zip = new ZipFile(@Address);
+                            // Deletes and recreates the working folder so the archive is unpacked into
+                            // an empty one; everything in it is lost.
+                            Directory.Delete(AppSettings.Default.WorkingDirectory, true);
+                            Directory.CreateDirectory(AppSettings.Default.WorkingDirectory);
+                            zip.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(zip_ExtractProgress);
+                            ExtractInto(zip, @AppSettings.Default.WorkingDirectory);
+                            this.Dispatcher.BeginInvoke(new Action(() => {
+                                textBlock2.Text = "Done";
+                            }));
 
-                        button1.Dispatcher.BeginInvoke(new Action(() =>
-                        {
-                            button1.IsEnabled = true;
-                        }));
-                        break;
+                            button1.Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                button1.IsEnabled = true;
+                            }));
+                            break;
+                    }
+                }
+                else
+                {
+                    var zip = new ZipFile(@Address);
+                    Directory.CreateDirectory(AppSettings.Default.WorkingDirectory);
+                    zip.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(zip_ExtractProgress);
+                    ExtractInto(zip, @AppSettings.Default.WorkingDirectory);
+                    this.Dispatcher.BeginInvoke(new Action(() => {
+                        textBlock2.Text = "Done";
+                    }));
+
+                    button1.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        button1.IsEnabled = true;
+                    }));
                 }
             }
-            else
+            catch (Exception ex)
             {
-                var zip = new ZipFile(@Address);
-                Directory.CreateDirectory(AppSettings.Default.WorkingDirectory);
-                zip.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(zip_ExtractProgress);
-                ExtractInto(zip, @AppSettings.Default.WorkingDirectory);
-                this.Dispatcher.BeginInvoke(new Action(() => {
-                    textBlock2.Text = "Done";
-                }));
-
-                button1.Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    button1.IsEnabled = true;
-                }));
+                // A failure, such as an archive that cannot be read, is reported; the button lets
+                // the user close the import.
+                MessageBox.Show(ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
+                button1.Dispatcher.BeginInvoke(new Action(() => { button1.IsEnabled = true; }));
             }
         }
 

@@ -64,6 +64,8 @@ namespace DroidManager.Tests
                 // Built-in presets: an edit replaces the key's values where the key is, and is saved.
                 File.WriteAllText(Path.Combine(folder, "Build.prop"), "a:1\nk:x\nk:y\nb:2\n");
                 next = Load(folder);
+                // KeyExists matches "K" by case; the edit is refused, not thrown, and changes nothing.
+                Assert.False(next.EditExisting("K", "w\n"));
                 Assert.True(next.EditExisting("k", "z\n"));
                 next.SaveValues();
                 BuildpropManager third = Load(folder);

@@ -91,9 +91,8 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 			{
 				MessageBox.Show(ex.Message);
 			}
-			// Returns before the lists are filled; callers reading keys right away may see empty
-			// lists.
-			ThreadPool.QueueUserWorkItem(CreateList, new List<StringReader>
+			// The lists are filled before this returns, so callers can read keys right away.
+			CreateList(new List<StringReader>
 					{
 						str,
 						str2
@@ -227,7 +226,8 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 						++index1;
 					}
 				}
-				// value carries over any pending text from the built-in loop.
+				// The custom keys start with no text left over from the built-in loop.
+				value = "";
 				for (int index2 = 0; index2 < lstNewKeys.Count; ++index2)
 				{
 					if (index2 != lstNewKeys.Count - 1)
@@ -338,6 +338,9 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 				if (flag == 0)
 				{
 					int index = lstKey.IndexOf(Key);
+					// KeyExists also matches the key in other case; only the key as given is edited.
+					if (index < 0)
+						return false;
 					while (stringReader.Peek() != -1)
 					{
 						if (index < lstKey.Count && lstKey[index] == Key)
@@ -357,6 +360,8 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 					return true;
 				}
 				int index1 = lstNewKeys.IndexOf(Key);
+				if (index1 < 0)
+					return false;
 				while (stringReader.Peek() != -1)
 				{
 					if (index1 == lstNewValues.Count || lstNewKeys[index1] != Key)

@@ -303,26 +303,28 @@ namespace DroidManager
             // launch delete process for selected items
             if (treeDirectoryMap.SelectedIndex != -1)
             {
-                // Every queued DeleteItem reads this shared field when it runs. A later click that
-                // changes CurrentAddress before they finish changes the paths they delete.
+                // Full paths are built here, before queuing, so a later change of CurrentAddress
+                // cannot change which paths are deleted.
                 this.CurrentAddress = this.blkCurrentAddress.Text;
                 // return selected items content
-
+                List<string> sort = new List<string>();
                 foreach (ListBoxItem lvi in treeDirectoryMap.SelectedItems)
                 {
-                    // One pool work item per selected entry. They can run at once and each
-                    // remounts the system RW and back RO on its own, so remounts overlap. No list
-                    // refresh follows.
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(DeleteItem), lvi.Tag.ToString());
-
+                    sort.Add(this.CurrentAddress + lvi.Tag.ToString());
                 }
+                // One pool work item deletes them one after another between a single RW and RO
+                // remount, so no delete meets a read-only system. No list refresh follows.
+                ThreadPool.QueueUserWorkItem(new WaitCallback(DeleteItem), sort);
             }
         }
 
         void DeleteItem(object obj)
         {
             adb.RemountSystemRW(); // remount system as R/W
-            adb.DeleteItem(this.CurrentAddress + obj.ToString());
+            foreach (string file in (List<string>)obj)
+            {
+                adb.DeleteItem(file);
+            }
             adb.RemountSystemRO(); // remount the system as R/O (read only)
             
         }
@@ -464,10 +466,10 @@ namespace DroidManager
 
             list.Add(resources);
 
-            // Flag 0 targets the selected item inside the current folder. With nothing selected,
-            // item is null and the catch leaves the list with one entry, so doPush's av[1] throws
-            // on the pool thread.
-            if (toDirFlag == 0) // copy to dir
+            // Flag 0 targets the selected folder inside the current folder. With nothing or a file
+            // selected, the files go to the current folder, which is then refreshed, instead of
+            // over the selected file.
+            if (toDirFlag == 0 && item != null && item.Tag.ToString().EndsWith("/")) // copy to dir
             {
                 try
                 {
@@ -485,7 +487,7 @@ namespace DroidManager
                 try
                 {
                     list.Add(CurrentAddress);
-                    list.Add(toDirFlag);
+                    list.Add(1);
                 }
                 catch (Exception ex)
                 {
@@ -645,7 +647,11 @@ namespace DroidManager
         /// </summary>
         private void Move(object obj)
         {
-            foreach (string file in clip.MoveItems)
+            // The entries are copied on the UI thread, where cuts add to MoveItems, so a cut made
+            // while this runs does not change the list being enumerated.
+            List<string> items = null;
+            this.Dispatcher.Invoke(new System.Action(() => { items = clip.MoveItems.ToList(); }));
+            foreach (string file in items)
             {
                 adb.MoveFile(file, obj.ToString());
             }
@@ -883,9 +889,8 @@ namespace DroidManager
         private void installSelectedFiles_Click(object sender, RoutedEventArgs e)
         {
             ListBoxItem selecteditem = lstLocalFiles.SelectedItem as ListBoxItem;
-            // Throws NullReferenceException with no selected item, since there is no null check
-            // here.
-            if (selecteditem.Tag.ToString().EndsWith(".apk"))
+            // With no selected item nothing is installed.
+            if (selecteditem != null && selecteditem.Tag.ToString().EndsWith(".apk"))
             {
                 FileInfo fi = new FileInfo(selecteditem.Tag.ToString());
                 List<string> lst = new List<string>();

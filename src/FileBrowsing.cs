@@ -49,13 +49,14 @@ namespace DroidManager
 
         void getLocalFiles(string Dir)
         {
+            // A folder that does not exist or cannot be listed shows as empty, not with the
+            // previous folder's entries.
+            lstDirs = new List<string>();
+            lstFiles = new List<string>();
             if (System.IO.Directory.Exists(Dir) == true)
             {
                 try
                 {
-                    // If listing fails, lstDirs and lstFiles keep the previous folder's contents,
-                    // and that old listing is shown for the new folder. They are also left
-                    // unchanged when the folder does not exist.
                     lstDirs = System.IO.Directory.EnumerateDirectories(Dir).ToList();
                     lstFiles = System.IO.Directory.EnumerateFiles(Dir).ToList();
                 }
@@ -79,8 +80,6 @@ namespace DroidManager
             {
             }
             getLocalFiles(Dir);
-            // AddItems dereferences lstDirs. Before the first successful listing it is null, and
-            // the exception is logged.
             AddItems(Dir);
         }
         private void AddItems(string directory)

@@ -168,6 +168,9 @@ namespace DroidManager
             this.tempString = txtManualPermission.Text = string.Format("{0}{1}{2}{3}",
                 FirstByte, OwnerPermissions, GroupPermissions, OtherPermissions);
             this.curretnPermissions = txtManualPermission.Text;
+            // The boxes are ticked by the calls queued above; their Checked handlers set isChanged,
+            // so it is cleared once they have run, and only the user's changes count.
+            this.Dispatcher.BeginInvoke(new Action(() => { isChanged = false; }));
             this.BeginStoryboard(this.Resources["DoneLoading"] as System.Windows.Media.Animation.Storyboard);
             // The white "Loading..." overlay covers the whole form until the permissions have been
             // shown.
@@ -510,14 +513,15 @@ namespace DroidManager
         #region OK and Cancel
         private void button3_Click(object sender, RoutedEventArgs e)
         {
-            // With no change recorded, OK simply closes without touching the device.
-            if (isChanged)
+            // With no box changed, no octal value typed and no new name, OK simply closes without
+            // touching the device.
+            if (isChanged || txtManualPermission.Text != tempString || txtTitle.Text != ItemName)
             {
                 Adb.RemountSystemRW();
-                // The permission step runs when all three class digits are non-zero or the octal
-                // text differs from its text on load. The & operators bind tighter than ||, so the
-                // three digit tests are grouped together.
-                if (OwneR != 0 & Group != 0 & Other != 0 || txtManualPermission.Text != tempString) //make sure they're okay first, they cant be zero.
+                // The permission step runs when a box was changed and all three class digits are
+                // non-zero, or when the octal text differs from its text on load. The & operators
+                // bind tighter than && and ||, so the three digit tests are grouped together.
+                if (isChanged && OwneR != 0 & Group != 0 & Other != 0 || txtManualPermission.Text != tempString) //make sure they're okay first, they cant be zero.
                     ChangePermissions();
 
                 // Permissions are applied before the rename, because they use the old path,

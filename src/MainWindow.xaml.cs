@@ -868,12 +868,13 @@ namespace DroidManager
 
         /// <summary>
         /// The same index is removed from both the move list and the list box, which keeps
-        /// clip.MoveItems in step with ListItemsToMove. With no selection the index is -1 and
-        /// RemoveAt throws.
+        /// clip.MoveItems in step with ListItemsToMove. With no selection nothing is removed.
         /// </summary>
         private void contextRemoveFromList_Click(object sender, RoutedEventArgs e)
         {
             int androidIndex = ListItemsToMove.SelectedIndex;
+            if (androidIndex == -1)
+                return;
             clip.MoveItems.RemoveAt(androidIndex);
             ListItemsToMove.Items.RemoveAt(androidIndex);
 

@@ -85,21 +85,11 @@ namespace DroidManager
                     try
                     {
                         FileInfo file = new FileInfo(value as string);
-                        string resource = file.DirectoryName;
-                        foreach (var x in Directory.EnumerateFiles(resource, "*.png", SearchOption.AllDirectories))
-                        {
-                            if (x.EndsWith(".png") == true)
-                            {
-                                uriFood = new Uri(x);
-                                FoodImg = new BitmapImage(uriFood);
-                                flag = true;
-                                break;
-                            }
-                        }
-                        if (flag != true)
-                        {
-                            adb = new AdbManager(false);
-                            adb.getAPKIcon(file.Name, file.DirectoryName, file.DirectoryName);
+                        // Only the "<app name> Icon" folder that getAPKIcon extracts this APK's
+                        // icon into is searched, not other pictures beside the APK.
+                        adb = new AdbManager(false);
+                        string resource = Path.Combine(file.DirectoryName, adb.getAppName(file.FullName) + " Icon");
+                        if (Directory.Exists(resource))
                             foreach (var x in Directory.EnumerateFiles(resource, "*.png", SearchOption.AllDirectories))
                             {
                                 if (x.EndsWith(".png") == true)
@@ -110,6 +100,21 @@ namespace DroidManager
                                     break;
                                 }
                             }
+                        if (flag != true)
+                        {
+                            adb = new AdbManager(false);
+                            adb.getAPKIcon(file.Name, file.DirectoryName, file.DirectoryName);
+                            if (Directory.Exists(resource))
+                                foreach (var x in Directory.EnumerateFiles(resource, "*.png", SearchOption.AllDirectories))
+                                {
+                                    if (x.EndsWith(".png") == true)
+                                    {
+                                        uriFood = new Uri(x);
+                                        FoodImg = new BitmapImage(uriFood);
+                                        flag = true;
+                                        break;
+                                    }
+                                }
 
                         }
                     }

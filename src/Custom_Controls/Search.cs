@@ -143,11 +143,12 @@ namespace DroidManager.Custom_Controls
         /// </summary>
         void pullFile(Object obj)
         {
+            Boolean auto = false;
             try
             {
-                Boolean auto = false;
                 // If the option to open the pull directory is on, it is turned off for this pull
-                // and restored afterwards, so only the file itself is opened.
+                // and restored afterwards, also when the pull fails, so only the file itself is
+                // opened.
                 if (AppSettings.Default.OpenPullDirectory)
                 {
                     AppSettings.Default.OpenPullDirectory = !AppSettings.Default.OpenPullDirectory;
@@ -169,6 +170,12 @@ namespace DroidManager.Custom_Controls
             catch (Exception ex)
             {
                 Core.LogWriter.WriteError(ex.Message, "Playing Pulled File From Search Result", "Stack Trace:", ex.StackTrace);
+                this.Dispatcher.BeginInvoke((Action)(() => { this.BeginStoryboard((Storyboard)Resources["loadPhoneFilesDone"]); }));
+                if (auto)
+                {
+                    AppSettings.Default.OpenPullDirectory = true;
+                    AppSettings.Default.Save();
+                }
             }
         }
     }

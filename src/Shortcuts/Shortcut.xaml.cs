@@ -46,9 +46,8 @@ namespace DroidManager.Shortcuts
 
         AdbManager adb;
         /// <summary>
-        /// Runs on a pool thread, so every UI change here goes through the Dispatcher. Navigation
-        /// starts only when the app had no adb instance yet; otherwise adb stays unset in this
-        /// window.
+        /// Runs on a pool thread, so every UI change here goes through the Dispatcher. The app's
+        /// adb instance is used, started here when the app had none yet.
         /// </summary>
         private void StartAdb(object obj)
         {
@@ -57,15 +56,11 @@ namespace DroidManager.Shortcuts
                 var app = Application.Current as App;
                 this.Dispatcher.BeginInvoke(new Action(() => { this.Title = Dir; }));
                 this.Dispatcher.BeginInvoke(new Action(() => { blkCurrentAddress.Text = Dir; }));
-                if (app.isAdbNull)
+                adb = app.isAdbNull ? app.StartAdb() : app.adb;
+                this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    adb = app.StartAdb();
-                    this.Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        this.DoNavigation();
-                    }));
-
-                }
+                    this.DoNavigation();
+                }));
             }
             catch (Exception ex)
             {
@@ -120,8 +115,8 @@ namespace DroidManager.Shortcuts
         }
         /// <summary>
         /// Double-clicking an entry appends its tag to Dir. Double-clicking ".." cuts Dir back to
-        /// its last "/", so "/sdcard/DCIM" becomes "/sdcard". Title, address bar and Dir are kept
-        /// equal.
+        /// its parent folder, keeping the trailing "/", so "/sdcard/DCIM/" becomes "/sdcard/" and
+        /// "/sdcard/" becomes "/" (which lists no ".."). Title, address bar and Dir are kept equal.
         /// </summary>
         private void treeDirectoryMap_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
@@ -131,9 +126,7 @@ namespace DroidManager.Shortcuts
 
             if (lstTag.Tag.ToString().Equals(".."))
             {
-                // LastIndexOf returns -1 when Dir has no "/", and Substring then throws.
-                string btnNewDir = Dir.Substring(0, Dir.LastIndexOf("/"));
-                btnNewDir = Dir.Substring(0, Dir.LastIndexOf("/"));
+                string btnNewDir = Dir.Substring(0, Dir.TrimEnd('/').LastIndexOf("/") + 1);
                 blkCurrentAddress.Text = this.Title = Dir = btnNewDir;
                 this.startNavigation(this.treeDirectoryMap, "", Dir);
             }

@@ -150,8 +150,8 @@ namespace DroidManager
                     }
                 }
                 // This runs after both the resume and the fresh-load paths, including when loading
-                // failed.
-                btnPauseBootanimation.IsEnabled = btnRestartBootanimation.IsEnabled = true;
+                // failed; Pause and Restart stop the timer, so they are enabled only when one exists.
+                btnPauseBootanimation.IsEnabled = btnRestartBootanimation.IsEnabled = dtViewBootAnim != null;
                 btnPlayBootanimation.IsEnabled = false;
             }
             catch (Exception ex)

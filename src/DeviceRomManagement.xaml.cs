@@ -543,6 +543,8 @@ namespace DroidManager
                 return;
             }
             txtBootAnimationDir.Text = files[0];
+            // The next Play loads the new archive instead of resuming a paused one.
+            isBootAnimPaused = false;
             blkBootAnimationStatus.Text = GlobalVariables.GetUIString("Content_ChangingBootAnimation");
             btnChangeBootanim.IsEnabled = btnPlayBootanimation.IsEnabled = true;
         }

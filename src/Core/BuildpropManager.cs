@@ -30,6 +30,7 @@ namespace DroidManager.Core
     private List<string> lstNewKeys;
     private List<string> lstNewValues;
     private int flag;
+    private readonly ManualResetEvent listsReady = new ManualResetEvent(true);
 
     public BuildpropManager()
     {
@@ -53,7 +54,8 @@ namespace DroidManager.Core
             }
           }
         }
-        // RefreshLists returns before the lists are filled, since parsing runs on a worker thread.
+        // RefreshLists returns before the lists are filled, since parsing runs on a worker thread;
+        // the members that read or change the lists wait until it has finished.
         this.RefreshLists();
       }
       catch (Exception ex)
@@ -66,11 +68,12 @@ namespace DroidManager.Core
     }
 
     /// <summary>
-    /// Replaces all four lists with new empty ones first, so readers see empty lists, not stale
-    /// ones, until CreateList has refilled them.
+    /// Replaces all four lists with new empty ones first; readers wait on listsReady until
+    /// CreateList has refilled them.
     /// </summary>
     public void RefreshLists()
     {
+      this.listsReady.Reset();
       this.lstNewKeys = new List<string>();
       this.lstNewValues = new List<string>();
       this.lstValue = new List<string>();
@@ -155,6 +158,7 @@ namespace DroidManager.Core
           ex.StackTrace
         });
       }
+      this.listsReady.Set();
     }
 
     /// <summary>
@@ -164,6 +168,7 @@ namespace DroidManager.Core
     public string getSpecificValue(string Key)
     {
       string str = "";
+      this.listsReady.WaitOne();
       if (this.lstKey.Contains(Key))
       {
         for (int index = 0; index < this.lstKey.Count; ++index)
@@ -199,6 +204,7 @@ namespace DroidManager.Core
       try
       {
         ListBox l = (ListBox) obj;
+        this.listsReady.WaitOne();
         int index1 = 0;
         string value = "";
         string key = "";
@@ -255,8 +261,8 @@ namespace DroidManager.Core
             ++index1;
           }
         }
-        // value is not reset between the two loops, so any pending text from the built-in list
-        // carries into the first user item.
+        // Pending text from the built-in list must not carry into the first user item.
+        value = "";
         for (int index2 = 0; index2 < this.lstNewKeys.Count; ++index2)
         {
           if (index2 != this.lstNewKeys.Count - 1)
@@ -319,6 +325,7 @@ namespace DroidManager.Core
     {
       try
       {
+        this.listsReady.WaitOne();
         StringReader stringReader = new StringReader(value);
         string str = "";
         while ((int) stringReader.Peek() != -1)
@@ -347,6 +354,7 @@ namespace DroidManager.Core
     /// </summary>
     public bool KeyExists(string value)
     {
+      this.listsReady.WaitOne();
       if (this.lstKey.Contains(value.ToLower()) || this.lstKey.Contains(value.ToUpper()) || this.lstKey.Contains(value))
       {
         this.flag = 0;
@@ -418,6 +426,7 @@ namespace DroidManager.Core
     /// </summary>
     public void DeleteKey(string Key)
     {
+      this.listsReady.WaitOne();
       if (this.lstKey.Contains(Key))
       {
         for (int index = 0; index < this.lstKey.Count; ++index)

@@ -59,8 +59,11 @@ namespace DroidManager
 
                 ASCIIEncoding stcInfo = new ASCIIEncoding();
                 byte[] ByteName = new byte[1024];
-                // First 1024 Bytes Consists Of File Information Like File Name And Size
-                socket.Receive(ByteName);
+                // First 1024 Bytes Consists Of File Information Like File Name And Size; They May Arrive In Parts
+                for (int got = 0, part = 1; got < 1024 && part > 0; got += part)
+                {
+                    part = socket.Receive(ByteName, got, 1024 - got, SocketFlags.None);
+                }
                 String stop = ";";
                 string FileNameExtract = "";
                 int posOfStop = 0;
@@ -147,7 +150,15 @@ namespace DroidManager
                
                     received.Close();
                 
-                printStatus("File Successfully Received and Saved To Hard Disk");
+                // A Client That Disconnected Early Or A Socket Error Leaves The File Short Of Its Size
+                if (sent == size)
+                {
+                    printStatus("File Successfully Received and Saved To Hard Disk");
+                }
+                else
+                {
+                    printStatus("File Incomplete: Received " + Progress(sent) + " Of " + TotalFileSize(size));
+                }
             }
             catch (Exception ex)
             {

@@ -50,9 +50,10 @@ namespace DroidManager
         }
         void getLocalFiles(string Dir)
         {
-            // On a missing folder or an enumeration error lstFiles and lstDirs keep their previous
-            // values, so the last listing is shown again or, before any listing, AddItems fails on
-            // null and adds nothing.
+            // On a missing folder or an enumeration error the lists stay empty, so no entry of the
+            // folder listed before is shown under this one.
+            lstFiles = new List<string>();
+            lstDirs = new List<string>();
             if (Directory.Exists(Dir))
             {
                 try

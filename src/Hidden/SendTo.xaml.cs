@@ -72,6 +72,7 @@ namespace DroidManager.Hidden
             catch (Exception ex)
             {
                 LogWriter.WriteError(ex.Message, "Waiting", ex.StackTrace);
+                System.Threading.ThreadPool.QueueUserWorkItem(Sleep);
             }
         }
 
@@ -121,6 +122,7 @@ namespace DroidManager.Hidden
             catch (Exception ex)
             {
                 LogWriter.WriteError(ex.Message, "First send to", ex.StackTrace);
+                System.Threading.ThreadPool.QueueUserWorkItem(Sleep);
             }
         }
 
@@ -152,6 +154,7 @@ namespace DroidManager.Hidden
             catch (Exception ex)
             {
                 LogWriter.WriteError(ex.Message, "Sending Files To Phone via Send To Menu Item", "Stack Trace: ", ex.StackTrace);
+                System.Threading.ThreadPool.QueueUserWorkItem(Sleep);
             }
         }
 

@@ -194,7 +194,7 @@ namespace DroidManager.SendUSB
         public void setPermissions(String Permission, String File) 
         {
             RemountSystem(0);
-            AdbCommand adbCommand = Adb.FormAdbCommand(DestinationDev, String.Format("shell su -c \"chmod {0} {1}\"", Permission, File));
+            AdbCommand adbCommand = Adb.FormAdbCommand(DestinationDev, String.Format("shell su -c \"chmod {0} '{1}'\"", Permission, File));
             Adb.ExecuteAdbCommandNoReturn(adbCommand);
             RemountSystem(1);
         }
@@ -290,11 +290,11 @@ namespace DroidManager.SendUSB
             AdbCommand adbCommand;
             if (isDir)
             {
-                adbCommand = Adb.FormAdbCommand(SourceDev, String.Format("shell ls -ld {0}", ObjectToGetPermission));
+                adbCommand = Adb.FormAdbCommand(SourceDev, String.Format("shell ls -ld '{0}'", ObjectToGetPermission));
             }
             else
             {
-                adbCommand = Adb.FormAdbCommand(SourceDev, String.Format("shell ls -l {0}", ObjectToGetPermission));
+                adbCommand = Adb.FormAdbCommand(SourceDev, String.Format("shell ls -l '{0}'", ObjectToGetPermission));
             }
             String permission = Adb.ExecuteAdbCommand(adbCommand, false);
             int User = 0;

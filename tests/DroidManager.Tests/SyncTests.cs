@@ -43,6 +43,7 @@ namespace DroidManager.Tests
                 File.WriteAllText(Fs(one, "mnt/sdcard/keep.txt"), "new");
                 File.WriteAllText(Fs(two, "mnt/sdcard/keep.txt"), "old");
                 File.WriteAllText(Fs(one, "system/etc/init.d/00-banner"), "#!/system/bin/sh\n");
+                File.WriteAllText(Fs(one, "system/etc/init.d/10 tweaks"), "#!/system/bin/sh\n");
 
                 SendManager send = new SendManager(one, AndroidController.Instance);
                 send.setDestinationDev(two);
@@ -52,6 +53,7 @@ namespace DroidManager.Tests
                 Assert.Equal("la la", File.ReadAllText(Fs(two, "mnt/sdcard/Music/a song.txt")));
                 Assert.Equal("old", File.ReadAllText(Fs(two, "mnt/sdcard/keep.txt")));
                 Assert.Equal("755", PhoneStandIn.Run("stat", "-c %a \"" + Fs(two, "system/etc/init.d/00-banner") + "\"").Trim());
+                Assert.Equal("755", PhoneStandIn.Run("stat", "-c %a \"" + Fs(two, "system/etc/init.d/10 tweaks") + "\"").Trim());
                 Assert.Contains("/system ext4 ro", File.ReadAllText(Fs(two, "proc/mounts")));
                 Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(phones.Root, "my pc", "TempFiles")));
 
@@ -62,6 +64,16 @@ namespace DroidManager.Tests
             {
                 AppSettings.Default.PullDirectory = old;
             }
+        }
+
+        [Fact]
+        public void PermissionsAreReadForAFileWithASpaceInItsName()
+        {
+            SendManager send = new SendManager(PhoneStandIn.Serial, AndroidController.Instance);
+            File.WriteAllText(Fs(PhoneStandIn.Serial, "mnt/sdcard/a note.txt"), "x");
+            PhoneStandIn.Run("chmod", "640 \"" + Fs(PhoneStandIn.Serial, "mnt/sdcard/a note.txt") + "\"");
+
+            Assert.Equal(new List<int> { 6, 4, 0 }, send.getPermissions("/sdcard/a note.txt", false));
         }
     }
 }

@@ -30,7 +30,7 @@ namespace DroidManager
                     string currentAddress = currentAdd.DirectoryName;
                     var newName = currentAdd.Name;
                     string NewTitle = Path.GetFileNameWithoutExtension(newName);
-                    // A file that can't be read (listed under its own name) or renamed is tracked
+                    // A file that can't be read or renamed is tracked, listed under its own name,
                     // and the loop continues with the next file.
                     try
                     {
@@ -40,6 +40,7 @@ namespace DroidManager
                     catch (Exception exp)
                     {
                         monitor.TrackException(exp);
+                        NewTitle = Path.GetFileNameWithoutExtension(newName);
                     }
                     this.Dispatcher.BeginInvoke(
                         new Action(() =>

@@ -50,7 +50,10 @@ namespace DroidManager
                 {
                     // Only the first selected item has to end in ".ko" for this branch; any other
                     // selected entries are collected and reported as skipped rather than
-                    // installed.
+                    // installed. isInitDone is cleared before the overlay is queued, so a worker
+                    // that starts late still sees it set when the installs are done.
+                    AppSettings.Default.isInitDone = false;
+                    AppSettings.Default.Save();
                     ThreadPool.QueueUserWorkItem(new WaitCallback(ShowCustomMessage), GlobalVariables.GetUIString("Content_InstallingModule"));
                     List<string> files = new List<string>();
                     foreach (ListBoxItem itm2 in this.treeDirectoryMap.SelectedItems)
@@ -68,6 +71,13 @@ namespace DroidManager
                             files.Add(adb.FinalString(new string[] { this.blkCurrentAddress.Text, itm2.Tag.ToString() }));
                         }
                     }
+                    // Setting isInitDone releases the wait loop in ShowCustomMessage, which was
+                    // queued above. Because installs run synchronously on the UI thread, the
+                    // overlay is only dismissed after every module has been handled. It is set
+                    // before the list of skipped entries is queued, whose worker clears it again
+                    // until that list is closed.
+                    AppSettings.Default.isInitDone = true;
+                    AppSettings.Default.Save();
                     if (files.Count > 0)
                     {
 
@@ -76,12 +86,6 @@ namespace DroidManager
                         obj.Add(files);
                         ThreadPool.QueueUserWorkItem(new WaitCallback(ShowListofItems), obj);
                     }
-
-                    // Setting isInitDone releases the wait loop in ShowCustomMessage, which was
-                    // queued above. Because installs run synchronously on the UI thread, the
-                    // overlay is only dismissed after every module has been handled.
-                    AppSettings.Default.isInitDone = true;
-                    AppSettings.Default.Save();
 
 
                 }
@@ -102,6 +106,8 @@ namespace DroidManager
             List<string> moduleLists = dlg.FileNames.ToList<string>();
             if (moduleLists.Count > 0)
             {
+                AppSettings.Default.isInitDone = false;
+                AppSettings.Default.Save();
                 ThreadPool.QueueUserWorkItem(new WaitCallback(ShowCustomMessage), GlobalVariables.GetUIString("Content_InstallingModule"));
                 foreach (string io in moduleLists)
                 {
@@ -169,8 +175,6 @@ namespace DroidManager
 
         public void ShowCustomMessage(object obj)
         {
-            AppSettings.Default.isInitDone = false;
-            AppSettings.Default.Save();
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
                 this.BeginStoryboard((Storyboard)(this.Resources["ShowMessage"]));
@@ -180,9 +184,9 @@ namespace DroidManager
                 _ShowCustomMessage(obj.ToString());
             }));
 
-            // Blocks this pool thread until isInitDone becomes true again; the caller sets it
-            // right after queuing this method, so the overlay may be hidden again almost at once,
-            // as soon as the poll next wakes.
+            // Blocks this pool thread until isInitDone becomes true again; the caller clears it
+            // before queuing this method and sets it once its work is done, so the overlay may be
+            // hidden again almost at once, as soon as the poll next wakes.
             while (!AppSettings.Default.isInitDone)
             {
                 Thread.Sleep(500);

@@ -48,7 +48,7 @@ namespace DroidManager
             {
                 blkProgress.Text = GlobalVariables.GetUIString("Label_UnInstalling") + " " + AppName;
             }, DispatcherPriority.Background);
-            // ExecuteAll splits stdout on '\r', so element 0 holds the first line of pm output. An
+            // ExecuteAll splits stdout into lines, so element 0 holds the first line of pm output. An
             // empty reply gives one empty element, and neither branch matches.
             string[] toUninstall = ExecuteAll("pm uninstall " + AppName);
             if (toUninstall[0].Contains("Failure [DELETE_FAILED_INTERNAL_ERROR]"))
@@ -60,7 +60,7 @@ namespace DroidManager
                 // Remove(0, 8) drops the first eight characters of AppName, which is the length of
                 // a "package:" prefix. A name shorter than eight characters throws
                 // ArgumentOutOfRangeException. "uninstall -k" keeps the app's data and cache.
-                ExecuteADB("uninstall -k " + AppName.Remove(0, 8));
+                ExecuteADB(GlobalVariables.DeviceID + "uninstall -k " + AppName.Remove(0, 8));
                 _remStatus = "Done";
             }
             else if (toUninstall[0].Contains("Success"))
@@ -70,7 +70,8 @@ namespace DroidManager
         }
         /// <summary>
         /// Same steps as RemAll, with the device prefix and "shell" written into the argument here.
-        /// After the internal-error branch the method calls itself again with no depth limit.
+        /// After the internal-error branch the method calls itself again only when "uninstall -k"
+        /// removed updates.
         /// </summary>
         internal void RemoveApp(string AppName)
         {
@@ -87,11 +88,12 @@ namespace DroidManager
                 {
                     blkProgress.Text = GlobalVariables.GetUIString("Content_RemovingUpdates") + " " + AppName;
                 }, DispatcherPriority.Background);
-                ExecuteADB(GlobalVariables.DeviceID+"uninstall -k " + AppName.Remove(0, 8));
+                string[] removedUpdates = ExecuteADB(GlobalVariables.DeviceID+"uninstall -k " + AppName.Remove(0, 8));
                 _remStatus = "Done";
-                // The retry repeats as long as pm keeps returning the internal-error line. It ends
-                // only on success or on some other output.
-                RemoveApp(AppName);
+                // The retry runs only after "uninstall -k" reported Success, so it ends once no
+                // updates are left to remove, even when pm keeps returning the internal-error line.
+                if (removedUpdates[0].Contains("Success"))
+                    RemoveApp(AppName);
             }
             else if (toUninstall[0].Contains("Success"))
             {
@@ -230,11 +232,12 @@ namespace DroidManager
                         isGoogle = true;
                     else
                         isGoogle = false;
-                    // Items are read and cleared here without the dispatcher, although every add
-                    // below uses it. Called from a worker thread, this throws, and the catch only
-                    // logs it.
-                    if (lstDeviceApps.Items.Count > 0)
-                        lstDeviceApps.Items.Clear();
+                    // Items are read and cleared through the dispatcher, as every add below is.
+                    lstDeviceApps.Dispatcher.Invoke((Action)(() =>
+                    {
+                        if (lstDeviceApps.Items.Count > 0)
+                            lstDeviceApps.Items.Clear();
+                    }), DispatcherPriority.Background);
                     foreach (string item in Results)
                     {
                         if (!string.IsNullOrEmpty(item))
@@ -247,17 +250,16 @@ namespace DroidManager
                             {
                                 lstDeviceApps.Dispatcher.Invoke((Action)delegate()
                                 {
-                                    // The Tag for /data/app and /data/app-private entries adds the
-                                    // folder again in front of the name that was already stripped.
-                                    // System and other entries keep only the stripped text.
-                                    lstDeviceApps.Items.Add(new ListBoxItem() { Tag = "/data/app/" + AppName, Content = AppName });
+                                    // The stripped text already starts with the folder, so it is the
+                                    // Tag as it is, as for every other entry.
+                                    lstDeviceApps.Items.Add(new ListBoxItem() { Tag = AppName, Content = AppName });
                                 }, DispatcherPriority.Background);
                             }
                             else if (item.ToLower().Contains("package:/data/app-private/"))
                             {
                                 lstDeviceApps.Dispatcher.Invoke((Action)delegate()
                                 {
-                                    lstDeviceApps.Items.Add(new ListBoxItem() { Tag = "/data/app-private/" + AppName, Content = AppName });
+                                    lstDeviceApps.Items.Add(new ListBoxItem() { Tag = AppName, Content = AppName });
                                 }, DispatcherPriority.Background);
                             }
                             else if (item.ToLower().Contains("package:/system/app/"))
@@ -406,14 +408,14 @@ namespace DroidManager
             ExecutableProcess.StartInfo.WorkingDirectory = Path.GetDirectoryName(ADB.adbPath);
             if (GlobalVariables.IsJustWindows) ExecutableProcess.StartInfo.EnvironmentVariables["PATH"] += ";" + Path.GetDirectoryName(ADB.adbPath);
             ExecutableProcess.Start();
-            // Busy-waits on a full core until adb exits. Both pipes are read only afterwards, so
-            // output larger than the pipe buffer keeps the process from ever exiting.
+            // Stdout is read to its end before the wait, so output larger than the pipe buffer
+            // can't keep adb from exiting. The wait then busy-waits on a full core until it exits.
+            string result2 = ExecutableProcess.StandardOutput.ReadToEnd();
             while (!ExecutableProcess.HasExited)
             {
             }
 
             string result1 = ExecutableProcess.StandardError.ReadToEnd();
-            string result2 = ExecutableProcess.StandardOutput.ReadToEnd();
             ExecutableProcess.Dispose();
             return result1 + result2;
         }
@@ -472,13 +474,13 @@ namespace DroidManager
         internal void InstallAPK(object sender)
         {
             List<string> ProcessFailed = new List<string>();
-            // SelectedItems.Count is read off the dispatcher, and the removal below shrinks
-            // SelectedItems while i keeps rising. After a success, the next selected item is
-            // skipped.
-            for (int i = 0; i < lstBoxAvailableAPKs.SelectedItems.Count; i++)
+            // The selection is copied through the dispatcher before the loop, because each
+            // installed item is removed from the list below, which shrinks SelectedItems.
+            List<ListBoxItem> selected = (List<ListBoxItem>)lstBoxAvailableAPKs.Dispatcher.Invoke((Func<List<ListBoxItem>>)(() => lstBoxAvailableAPKs.SelectedItems.Cast<ListBoxItem>().ToList()));
+            for (int i = 0; i < selected.Count; i++)
             {
                 
-                string currentItem = ((ListBoxItem)lstBoxAvailableAPKs.Dispatcher.Invoke((Func<ListBoxItem>)(() => ((ListBoxItem)lstBoxAvailableAPKs.SelectedItems[i])))).Tag.ToString();
+                string currentItem = selected[i].Tag.ToString();
                 blkProgress.Dispatcher.Invoke((Action)delegate()
                 {
                     // The label shows i, which is 0-based, against APKsToInstall.Count, and not
@@ -494,7 +496,7 @@ namespace DroidManager
                 {
                     lstBoxAvailableAPKs.Dispatcher.Invoke((Action)delegate()
                     {
-                        lstBoxAvailableAPKs.Items.Remove(((ListBoxItem)lstBoxAvailableAPKs.SelectedItems[i]));
+                        lstBoxAvailableAPKs.Items.Remove(selected[i]);
                     }, DispatcherPriority.Background);
                 }
             }
@@ -510,9 +512,7 @@ namespace DroidManager
             {
                 blkStatus.Text = GlobalVariables.GetUIString("Content_Ready");
             }, DispatcherPriority.Background);
-            // This is set without the dispatcher, so it throws if InstallAPK runs on a worker
-            // thread.
-            PresetAPPSToDelete.IsEnabled = true;
+            PresetAPPSToDelete.Dispatcher.Invoke((Action)(() => PresetAPPSToDelete.IsEnabled = true));
         }
         int APKsToDeleteCounter = 0;
         /// <summary>
@@ -566,8 +566,8 @@ namespace DroidManager
             }
         }
         /// <summary>
-        /// Runs adb with args exactly as given, with no device prefix added. It waits for exit
-        /// before reading stdout, so large output can block, and stderr is never read. It sets
+        /// Runs adb with args exactly as given, with no device prefix added. It reads stdout before
+        /// waiting for exit, so large output can't block, and stderr is never read. It sets
         /// FileDone to true whatever the result.
         /// </summary>
         public string ExecutePush(string args)
@@ -584,13 +584,14 @@ namespace DroidManager
             ExecutableProcess.StartInfo.WorkingDirectory = Path.GetDirectoryName(ADB.adbPath);
             if (GlobalVariables.IsJustWindows) ExecutableProcess.StartInfo.EnvironmentVariables["PATH"] += ";" + Path.GetDirectoryName(ADB.adbPath);
             ExecutableProcess.Start();
+            result[0] = ExecutableProcess.StandardOutput.ReadToEnd();
             ExecutableProcess.WaitForExit();
             FileDone = true;
-            return ExecutableProcess.StandardOutput.ReadToEnd();
+            return result[0];
         }
         /// <summary>
         /// Returns { stdout, stderr } from adb. args must carry any device selector itself. It
-        /// waits before reading, as ExecutePush does.
+        /// reads stdout before waiting, as ExecutePush does.
         /// </summary>
         public string[] ExecuteADB(string args)
         {
@@ -606,9 +607,9 @@ namespace DroidManager
             ExecutableProcess.StartInfo.WorkingDirectory = Path.GetDirectoryName(ADB.adbPath);
             if (GlobalVariables.IsJustWindows) ExecutableProcess.StartInfo.EnvironmentVariables["PATH"] += ";" + Path.GetDirectoryName(ADB.adbPath);
             ExecutableProcess.Start();
+            result[0] = ExecutableProcess.StandardOutput.ReadToEnd();
             ExecutableProcess.WaitForExit();
             result[1] = ExecutableProcess.StandardError.ReadToEnd();
-            result[0] = ExecutableProcess.StandardOutput.ReadToEnd();
             return result;
         }
 
@@ -646,8 +647,8 @@ namespace DroidManager
         }
 
         /// <summary>
-        /// Prefixes the device selector and "shell" to args. It returns stdout split on '\r' only,
-        /// so '\n' stays at the start of each later element, and stderr is dropped.
+        /// Prefixes the device selector and "shell" to args. It returns stdout split on '\r' and
+        /// '\n', so each line is one element (a line end gives empty ones), and stderr is dropped.
         /// </summary>
         public string[] ExecuteAll(string args)
         {
@@ -663,10 +664,10 @@ namespace DroidManager
             ExecutableProcess.StartInfo.WorkingDirectory = Path.GetDirectoryName(ADB.adbPath);
             if (GlobalVariables.IsJustWindows) ExecutableProcess.StartInfo.EnvironmentVariables["PATH"] += ";" + Path.GetDirectoryName(ADB.adbPath);
             ExecutableProcess.Start();
+            result[0] = ExecutableProcess.StandardOutput.ReadToEnd();
             ExecutableProcess.WaitForExit();
             result[1] = ExecutableProcess.StandardError.ReadToEnd();
-            result[0] = ExecutableProcess.StandardOutput.ReadToEnd();
-            return result[0].Split('\r');
+            return result[0].Split('\r', '\n');
         }
 
     }

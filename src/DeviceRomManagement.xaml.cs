@@ -61,12 +61,12 @@ namespace DroidManager
                     {
                         AppName = appItem;
                     }
-                    // Invoke waits up to 10 ms at Render priority, so items are added one by one
-                    // and the list repaints as they arrive.
+                    // Invoke waits at Render priority until the item is added, so items are added
+                    // one by one and the list repaints as they arrive.
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         lstDeviceApps.Items.Add(new ListBoxItem() { Tag = "/system/app/" + AppName, Content = AppName });
-                    }), TimeSpan.FromMilliseconds(10), System.Windows.Threading.DispatcherPriority.Render);
+                    }), System.Windows.Threading.DispatcherPriority.Render);
                 }
             }
             if (AppSettings.Default.EnableAnimation)
@@ -118,7 +118,7 @@ namespace DroidManager
                         // The Tag keeps the device path used later for pulling or deleting. The
                         // Content is only the display name.
                         lstDeviceApps.Items.Add(new ListBoxItem() { Tag = Core.Classes.Tags_and_Vars.Constants.UserAppsLocation + AppName, Content = AppName });
-                    }), TimeSpan.FromMilliseconds(10), System.Windows.Threading.DispatcherPriority.Render);
+                    }), System.Windows.Threading.DispatcherPriority.Render);
                     itemsCount += 1;
                 }
             }
@@ -137,7 +137,7 @@ namespace DroidManager
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         lstDeviceApps.Items.Add(new ListBoxItem() { Tag = Constants.UserAppsLocationPriv + AppName, Content = AppName });
-                    }), TimeSpan.FromMilliseconds(10), System.Windows.Threading.DispatcherPriority.Render);
+                    }), System.Windows.Threading.DispatcherPriority.Render);
                     itemsCount += 1;
                 }
             }
@@ -162,7 +162,7 @@ namespace DroidManager
                     {
                         // White text marks apps that live on the SD card.
                         lstDeviceApps.Items.Add(new ListBoxItem() { Tag = Constants.AppOnSDCard + AppName, Content = AppName, Foreground = System.Windows.Media.Brushes.White });
-                    }), TimeSpan.FromMilliseconds(10), System.Windows.Threading.DispatcherPriority.Render);
+                    }), System.Windows.Threading.DispatcherPriority.Render);
                     itemsCount += 1;
                 }
             }
@@ -172,8 +172,9 @@ namespace DroidManager
                 {
                     if (appItem.EndsWith(".apk") || appItem.EndsWith("/"))
                     {
-                        AppName = appItem.Substring(0, appItem.LastIndexOf("/"));
-                        AppName = AppName.Replace("/preload/symlink/system/", "");
+                        // getDirectoryMap gives bare names, folders ending in "/", as for
+                        // /system/app: "Foo/" turns into "Foo.apk" and "Foo.apk" stays.
+                        AppName = appItem.Replace("/preload/symlink/system/", "");
                         if (AppName.EndsWith("/"))
                         {
                             AppName = AppName.Substring(0, AppName.LastIndexOf("/")) + ".apk";
@@ -187,7 +188,7 @@ namespace DroidManager
                             // Lime text marks preloaded system apps reached through the symlink
                             // folder.
                             lstDeviceApps.Items.Add(new ListBoxItem() { Tag = Constants.SystemAppsLocation + AppName, Content = AppName, Foreground = System.Windows.Media.Brushes.Lime });
-                        }), TimeSpan.FromMilliseconds(10), System.Windows.Threading.DispatcherPriority.Render);
+                        }), System.Windows.Threading.DispatcherPriority.Render);
                         itemsCount += 1;
                     }
                 }

@@ -342,8 +342,8 @@ namespace DroidManager
                     contDeleteApp.IsEnabled = contMakeAs.IsEnabled = false;
             }
             // Runs after the selection check, so for flag -1 these entries stay disabled even when
-            // an item is selected. For 0 and 1 the Uninstall and Delete entries are set whatever
-            // the selection is, and only Send and MakeAs keep the result of the selection check.
+            // an item is selected. For 0 and 1 the entry the list can't use is turned off, and the
+            // other entries keep the result of the selection check.
             switch (flag) {
                 
                 case -1: contSendWifi2.IsEnabled = contUninstallApp.IsEnabled =
@@ -352,13 +352,13 @@ namespace DroidManager
                 // turn them into system apps.
                 case 0: contMakeAs.Header = GlobalVariables.GetUIString("Header_MakeAsSystemApp");
                     contDeleteApp.IsEnabled = false;
-                    contUninstallApp.IsEnabled = true;
+                    contUninstallApp.IsEnabled = lstDeviceApps.SelectedIndex != -1;
                     break;
                 // System apps can be deleted but not uninstalled, and the MakeAs entry offers to
                 // turn them into user apps.
                 case 1: contMakeAs.Header = GlobalVariables.GetUIString("Header_MakeAsUserApp");
                     contUninstallApp.IsEnabled = false;
-                    contDeleteApp.IsEnabled = true;
+                    contDeleteApp.IsEnabled = lstDeviceApps.SelectedIndex != -1;
                     break;
             }
 

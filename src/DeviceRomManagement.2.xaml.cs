@@ -896,6 +896,10 @@ namespace DroidManager
 
         private void TabItem_GotFocus_3(object sender, RoutedEventArgs e)
         {
+            // While a load is still running no other one starts, so the field keeps naming the
+            // running thread until it ends.
+            if (DeviceInfoThread != null && DeviceInfoThread.IsAlive)
+                return;
             DeviceInfoThread = new Thread(() =>
             {
                 List<string> LatestInfo = adb.getDeviceInformation();

@@ -345,10 +345,11 @@ namespace DroidManager
             if (AL.FileName == null || AL.FileName.Trim().Length == 0)
                 return false;
             string EditedFileName;
-            // "signed" is searched anywhere in the full path, folder names included, and the match
-            // is case-sensitive. A match at index 0 falls through to the ".zip" branch.
-            int index = AL.FileName.IndexOf("signed");
-            if (index > 0)
+            // "signed" is searched in the file name only (its last match in the path, past the last
+            // backslash), and the match is case-sensitive. A match at the start of the name falls
+            // through to the ".zip" branch.
+            int index = AL.FileName.LastIndexOf("signed");
+            if (index > AL.FileName.LastIndexOf("\\") + 1)
             {
                 Ionic.Zip.ZipFile signedZip = new Ionic.Zip.ZipFile(AL.FileName);
                 // A file whose name contains "signed" is refused only if it already holds the
@@ -361,29 +362,23 @@ namespace DroidManager
                 }
                 else
                 {
-                    // The text is cut one character before "signed", then trimmed back to the last
-                    // backslash, which leaves only the folder. For example, C:\r\a_signed.zip
-                    // gives C:\r\, and the output is C:\r\signed.zip.
+                    // The text is cut one character before "signed", which leaves the folder and
+                    // the base name. For example, C:\r\a_signed.zip gives C:\r\a, and the output
+                    // is C:\r\asigned.zip.
                     EditedFileName = AL.FileName.Remove(index - 1);
-                    index = EditedFileName.LastIndexOf("\\");
-                    EditedFileName = EditedFileName.Remove(index + 1);
                 }
             }
             else
             {
-                // IndexOf(".zip") is case-sensitive. A file ending in ".ZIP" returns -1, and
-                // Remove(-1) throws.
-                index = AL.FileName.IndexOf(".zip");
+                // The extension is found in any case (".zip" or ".ZIP"). The cut keeps the folder
+                // and the base name. For example, C:\r\a.zip gives C:\r\a, and the output is
+                // C:\r\asigned.zip.
+                index = AL.FileName.LastIndexOf(".zip", StringComparison.OrdinalIgnoreCase);
                 EditedFileName = AL.FileName.Remove(index);
-                index = EditedFileName.LastIndexOf("\\");
-                // The cut keeps only the folder, ending in a backslash. For example, C:\r\a.zip
-                // gives C:\r\, so every signed file in one folder is written to the same
-                // signed.zip.
-                EditedFileName = EditedFileName.Remove(index + 1);
             }
               
             Process.Start("java", "-Xmx1024m -jar" + " \"" + GlobalVariables.Dir0 + "\\Tools\\signer.jar\" " +
-                    "\"" + AL.FileName + "\"" + " \"" + EditedFileName + "\"" + "signed" + ".zip");
+                    "\"" + AL.FileName + "\"" + " \"" + EditedFileName + "signed" + ".zip" + "\"");
             // True means the signer was started, not that it succeeded. Its exit code is not
             // checked.
             status = true;

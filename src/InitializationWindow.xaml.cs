@@ -655,6 +655,10 @@ namespace DroidManager
                                 }));
 
                                     adb.SelectedDevice = 0;
+                                    // The new phone and the present count are tracked from now on,
+                                    // so the next pass does not take the same drop for a new one.
+                                    this.CurrentDeviceSerial = adb.AndroidDevice().SerialNumber;
+                                    deviceCount = adb.getCount();
                                     adb.AdbRoot();
                                     break;
                                 case MessageBoxResult.Yes:
@@ -674,6 +678,7 @@ namespace DroidManager
                                     }));
 
                                     adb.SelectedDevice = 0;
+                                    this.CurrentDeviceSerial = adb.AndroidDevice().SerialNumber;
                                     adb.AdbRoot();
                                     break;
                                 default:

@@ -13,7 +13,7 @@ namespace DroidManager.Custom_Controls
     /// </summary>
     public partial class CustomCommands
     {
-        private List<string> lastCommand;
+        private List<string> lastCommand = new List<string>();
         Process adbProc;
         int i;
 
@@ -124,13 +124,14 @@ namespace DroidManager.Custom_Controls
         /// </summary>
         private string CheckCommand(string Command)
         {
-            var re = new Regex("adb");
+            var re = new Regex(@"^\s*adb(?=\s|$)");
             var mc = re.Match(Command);
             if (mc.Success)
             {
-                // Removes every "adb", even inside other words, because the adb path is added
-                // again when the command is sent. For example, "adb devices" becomes " devices".
-                Command = Command.Replace("adb","");
+                // Removes a leading "adb" word only, because the adb path is added again when the
+                // command is sent. For example, "adb devices" becomes " devices", while
+                // "push C:\adb\a.txt /sdcard/" is kept as typed.
+                Command = re.Replace(Command, "");
             }
             // Drops one leading whitespace character, the space left after "adb" is removed. If
             // the text was only "adb", it is now empty and this line throws.
@@ -139,8 +140,8 @@ namespace DroidManager.Custom_Controls
                 Command = Command.Substring(1);
             }
             // When the Shell Command box is checked, "shell" is put in front unless the text
-            // already contains "shell" anywhere.
-            if (chkIsShellCommand.IsChecked.Value && !Command.Contains("shell"))
+            // already contains "shell" as a word of its own.
+            if (chkIsShellCommand.IsChecked.Value && !Regex.IsMatch(Command, @"(^|\s)shell(\s|$)"))
                 Command = string.Join(" ", "shell", Command);
             if (Command.ToLower().Equals("exit"))
             {
@@ -274,7 +275,7 @@ namespace DroidManager.Custom_Controls
 
         /// <summary>
         /// Writes the last command and the output lines collected for it. If no command has run,
-        /// lastCommand is null and the foreach throws.
+        /// the placeholder and the lines read so far are written.
         /// </summary>
         private void ExportCommands_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
         {

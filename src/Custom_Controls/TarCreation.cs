@@ -62,10 +62,9 @@ namespace DroidManager.Custom_Controls
                 hwBox.Content = file;
                 hwBox.Tag = file;
                 hwBox.FontWeight = FontWeights.Normal;
-                // Invoke with Background priority adds items one at a time, each call waiting up
-                // to 50 ms.
+                // Invoke with Background priority adds items one at a time, each call waiting
+                // until the item is in the list.
                 this.Dispatcher.Invoke(new Action<ListBox, ListBoxItem>(AddPhoneDirectories), 
-                    TimeSpan.FromMilliseconds(50), 
                     System.Windows.Threading.DispatcherPriority.Background, new Object[] { DirectoryTree, hwBox});
             }
             this.Dispatcher.BeginInvoke((Action)(() => { this.BeginStoryboard((Storyboard)Resources["loadPhoneFilesDone"]); }));

@@ -138,12 +138,12 @@ namespace DroidManager.Custom_Controls
 
             foreach (String item in TarFileContent)
             {
-                // Each entry is added by a synchronous Background-priority Invoke, waiting up to
-                // 75 ms per item.
+                // Each entry is added by a synchronous Background-priority Invoke, which waits
+                // until the item is in the list.
                 this.treeDirectoryMap.Dispatcher.Invoke(new Action<string>((a) =>
                 {
                     AddItems(item);
-                }), TimeSpan.FromMilliseconds(75), System.Windows.Threading.DispatcherPriority.Background, item);
+                }), System.Windows.Threading.DispatcherPriority.Background, item);
 
             }
             this.Dispatcher.BeginInvoke((Action)(() => { this.BeginStoryboard((Storyboard)Resources["loadPhoneFilesDone"]); }));
@@ -193,7 +193,7 @@ namespace DroidManager.Custom_Controls
             try
             {
                 // ".." is a navigation entry, not a file, so extraction is disabled for it; with
-                // no selection the exception is swallowed.
+                // no selection the exception lands in the catch, which disables it too.
                 if (treeDirectoryMap.SelectedItem.ToString().Equals(".."))
                 {
                     menuItemExtract.IsEnabled = false;
@@ -205,7 +205,7 @@ namespace DroidManager.Custom_Controls
             }
             catch (Exception) 
             {
-                
+                menuItemExtract.IsEnabled = false;
             }
         }
 

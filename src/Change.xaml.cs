@@ -55,13 +55,14 @@ namespace DroidManager
 
         void doTransfer(object obj)
         {
-            // By this point WorkingDirectory holds the newly chosen folder; it is deleted first so
-            // that Directory.Move can create it from OldDir, since Move fails when the target
-            // already exists. A folder that is not empty, or a move that fails, leaves the
-            // project where it was.
+            // By this point WorkingDirectory holds the newly chosen folder; where it exists it is
+            // deleted first so that Directory.Move can create it from OldDir, since Move fails
+            // when the target already exists. A folder that is not empty, or a move that fails,
+            // leaves the project where it was.
             try
             {
-                System.IO.Directory.Delete(AppSettings.Default.WorkingDirectory);
+                if (System.IO.Directory.Exists(AppSettings.Default.WorkingDirectory))
+                    System.IO.Directory.Delete(AppSettings.Default.WorkingDirectory);
                 System.IO.Directory.Move(OldDir, AppSettings.Default.WorkingDirectory);
             }
             catch (Exception ex)

@@ -1238,6 +1238,12 @@ namespace DroidManager
 
         private void btnSaveChangeLog_Click(object sender, RoutedEventArgs e)
         {
+            // "-1" means no change log file has been set: there is no file to save to.
+            if (AppSettings.Default.ChangeLogFile == "-1")
+            {
+                MessageBox.Show("Change Log File Is Not Yet Created, Please Click On ''Set Change Log File'' Button First", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             try
             {
                 using (StreamWriter outfile = new StreamWriter(AppSettings.Default.ChangeLogFile, false))
@@ -1290,6 +1296,11 @@ namespace DroidManager
                 {
                     case MessageBoxResult.Yes:
                         {
+                            if (AppSettings.Default.ChangeLogFile == "-1")
+                            {
+                                MessageBox.Show("Change Log File Is Not Yet Created, Please Click On ''Set Change Log File'' Button First", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Warning);
+                                return;
+                            }
                             try
                             {
                                 using (StreamWriter outfile = new StreamWriter(AppSettings.Default.ChangeLogFile, false))

@@ -253,7 +253,7 @@ namespace DroidManager
                 }));
                 // The owner gets read/write (and search on folders); nobody else gets read or
                 // write, so the restored data stays private to the app.
-                adb.CustomAdbCommand("shell su -c \"chmod -R u+rwX,o-rw /data/data/" + PackageTitle + "/*\"");
+                adb.CustomAdbCommand("shell su -c \"busybox chmod -R u+rwX,o-rw /data/data/" + PackageTitle + "/*\"");
 
                 textBlock1.Dispatcher.BeginInvoke(new Action(() =>
                 {

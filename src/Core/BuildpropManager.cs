@@ -30,7 +30,6 @@ namespace DroidManager.Core
     private List<string> lstNewKeys;
     private List<string> lstNewValues;
     private int flag;
-    private readonly ManualResetEvent listsReady = new ManualResetEvent(true);
 
     public BuildpropManager()
     {
@@ -54,8 +53,7 @@ namespace DroidManager.Core
             }
           }
         }
-        // RefreshLists returns before the lists are filled, since parsing runs on a worker thread;
-        // the members that read or change the lists wait until it has finished.
+        // RefreshLists returns once the lists are filled.
         this.RefreshLists();
       }
       catch (Exception ex)
@@ -68,12 +66,11 @@ namespace DroidManager.Core
     }
 
     /// <summary>
-    /// Replaces all four lists with new empty ones first; readers wait on listsReady until
-    /// CreateList has refilled them.
+    /// Replaces all four lists with new empty ones, then CreateList refills them before this
+    /// returns.
     /// </summary>
     public void RefreshLists()
     {
-      this.listsReady.Reset();
       this.lstNewKeys = new List<string>();
       this.lstNewValues = new List<string>();
       this.lstValue = new List<string>();
@@ -103,9 +100,10 @@ namespace DroidManager.Core
       {
         int num = (int) MessageBox.Show(ex.Message);
       }
-      // Both readers are handed over as one list because QueueUserWorkItem passes a single state
-      // object; CreateList expects the user reader at index 0 and the built-in reader at index 1.
-      bool num1 = ThreadPool.QueueUserWorkItem(new WaitCallback(this.CreateList), (object) new List<StringReader>()
+      // Both readers are handed over as one list; CreateList expects the user reader at index 0
+      // and the built-in reader at index 1. The lists are filled before this returns, so callers
+      // can read keys right away.
+      this.CreateList((object) new List<StringReader>()
       {
         this.str,
         this.str2
@@ -113,7 +111,7 @@ namespace DroidManager.Core
     }
 
     /// <summary>
-    /// Runs on a pool thread. Each line is read as "key:value", split at the first colon, so for
+    /// Each line is read as "key:value", split at the first colon, so for
     /// "ro.sf.lcd_density:240:x" the key is "ro.sf.lcd_density" and the value is "240:x".
     /// </summary>
     private void CreateList(object obj)
@@ -158,7 +156,6 @@ namespace DroidManager.Core
           ex.StackTrace
         });
       }
-      this.listsReady.Set();
     }
 
     /// <summary>
@@ -168,7 +165,6 @@ namespace DroidManager.Core
     public string getSpecificValue(string Key)
     {
       string str = "";
-      this.listsReady.WaitOne();
       if (this.lstKey.Contains(Key))
       {
         for (int index = 0; index < this.lstKey.Count; ++index)
@@ -204,7 +200,6 @@ namespace DroidManager.Core
       try
       {
         ListBox l = (ListBox) obj;
-        this.listsReady.WaitOne();
         int index1 = 0;
         string value = "";
         string key = "";
@@ -325,7 +320,6 @@ namespace DroidManager.Core
     {
       try
       {
-        this.listsReady.WaitOne();
         StringReader stringReader = new StringReader(value);
         string str = "";
         while ((int) stringReader.Peek() != -1)
@@ -354,7 +348,6 @@ namespace DroidManager.Core
     /// </summary>
     public bool KeyExists(string value)
     {
-      this.listsReady.WaitOne();
       if (this.lstKey.Contains(value.ToLower()) || this.lstKey.Contains(value.ToUpper()) || this.lstKey.Contains(value))
       {
         this.flag = 0;
@@ -379,6 +372,9 @@ namespace DroidManager.Core
         if (this.flag == 0)
         {
           int index = this.lstKey.IndexOf(Key);
+          // KeyExists also matches the key in other case; only the key as given is edited.
+          if (index < 0)
+            return false;
           while ((int) stringReader.Peek() != -1)
           {
             if (index < this.lstKey.Count && this.lstKey[index] == Key)
@@ -398,6 +394,8 @@ namespace DroidManager.Core
           return true;
         }
         int index1 = this.lstNewKeys.IndexOf(Key);
+        if (index1 < 0)
+          return false;
         while ((int) stringReader.Peek() != -1)
         {
           if (index1 == this.lstNewValues.Count || this.lstNewKeys[index1] != Key)
@@ -426,7 +424,6 @@ namespace DroidManager.Core
     /// </summary>
     public void DeleteKey(string Key)
     {
-      this.listsReady.WaitOne();
       if (this.lstKey.Contains(Key))
       {
         for (int index = 0; index < this.lstKey.Count; ++index)

@@ -101,6 +101,9 @@ namespace DroidManager.Custom_Controls
         {
             ExtractTarFile extract = new ExtractTarFile();
             extract.ShowDialog();
+            // Closed without Continue, the dialog sets nothing: the waiting extraction goes on
+            // with the last choice instead of waiting for ever.
+            AppSettings.Default.isInitDone = true;
         }
 
         /// <summary>

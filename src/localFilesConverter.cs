@@ -102,7 +102,6 @@ namespace DroidManager
                             }
                         if (flag != true)
                         {
-                            adb = new AdbManager(false);
                             adb.getAPKIcon(file.Name, file.DirectoryName, file.DirectoryName);
                             if (Directory.Exists(resource))
                                 foreach (var x in Directory.EnumerateFiles(resource, "*.png", SearchOption.AllDirectories))

@@ -48,7 +48,7 @@ namespace DroidManager.Core
           {
             using (FileStream baseStream = new FileStream(this.User_BuildProp_ValueList, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
             {
-              using (new StreamWriter((Stream) baseStream))
+              using (new StreamWriter(baseStream))
                 ;
             }
           }
@@ -58,7 +58,7 @@ namespace DroidManager.Core
       }
       catch (Exception ex)
       {
-        int num = (int) MessageBox.Show("Failed to load local build.prop file." + ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Hand);
+        MessageBox.Show("Failed to load local build.prop file." + ex.Message, "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Hand);
         // string.Join with "File Address:" as the separator over a single element returns just the
         // path, without the label.
         LogWriter.WriteError(ex.Message, "Loading build.prop value list", new string[2]{string.Join(" ", new string[]{"Build.prop Folder Path:", this.Built_in_Values}), string.Join("File Address:", new string[]{this.User_BuildProp_ValueList})});
@@ -81,7 +81,7 @@ namespace DroidManager.Core
         // CreateList then throws on a null reader and logs it.
         using (FileStream fileStream = new FileStream(this.User_BuildProp_ValueList, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
         {
-          using (StreamReader streamReader = new StreamReader((Stream) fileStream))
+          using (StreamReader streamReader = new StreamReader(fileStream))
             this.str = new StringReader(streamReader.ReadToEnd());
         }
       }
@@ -92,18 +92,18 @@ namespace DroidManager.Core
       {
         using (FileStream fileStream = new FileStream(Path.Combine(this.Built_in_Values, "Build.prop"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
         {
-          using (StreamReader streamReader = new StreamReader((Stream) fileStream))
+          using (StreamReader streamReader = new StreamReader(fileStream))
             this.str2 = new StringReader(streamReader.ReadToEnd());
         }
       }
       catch (Exception ex)
       {
-        int num = (int) MessageBox.Show(ex.Message);
+        MessageBox.Show(ex.Message);
       }
       // Both readers are handed over as one list; CreateList expects the user reader at index 0
       // and the built-in reader at index 1. The lists are filled before this returns, so callers
       // can read keys right away.
-      this.CreateList((object) new List<StringReader>()
+      this.CreateList(new List<StringReader>()
       {
         this.str,
         this.str2
@@ -119,10 +119,9 @@ namespace DroidManager.Core
       List<StringReader> stringReaderList = (List<StringReader>) obj;
       StringReader stringReader1 = stringReaderList[0];
       StringReader stringReader2 = stringReaderList[1];
-      string str = "";
       try
       {
-        while ((int) stringReader1.Peek() != -1)
+        while (stringReader1.Peek() != -1)
         {
           string s = stringReader1.ReadLine();
           // A line without a colon gives IndexOf -1, and Substring throws; the catch then stops
@@ -141,7 +140,7 @@ namespace DroidManager.Core
       }
       try
       {
-        while ((int) stringReader2.Peek() != -1)
+        while (stringReader2.Peek() != -1)
         {
           string s = stringReader2.ReadLine();
           this.lstKey.Add(s.Substring(0, s.IndexOf(":")));
@@ -187,7 +186,7 @@ namespace DroidManager.Core
     public void getKeys(ListBox lstBuildProp)
     {
       lstBuildProp.Items.Clear();
-      bool num = ThreadPool.QueueUserWorkItem(new WaitCallback(this.AddItemsToListBox), (object) lstBuildProp);
+      ThreadPool.QueueUserWorkItem(this.AddItemsToListBox, lstBuildProp);
     }
 
     /// <summary>
@@ -214,10 +213,10 @@ namespace DroidManager.Core
             if (this.lstKey[index1] != this.lstKey[index1 + 1])
             {
 
-                    l.Dispatcher.Invoke((Action)(() => l.Items.Add((object)new ListBoxItem()
+                    l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem()
                     {
-                        Content = (object)key,
-                        Tag = (object)value,
+                        Content = key,
+                        Tag = value,
                         Height = 30.0
                     })), TimeSpan.FromSeconds(1.0), DispatcherPriority.Background, new object[0]);
                     // Resets only after the item is queued. The closure captures the variables key
@@ -235,10 +234,10 @@ namespace DroidManager.Core
             {
               key = this.lstKey[index1];
               value = value + this.lstValue[index1] + "\n";
-                    l.Dispatcher.Invoke((Action)(() => l.Items.Add((object)new ListBoxItem()
+                    l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem()
                     {
-                        Content = (object)key,
-                        Tag = (object)value,
+                        Content = key,
+                        Tag = value,
                         Height = 30.0
                     })), TimeSpan.FromMilliseconds(550.0), DispatcherPriority.Background, new object[0]);
             }
@@ -246,10 +245,10 @@ namespace DroidManager.Core
             {
               key = this.lstKey[index1];
               value = this.lstValue[index1];
-                    l.Dispatcher.Invoke((Action)(() => l.Items.Add((object)new ListBoxItem()
+                    l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem()
                     {
-                        Content = (object)key,
-                        Tag = (object)value,
+                        Content = key,
+                        Tag = value,
                         Height = 30.0
                     })), TimeSpan.FromMilliseconds(550.0), DispatcherPriority.Background, new object[0]);
                 }
@@ -266,10 +265,10 @@ namespace DroidManager.Core
             value = value + this.lstNewValues[index2] + "\n";
             if (this.lstNewKeys[index2] != this.lstNewKeys[index2 + 1])
             {
-                    l.Dispatcher.Invoke((Action)(() => l.Items.Add((object)new ListBoxItem()
+                    l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem()
                     {
-                        Content = (object)key,
-                        Tag = (object)value,
+                        Content = key,
+                        Tag = value,
                         Height = 30.0
                     })), TimeSpan.FromMilliseconds(550.0), DispatcherPriority.Background, new object[0]);
                     value = "";
@@ -281,10 +280,10 @@ namespace DroidManager.Core
             {
               key = this.lstNewKeys[index2];
               value = value + this.lstNewValues[index2] + "\n";
-                    l.Dispatcher.Invoke((Action)(() => l.Items.Add((object)new ListBoxItem()
+                    l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem()
                     {
-                        Content = (object)key,
-                        Tag = (object)value,
+                        Content = key,
+                        Tag = value,
                         Height = 30.0
                     })), TimeSpan.FromMilliseconds(550.0), DispatcherPriority.Background, new object[0]);
             }
@@ -292,10 +291,10 @@ namespace DroidManager.Core
             {
               key = this.lstNewKeys[index2];
               value = this.lstNewValues[index2];
-                    l.Dispatcher.Invoke((Action)(() => l.Items.Add((object)new ListBoxItem()
+                    l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem()
                     {
-                        Content = (object)key,
-                        Tag = (object)value,
+                        Content = key,
+                        Tag = value,
                         Height = 30.0
                     })), TimeSpan.FromMilliseconds(550.0), DispatcherPriority.Background, new object[0]);
                  }
@@ -322,7 +321,7 @@ namespace DroidManager.Core
       {
         StringReader stringReader = new StringReader(value);
         string str = "";
-        while ((int) stringReader.Peek() != -1)
+        while (stringReader.Peek() != -1)
         {
           str = stringReader.ReadLine();
           this.lstNewKeys.Add(key);
@@ -375,7 +374,7 @@ namespace DroidManager.Core
           // KeyExists also matches the key in other case; only the key as given is edited.
           if (index < 0)
             return false;
-          while ((int) stringReader.Peek() != -1)
+          while (stringReader.Peek() != -1)
           {
             if (index < this.lstKey.Count && this.lstKey[index] == Key)
               this.lstValue[index] = stringReader.ReadLine();
@@ -396,7 +395,7 @@ namespace DroidManager.Core
         int index1 = this.lstNewKeys.IndexOf(Key);
         if (index1 < 0)
           return false;
-        while ((int) stringReader.Peek() != -1)
+        while (stringReader.Peek() != -1)
         {
           if (index1 == this.lstNewValues.Count || this.lstNewKeys[index1] != Key)
           {
@@ -463,7 +462,7 @@ namespace DroidManager.Core
         File.Delete(this.User_BuildProp_ValueList);
         using (FileStream fileStream = new FileStream(this.User_BuildProp_ValueList, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
         {
-          using (StreamWriter streamWriter = new StreamWriter((Stream) fileStream))
+          using (StreamWriter streamWriter = new StreamWriter(fileStream))
           {
             for (int index = 0; index < this.lstNewKeys.Count; ++index)
               streamWriter.WriteLine(this.lstNewKeys[index] + ":" + this.lstNewValues[index]);

@@ -133,7 +133,7 @@ namespace DroidManager
             string module = moduleDir + moduleName;
             if (source == 0)
             {
-                module = "/sdcard/Droid_Manager/Temp/" + moduleName;
+                module = WorkArea + "Temp/" + moduleName;
                 Run("push " + Arg(Path.Combine(moduleDir, moduleName)) + " " + Arg(module));
             }
             Su("busybox insmod " + Quote(module));

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace DroidManager.SyncMan
 {
     /// <summary>
-    /// Interaction logic for 0.xaml
+    /// Interaction logic for Win0.xaml
     /// </summary>
     public partial class Win0 : UserControl
     {

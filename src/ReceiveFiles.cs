@@ -26,7 +26,7 @@ namespace DroidManager
         // Creates A TCP Listen For Incoming Connections, False When It Could Not Start
         public bool CreateTCPListener(String LocalIPAddress)
         {
-            Listen = new TcpListener(IPAddress.Parse(LocalIPAddress), 8000);
+            Listen = new TcpListener(IPAddress.Parse(LocalIPAddress), SendFiles.Port);
             try
             {
                 Listen.Start();

@@ -49,14 +49,14 @@ namespace DroidManager.Hidden
                 // The StartFlags file serves as a cross-instance lock: this thread polls every 500
                 // ms until no other instance holds it, then creates its own. The check and the
                 // create are two separate steps, so two waiting instances can both pass at once.
-                while (File.Exists(Path.Combine(GlobalVariables.Folder_Temp, "StartFlags").ToString()))
+                while (File.Exists(Path.Combine(GlobalVariables.Folder_Temp, "StartFlags")))
                 {
                     Thread.Sleep(500);
                 }
                 this.Dispatcher.BeginInvoke((Action)(() => ShowBaloon("Transfer Started", "Droid Manager")));
                 // Create a file with the start flag; the folder goes with every exit (App.OnExit)
                 Directory.CreateDirectory(GlobalVariables.Folder_Temp);
-                using (FileStream fs = new FileStream(Path.Combine(GlobalVariables.Folder_Temp, "StartFlags").ToString(), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+                using (FileStream fs = new FileStream(Path.Combine(GlobalVariables.Folder_Temp, "StartFlags"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
                     sw.WriteLine("-s");
@@ -94,7 +94,7 @@ namespace DroidManager.Hidden
             {
                 // Create a file with the start flag; the folder goes with every exit (App.OnExit)
                 Directory.CreateDirectory(GlobalVariables.Folder_Temp);
-                using (FileStream fs = new FileStream(Path.Combine(AppSettings.Default.PullDirectory, "Temp", "StartFlags").ToString(), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+                using (FileStream fs = new FileStream(Path.Combine(AppSettings.Default.PullDirectory, "Temp", "StartFlags"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
                     sw.WriteLine("-s");
@@ -165,7 +165,7 @@ namespace DroidManager.Hidden
             try
             {
                 // Removing the flag releases any other instance waiting in WaitForTransfer.
-                this.Dispatcher.BeginInvoke((Action)(() => { File.Delete(Path.Combine(AppSettings.Default.PullDirectory, "Temp", "StartFlags").ToString()); }));
+                this.Dispatcher.BeginInvoke((Action)(() => { File.Delete(Path.Combine(AppSettings.Default.PullDirectory, "Temp", "StartFlags")); }));
                 this.Dispatcher.BeginInvoke((Action)(() => util()));
             }
             catch (Exception ex)

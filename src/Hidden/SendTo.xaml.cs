@@ -166,7 +166,7 @@ namespace DroidManager.Hidden
             {
                 // Removing the flag releases any other instance waiting in WaitForTransfer.
                 this.Dispatcher.BeginInvoke((Action)(() => { File.Delete(Path.Combine(AppSettings.Default.PullDirectory, "Temp", "StartFlags")); }));
-                this.Dispatcher.BeginInvoke((Action)(() => util()));
+                this.Dispatcher.BeginInvoke((Action)(() => ExitDroidManager()));
             }
             catch (Exception ex)
             {
@@ -174,7 +174,7 @@ namespace DroidManager.Hidden
             }
         }
 
-        private void util()
+        private void ExitDroidManager()
         {
             // The adb server is stopped only when no other process with this name is running, so a
             // concurrent instance keeps its bridge.

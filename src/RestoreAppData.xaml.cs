@@ -37,7 +37,7 @@ namespace DroidManager
         /// Number of selected items when a restore was started; only the loop in btnRestore_Clicked
         /// reads it.
         /// </summary>
-        private int j;
+        private int selectedCount;
         #endregion
 
         #region Contructors
@@ -58,7 +58,7 @@ namespace DroidManager
             {
                 // The folder scan runs on a pool thread and catches its own exceptions; this try
                 // block only covers queuing the work item.
-                ThreadPool.QueueUserWorkItem(ForEachLoop);
+                ThreadPool.QueueUserWorkItem(AddBackupFolders);
 
             }
             catch (Exception ex)
@@ -73,7 +73,7 @@ namespace DroidManager
         /// path and whose text is the folder name. A missing or unreadable backup directory is
         /// reported in an error box on the UI thread and leaves the list empty.
         /// </summary>
-        private void ForEachLoop(object obj)
+        private void AddBackupFolders(object obj)
         {
 
             try
@@ -123,7 +123,7 @@ namespace DroidManager
             }));
             // The selection is copied now because the worker thread cannot read the ListBox. Later
             // changes to the selection do not affect a restore that is already running.
-            j = lstData.SelectedItems.Count;
+            selectedCount = lstData.SelectedItems.Count;
             lstAvailableApps = new List<string>();
             foreach (ListBoxItem item in lstData.SelectedItems)
             {
@@ -140,7 +140,7 @@ namespace DroidManager
             {
                 // Not reached from any handler here. The lambdas below capture the loop variable
                 // i, so by the time they run they may show a later count.
-                for (int i = 0; i < j; i++)
+                for (int i = 0; i < selectedCount; i++)
                 {
                     textBlock1.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -354,7 +354,7 @@ namespace DroidManager
             {
                 textBlock1.Text = "Restoring BackUp ...";
             }));
-            j = lstData.SelectedItems.Count;
+            selectedCount = lstData.SelectedItems.Count;
             lstAvailableApps = new List<string>();
             foreach (ListBoxItem item in lstData.SelectedItems)
             {
@@ -369,7 +369,7 @@ namespace DroidManager
             {
                 textBlock1.Text = "Restoring BackUp ...";
             }));
-            j = lstData.SelectedItems.Count;
+            selectedCount = lstData.SelectedItems.Count;
             lstAvailableApps = new List<string>();
             foreach (ListBoxItem item in lstData.SelectedItems)
             {

@@ -48,7 +48,7 @@ namespace DroidManager
                     blkRestoreStatus.Text = "Restore Process Started";
                     // A copy of the selected items is handed to a pool thread and read there, so
                     // changing the selection meanwhile does not touch the restore.
-                    System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(dt_Tick), listBox1.SelectedItems.Cast<object>().ToList());
+                    System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(RestoreSelected), listBox1.SelectedItems.Cast<object>().ToList());
                     btnRestoreBackUp.Content = "Choose Another BackUp";
                     BeginStoryboard((Storyboard)this.Resources["startrestoring"]);
                     RestoreFlag = 1;
@@ -63,7 +63,7 @@ namespace DroidManager
         /// <summary>
         /// Runs on a pool thread; the status updates are marshalled to the UI with BeginInvoke.
         /// </summary>
-        void dt_Tick(object sender)
+        void RestoreSelected(object sender)
         {
             string re = "";
             string failed = null;
@@ -185,13 +185,13 @@ namespace DroidManager
 
         private void btnRestoreLocalBackUp_Click(object sender, RoutedEventArgs e)
         {
-            OpenFileDialog toman; 
-            toman= new OpenFileDialog();
-                toman.Filter = "Zip Files|*.zip";
-                toman.Multiselect = false;
-                toman.ShowDialog();
+            OpenFileDialog fileDialog; 
+            fileDialog= new OpenFileDialog();
+                fileDialog.Filter = "Zip Files|*.zip";
+                fileDialog.Multiselect = false;
+                fileDialog.ShowDialog();
                 // If the dialog is cancelled FileNames is empty and the loop does nothing.
-                List<string> backup = toman.FileNames.ToList();
+                List<string> backup = fileDialog.FileNames.ToList();
                 blkRestoreStatus.Text = "Restore Process Started";
                 adb.CreateFolder("Droid_Manager", "/mnt/sdcard/");
                 string re; 

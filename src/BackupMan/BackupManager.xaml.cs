@@ -12,7 +12,7 @@ namespace DroidManager.BackupMan {
         /// backup started or done. btnNext_Click and btnBack_Click both branch on it and move it by
         /// one.
         /// </summary>
-        private int flag;
+        private int currentStep;
         private AdbManager adb;
         private InitdScripts init;
         private WelcomPage wel;
@@ -81,11 +81,11 @@ namespace DroidManager.BackupMan {
         }
 
         /// <summary>
-        /// A step advances only once its checks pass. An early return keeps flag unchanged, so the
+        /// A step advances only once its checks pass. An early return keeps currentStep unchanged, so the
         /// user stays on the same page.
         /// </summary>
         private void btnNext_Click(object sender, System.Windows.RoutedEventArgs e) {
-            switch (this.flag) {
+            switch (this.currentStep) {
                 case 0:
                     if (!(this.grd.Children.Contains(init))) {
                         this.grd.Children.Add(init);
@@ -99,7 +99,7 @@ namespace DroidManager.BackupMan {
                     if ((init.IsVisible == false)) {
                         init.Visibility = System.Windows.Visibility.Visible;
                     }
-                    this.flag = (this.flag + 1);
+                    this.currentStep = (this.currentStep + 1);
                     this.btnBack.IsEnabled = true;
                     break;
                 case 1:
@@ -110,7 +110,7 @@ namespace DroidManager.BackupMan {
                             return;
                         }
                         this.lstInitFiles = init.lstSelected;
-                        this.flag = (this.flag + 1);
+                        this.currentStep = (this.currentStep + 1);
                         if (init.IsVisible) {
                             init.Visibility = System.Windows.Visibility.Hidden;
                         }
@@ -125,7 +125,7 @@ namespace DroidManager.BackupMan {
                     }
                     else {
                         this.backupInitFiles = false;
-                        this.flag = (this.flag + 1);
+                        this.currentStep = (this.currentStep + 1);
                         if (init.IsVisible) {
                             init.Visibility = System.Windows.Visibility.Hidden;
                         }
@@ -146,7 +146,7 @@ namespace DroidManager.BackupMan {
                             return;
                         }
                         this.bootDir = boot.BootAnimatoinDir;
-                        this.flag = (this.flag + 1);
+                        this.currentStep = (this.currentStep + 1);
                         boot.Visibility = System.Windows.Visibility.Hidden;
                         if ((this.build.Visibility == System.Windows.Visibility.Hidden)) {
                             build.Visibility = System.Windows.Visibility.Visible;
@@ -160,7 +160,7 @@ namespace DroidManager.BackupMan {
                     }
                     else {
                         this.backupBootAnimation = false;
-                        this.flag = (this.flag + 1);
+                        this.currentStep = (this.currentStep + 1);
                         boot.Visibility = System.Windows.Visibility.Hidden;
                         if ((this.build.Visibility == System.Windows.Visibility.Hidden)) {
                             build.Visibility = System.Windows.Visibility.Visible;
@@ -191,7 +191,7 @@ namespace DroidManager.BackupMan {
                             this.BeginStoryboard(((System.Windows.Media.Animation.Storyboard)(this.Resources["ShowMessage"])));
                             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(StartBackingUp));
                             this.btnBack.IsEnabled = false;
-                            this.flag = (this.flag + 1);
+                            this.currentStep = (this.currentStep + 1);
                             break;
                         }
                         else {
@@ -208,7 +208,7 @@ namespace DroidManager.BackupMan {
                         this.BeginStoryboard(((System.Windows.Media.Animation.Storyboard)(this.Resources["ShowMessage"])));
                         System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(StartBackingUp));
                         this.btnBack.IsEnabled = false;
-                        this.flag = (this.flag + 1);
+                        this.currentStep = (this.currentStep + 1);
                         break;
                     }
                 case 4:
@@ -274,28 +274,28 @@ namespace DroidManager.BackupMan {
         }
         
         private void btnBack_Click(object sender, System.Windows.RoutedEventArgs e) {
-            switch (this.flag) {
+            switch (this.currentStep) {
                 case 1:
                     init.Visibility = System.Windows.Visibility.Hidden;
                     this.wel.Visibility = System.Windows.Visibility.Visible;
-                    this.flag = (this.flag - 1);
+                    this.currentStep = (this.currentStep - 1);
                     this.btnBack.IsEnabled = false;
                     break;
                 case 2:
                     this.boot.Visibility = System.Windows.Visibility.Hidden;
                     init.Visibility = System.Windows.Visibility.Visible;
-                    this.flag = (this.flag - 1);
+                    this.currentStep = (this.currentStep - 1);
                     break;
                 case 3:
                     this.boot.Visibility = System.Windows.Visibility.Visible;
                     this.build.Visibility = System.Windows.Visibility.Hidden;
-                    this.flag = (this.flag - 1);
+                    this.currentStep = (this.currentStep - 1);
                     break;
                 // Step 4 only resets the button text. Back is disabled once the backup is queued,
                 // so a running backup is never stepped back from and queued a second time.
                 case 4:
                     this.btnNext.Content = "Next";
-                    this.flag = (this.flag - 1);
+                    this.currentStep = (this.currentStep - 1);
                     break;
             }
         }

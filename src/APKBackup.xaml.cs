@@ -135,10 +135,9 @@ namespace DroidManager
 
                         j++;
                     }
-                    catch (Exception exc)
+                    catch (Exception)
                     {
                         //Just to keep on progressing instead of skip
-                        string msg = exc.Message;
                         result = false;
                     }
                 }

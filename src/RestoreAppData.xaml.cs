@@ -127,7 +127,7 @@ namespace DroidManager
             lstAvailableApps = new List<string>();
             foreach (ListBoxItem item in lstData.SelectedItems)
             {
-                lstAvailableApps.Add((string)item.Tag.ToString());
+                lstAvailableApps.Add(item.Tag.ToString());
             }
             // The work runs on a pool thread so the UI stays responsive; the restore type is
             // passed as the state object.
@@ -169,7 +169,6 @@ namespace DroidManager
                     {
                         PackageTitle = adb.getPackageTitle(PackageName[0]);
                     }
-                    FileInfo info1 = new FileInfo(lstAvailableApps[i]);
                     textBlock1.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         textBlock1.Text += "\nRestoring App Data ...";
@@ -358,7 +357,7 @@ namespace DroidManager
             lstAvailableApps = new List<string>();
             foreach (ListBoxItem item in lstData.SelectedItems)
             {
-                lstAvailableApps.Add((string)item.Tag.ToString());
+                lstAvailableApps.Add(item.Tag.ToString());
             }
             ThreadPool.QueueUserWorkItem(RestoreBackups, GlobalVariables.AppRestoreType.AppOnly);
         }
@@ -373,7 +372,7 @@ namespace DroidManager
             lstAvailableApps = new List<string>();
             foreach (ListBoxItem item in lstData.SelectedItems)
             {
-                lstAvailableApps.Add((string)item.Tag.ToString());
+                lstAvailableApps.Add(item.Tag.ToString());
             }
             ThreadPool.QueueUserWorkItem(RestoreBackups, GlobalVariables.AppRestoreType.DataOnly);
         }

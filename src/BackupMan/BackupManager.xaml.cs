@@ -252,7 +252,7 @@ namespace DroidManager.BackupMan {
             this.adb.DeleteItem("/mnt/sdcard/Droid_Manager/BackUp/3.tmp");
             // The archive is pulled under the same file name that it has on the phone.
             this.adb.pullFiles(("/mnt/sdcard/Droid_Manager/BackUp/" 
-                            + (backuptitle + "")), backuptitle, false);
+                            + backuptitle), backuptitle, false);
             this.adb.DeleteItem(("/mnt/sdcard/Droid_Manager/BackUp/" + backuptitle));
             // Queued on the dispatcher in this order, so the overlay starts fading before the
             // final page is added.

@@ -91,7 +91,7 @@ namespace DroidManager.BackupMan
                 // Skips lines already chosen, so the right list never holds duplicates.
                 if (!lst2.Items.Contains(S))
                 {
-                    lst2.Items.Add(S.ToString());
+                    lst2.Items.Add(S);
                 }
 
             }

@@ -56,8 +56,7 @@ namespace DroidManager.RestoreMan
             // The chosen archive is unpacked first. The directory listing below is taken after
             // this, so it shows what the archive contained.
             adb.RestoreBackUp(backupFileName);
-            List<String> belist = new List<String>();
-            belist = adb.getDirectoryMap("/mnt/sdcard/Droid_Manager/BackUp/");
+            List<String> belist = adb.getDirectoryMap("/mnt/sdcard/Droid_Manager/BackUp/");
             // Each nested item is restored only if the unpacked archive holds it and its checkbox
             // is ticked. A missing file is skipped silently.
             if (belist.Contains("bootanimation.tgz") && restoreBoot == true)

@@ -93,7 +93,7 @@ namespace DroidManager
             // then show it.
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                AddControl2();
+                AddUnzipRomControl();
 
             }));
 
@@ -130,7 +130,7 @@ namespace DroidManager
 
         }
 
-        private void AddControl2()
+        private void AddUnzipRomControl()
         {
 
             // grdMessages holds at most one overlay. Any earlier one is removed before the new one
@@ -809,7 +809,7 @@ namespace DroidManager
             }
         }
 
-        void button3_Click(object sender, RoutedEventArgs e)
+        void btnPreviewFile_Click(object sender, RoutedEventArgs e)
         {
             previewInitFile();
 
@@ -1824,7 +1824,7 @@ namespace DroidManager
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                AddControl();
+                AddScriptSamplesControl();
             }));
 
             this.Dispatcher.BeginInvoke(new Action(() =>
@@ -1864,7 +1864,7 @@ namespace DroidManager
             }
         }
 
-        private void AddControl()
+        private void AddScriptSamplesControl()
         {
             if (this.grdMessages.Children.Count > 0)
             {
@@ -1888,7 +1888,7 @@ namespace DroidManager
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                AddControls3();
+                AddChangeControl();
             }));
 
 
@@ -1941,7 +1941,7 @@ namespace DroidManager
 
         }
 
-        private void AddControls3()
+        private void AddChangeControl()
         {
             if (this.grdMessages.Children.Count > 0)
             {
@@ -2029,16 +2029,16 @@ namespace DroidManager
 
             if (filesToAdd.Count > 0)
             {
-                ThreadPool.QueueUserWorkItem(new WaitCallback(UnZip2), filesToAdd);
+                ThreadPool.QueueUserWorkItem(new WaitCallback(UnZipAddOns), filesToAdd);
             }
         }
 
-        private void UnZip2(object obj)
+        private void UnZipAddOns(object obj)
         {
 
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                AddControl3(obj);
+                AddFilesControl(obj);
 
             }));
 
@@ -2066,7 +2066,7 @@ namespace DroidManager
             }));
         }
 
-        private void AddControl3(object obj)
+        private void AddFilesControl(object obj)
         {
             var files = (List<string>)obj;
             if (this.grdMessages.Children.Count > 0)

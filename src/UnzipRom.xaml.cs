@@ -48,7 +48,7 @@ namespace DroidManager
         /// </summary>
         private void DoWork(object obj)
         {
-            MessageBoxResult morewilt; 
+            MessageBoxResult result; 
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 UnzipTimer.Stop();
@@ -60,8 +60,8 @@ namespace DroidManager
                 // exist yet counts as empty and is created below.
                 if (Directory.Exists(AppSettings.Default.WorkingDirectory) && (Directory.EnumerateDirectories(AppSettings.Default.WorkingDirectory).ToList().Count > 0 || Directory.EnumerateFiles(AppSettings.Default.WorkingDirectory).ToList().Count > 0))
                 {
-                    morewilt = (MessageBox.Show("Working Directory Contais Files / Folders.\n" + "New Project can only be created in an empty directory, do you want to delete contents of working directory?", "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Question));
-                    switch (morewilt)
+                    result = (MessageBox.Show("Working Directory Contais Files / Folders.\n" + "New Project can only be created in an empty directory, do you want to delete contents of working directory?", "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Question));
+                    switch (result)
                     {
                         case MessageBoxResult.No:
                             MessageBox.Show("Creating New Project Cancelled", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Information);

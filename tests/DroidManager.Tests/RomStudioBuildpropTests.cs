@@ -26,8 +26,8 @@ namespace DroidManager.Tests
         static BuildpropManager Load(string folder)
         {
             var manager = (BuildpropManager)FormatterServices.GetUninitializedObject(typeof(BuildpropManager));
-            Set(manager, "filePath", Path.Combine(folder, "Build.prop-New"));
-            Set(manager, "filePath1", Path.Combine(folder, "Build.prop"));
+            Set(manager, "userValuesPath", Path.Combine(folder, "Build.prop-New"));
+            Set(manager, "builtInValuesPath", Path.Combine(folder, "Build.prop"));
             foreach (string list in new[] { "lstKey", "lstValue", "lstNewKeys", "lstNewValues" })
                 Set(manager, list, new List<string>());
             typeof(BuildpropManager).GetMethod("CreateList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, new object[] {

@@ -18,8 +18,8 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 		private StringReader str2;
 		private List<string> lstKey;
 		private List<string> lstValue;
-		private string filePath;
-		private string filePath1;
+		private string userValuesPath;
+		private string builtInValuesPath;
 		private List<string> lstNewKeys;
 		private List<string> lstNewValues;
 		private int flag;
@@ -28,7 +28,7 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 		{
 			try
 			{
-				filePath1 = Path.Combine(new string[]
+				builtInValuesPath = Path.Combine(new string[]
 					{
 						Environment.GetFolderPath (Environment.SpecialFolder.ApplicationData),
 						"DroidManager",
@@ -36,7 +36,7 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 						"Buildprop",
 						"Build.prop"
 					});
-				filePath = Path.Combine(new string[]
+				userValuesPath = Path.Combine(new string[]
 					{
 						Environment.GetFolderPath (Environment.SpecialFolder.ApplicationData),
 						"DroidManager",
@@ -44,11 +44,11 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 						"Buildprop",
 						"Build.prop-New"
 					});
-				if (!Directory.Exists(filePath) && !File.Exists(filePath))
+				if (!Directory.Exists(userValuesPath) && !File.Exists(userValuesPath))
 				{
 					// On a fresh PC the folder is made first, so the empty user file can be created.
-					Directory.CreateDirectory(Path.GetDirectoryName(filePath));
-					using (FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+					Directory.CreateDirectory(Path.GetDirectoryName(userValuesPath));
+					using (FileStream fileStream = new FileStream(userValuesPath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
 					{
 						using (new StreamWriter(fileStream))
 							;
@@ -70,7 +70,7 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 			lstKey = new List<string>();
 			try
 			{
-				using (FileStream fileStream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+				using (FileStream fileStream = new FileStream(userValuesPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
 				{
 					using (StreamReader streamReader = new StreamReader(fileStream))
 						str = new StringReader(streamReader.ReadToEnd());
@@ -81,7 +81,7 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 			}
 			try
 			{
-				using (FileStream fileStream = new FileStream(filePath1, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+				using (FileStream fileStream = new FileStream(builtInValuesPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
 				{
 					using (StreamReader streamReader = new StreamReader(fileStream))
 						str2 = new StringReader(streamReader.ReadToEnd());
@@ -418,8 +418,8 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 			{
 				// Deletes before writing so no old bytes remain; if the write then fails, the user
 				// entries on disk are lost.
-				File.Delete(filePath);
-				using (FileStream fileStream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+				File.Delete(userValuesPath);
+				using (FileStream fileStream = new FileStream(userValuesPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
 				{
 					using (StreamWriter streamWriter = new StreamWriter(fileStream))
 					{
@@ -428,7 +428,7 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 					}
 				}
 				// The built-in list is written too, so edits and deletes of built-in values last.
-				using (StreamWriter streamWriter = new StreamWriter(filePath1))
+				using (StreamWriter streamWriter = new StreamWriter(builtInValuesPath))
 				{
 					for (int index = 0; index < lstKey.Count; ++index)
 						streamWriter.WriteLine(lstKey[index] + ":" + lstValue[index]);

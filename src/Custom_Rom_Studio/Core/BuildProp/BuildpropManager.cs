@@ -191,10 +191,10 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 							// they hold when the dispatcher runs the call.
 							l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem
 							{
-								Content = (object)key,
-								Tag = (object)value,
+								Content = key,
+								Tag = value,
 								Height = 30.0
-							})), TimeSpan.FromSeconds(1.0), System.Windows.Threading.DispatcherPriority.Background, new object[0]);
+							})), TimeSpan.FromSeconds(1.0), System.Windows.Threading.DispatcherPriority.Background);
 							value = "";
 						}
 						++index1;
@@ -207,10 +207,10 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 							value = value + lstValue[index1] + "\n";
 							l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem
 							{
-								Content = (object)key,
-								Tag = (object)value,
+								Content = key,
+								Tag = value,
 								Height = 30.0
-							})), TimeSpan.FromMilliseconds(550.0), System.Windows.Threading.DispatcherPriority.Background, new object[0]);
+							})), TimeSpan.FromMilliseconds(550.0), System.Windows.Threading.DispatcherPriority.Background);
 						}
 						else
 						{
@@ -218,10 +218,10 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 							value = lstValue[index1];
 							l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem
 							{
-								Content = (object)key,
-								Tag = (object)value,
+								Content = key,
+								Tag = value,
 								Height = 30.0
-							})), TimeSpan.FromMilliseconds(550.0), System.Windows.Threading.DispatcherPriority.Background, new object[0]);
+							})), TimeSpan.FromMilliseconds(550.0), System.Windows.Threading.DispatcherPriority.Background);
 						}
 						++index1;
 					}
@@ -238,10 +238,10 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 						{
 							l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem
 							{
-								Content = (object)key,
-								Tag = (object)value,
+								Content = key,
+								Tag = value,
 								Height = 30.0
-							})), TimeSpan.FromMilliseconds(550.0), System.Windows.Threading.DispatcherPriority.Background, new object[0]);
+							})), TimeSpan.FromMilliseconds(550.0), System.Windows.Threading.DispatcherPriority.Background);
 							value = "";
 						}
 					}
@@ -253,10 +253,10 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 							value = value + lstNewValues[index2] + "\n";
 							l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem
 							{
-								Content = (object)key,
-								Tag = (object)value,
+								Content = key,
+								Tag = value,
 								Height = 30.0
-							})), TimeSpan.FromMilliseconds(550.0), System.Windows.Threading.DispatcherPriority.Background, new object[0]);
+							})), TimeSpan.FromMilliseconds(550.0), System.Windows.Threading.DispatcherPriority.Background);
 						}
 						else
 						{
@@ -264,10 +264,10 @@ namespace DroidManager.Custom_Rom_Studio.Core.BuildProp
 							value = lstNewValues[index2];
 							l.Dispatcher.Invoke((Action)(() => l.Items.Add(new ListBoxItem
 							{
-								Content = (object)key,
-								Tag = (object)value,
+								Content = key,
+								Tag = value,
 								Height = 30.0
-							})), TimeSpan.FromMilliseconds(550.0), System.Windows.Threading.DispatcherPriority.Background, new object[0]);
+							})), TimeSpan.FromMilliseconds(550.0), System.Windows.Threading.DispatcherPriority.Background);
 						}
 					}
 				}

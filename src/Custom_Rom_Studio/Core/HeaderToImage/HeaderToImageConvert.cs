@@ -32,15 +32,15 @@ namespace DroidManager.Custom_Rom_Studio.Core.HeaderToImage {
 					Uri uri = new Uri("pack://application:,,,/Images/normal_folder.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".zip") || (value as string).EndsWith(".rar") || (value as string).EndsWith(".7z") || (value as string).EndsWith(".tgz") || (value as string).EndsWith(".tar.gz") || (value as string).EndsWith(".gz")) {
+				} else if(stringValue.EndsWith(".zip") || stringValue.EndsWith(".rar") || stringValue.EndsWith(".7z") || stringValue.EndsWith(".tgz") || stringValue.EndsWith(".tar.gz") || stringValue.EndsWith(".gz")) {
 					Uri uri = new Uri("pack://application:,,,/Images/winrar img.gif");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".mp3") || (value as string).EndsWith(".mp4") || (value as string).EndsWith(".avi") || (value as string).EndsWith(".mov") || (value as string).EndsWith(".wma") || (value as string).EndsWith(".3gp")) {
+				} else if(stringValue.EndsWith(".mp3") || stringValue.EndsWith(".mp4") || stringValue.EndsWith(".avi") || stringValue.EndsWith(".mov") || stringValue.EndsWith(".wma") || stringValue.EndsWith(".3gp")) {
 					Uri uri = new Uri("pack://application:,,,/Images/mediaFile.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".jpg") || (value as string).EndsWith(".img") || (value as string).EndsWith(".gif") || (value as string).EndsWith(".png")) {
+				} else if(stringValue.EndsWith(".jpg") || stringValue.EndsWith(".img") || stringValue.EndsWith(".gif") || stringValue.EndsWith(".png")) {
 					// Files with image extensions, including ".img", are loaded as their own
 					// picture; if that throws, a fixed image is used instead.
 					try {
@@ -52,24 +52,24 @@ namespace DroidManager.Custom_Rom_Studio.Core.HeaderToImage {
 						BitmapImage bmp = new BitmapImage(uri);
 						return bmp;
 					}
-				} else if((value as string).EndsWith(".ko")) {
+				} else if(stringValue.EndsWith(".ko")) {
 					Uri uri = new Uri("pack://application:,,,/Images/blockdevicea.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".html")) {
+				} else if(stringValue.EndsWith(".html")) {
 					Uri uri = new Uri("pack://application:,,,/Images/file_html.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".xml")) {
+				} else if(stringValue.EndsWith(".xml")) {
 					Uri uri = new Uri("pack://application:,,,/Images/file_xml.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".apk")) {
+				} else if(stringValue.EndsWith(".apk")) {
 					Uri uri = null;
 					BitmapImage bmp = null;
 					bool isIconFound = false;
 					try {
-						FileInfo finfo = new FileInfo(value as string);
+						FileInfo finfo = new FileInfo(stringValue);
 						adb = new AdbManager(false);
 						// The icon cache folder is keyed by the app name adb reports for this
 						// package, under the user's application data folder.
@@ -114,35 +114,35 @@ namespace DroidManager.Custom_Rom_Studio.Core.HeaderToImage {
 						bmp = new BitmapImage(uri);
 					}
 					return bmp;
-				} else if((value as string).EndsWith(".rc")) {
+				} else if(stringValue.EndsWith(".rc")) {
 					Uri uri = new Uri("pack://application:,,,/Images/file-extension-RC.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".sh")) {
+				} else if(stringValue.EndsWith(".sh")) {
 					Uri uri = new Uri("pack://application:,,,/Images/shellscript_1737_128.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".doc") || (value as string).EndsWith(".rtf")) {
+				} else if(stringValue.EndsWith(".doc") || stringValue.EndsWith(".rtf")) {
 					Uri uri = new Uri("pack://application:,,,/Images/WORD_icon.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".txt")) {
+				} else if(stringValue.EndsWith(".txt")) {
 					Uri uri = new Uri("pack://application:,,,/Images/gnome_text_x_generic.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".pdf")) {
+				} else if(stringValue.EndsWith(".pdf")) {
 					Uri uri = new Uri("pack://application:,,,/Images/pdf_icon.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".prop") || (value as string).EndsWith(".properties")) {
+				} else if(stringValue.EndsWith(".prop") || stringValue.EndsWith(".properties")) {
 					Uri uri = new Uri("pack://application:,,,/Images/gnome_document_properties.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".jar")) {
+				} else if(stringValue.EndsWith(".jar")) {
 					Uri uri = new Uri("pack://application:,,,/Images/appjar.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;
-				} else if((value as string).EndsWith(".exe")) {
+				} else if(stringValue.EndsWith(".exe")) {
 					Uri uri = new Uri("pack://application:,,,/Images/z_File_EXE.png");
 					BitmapImage bmp = new BitmapImage(uri);
 					return bmp;

@@ -75,7 +75,6 @@ namespace DroidManager {
                 MessageBoxResult Result = MessageBox.Show("Update Script Fixed, Save and Exit?", "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 switch (Result) {
                     case MessageBoxResult.Yes:
-                        string File = Path.Combine(AppSettings.Default.WorkingDirectory, "META-INF", "com", "google", "android", "updater-script");
                         System.IO.File.WriteAllText(path, textBox1.Text.Replace("\r\n", "\n"), new System.Text.UTF8Encoding(false));
                         this.Close();
                         break;

@@ -2120,7 +2120,6 @@ namespace DroidManager
                 // instead.
                 if (Directory.Exists(Path.Combine(txtLocalFilesAdd.Text, item.Tag.ToString())))
                 {
-                    DirectoryInfo direct = new DirectoryInfo(Path.Combine(txtLocalFilesAdd.Text, item.Tag.ToString()));
                     foreach (var file in Directory.EnumerateFiles(Path.Combine(txtLocalFilesAdd.Text, item.Tag.ToString()), "*.*", SearchOption.AllDirectories).ToList())
                     {
                         info = new FileInfo(file);
@@ -2146,7 +2145,6 @@ namespace DroidManager
                 var foldTitle = projDir.Name;
                 FileInfo info = null;
                 long size = 0;
-                DirectoryInfo direct = new DirectoryInfo(txtLocalFilesAdd.Text);
                 foreach (var file in Directory.EnumerateFiles(txtLocalFilesAdd.Text, "*.*", SearchOption.AllDirectories).ToList())
                 {
                     info = new FileInfo(file);

@@ -115,8 +115,7 @@ namespace DroidManager.Custom_Rom_Studio.Core.Navigation {
 				foreach(var file in lstFiles) {
 					var fileInfo = new FileInfo(file);
 					if((fileInfo.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden) {
-						int flag = lstFlag;
-						switch(flag) {
+						switch(lstFlag) {
 							case -1:
 								LocalFiles.Dispatcher.Invoke((Action)(() => { LocalFiles.Items.Add(new ListBoxItem() { Content = fileInfo.Name, Tag = file }); }), TimeSpan.FromMilliseconds(500), DispatcherPriority.Background);
 								break;

@@ -13,9 +13,9 @@ namespace DroidManager.Custom_Controls
     /// </summary>
     public partial class CustomCommands
     {
-        private List<string> lastCommand = new List<string>();
+        private List<string> lastCommandOutput = new List<string>();
         Process adbProc;
-        int i;
+        int outputLineCount;
 
         private bool firstCommand = true;
         private bool readOutput = true;
@@ -29,7 +29,7 @@ namespace DroidManager.Custom_Controls
             startCommand = command;
         }
 
-        private void txtCommands_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+        private void txtResult_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
             txtResult.ScrollToEnd();
         }
@@ -49,13 +49,13 @@ namespace DroidManager.Custom_Controls
                         adbProc.Start();
                         adbProc.BeginOutputReadLine();
                     }
-                    i = 0;
+                    outputLineCount = 0;
                     // Set false so the next output line is dropped; that line is cmd.exe echoing
                     // the typed command. The output handler sets it back to true after any line.
                     readOutput = false;
                     // A new list for each run, so "Export Last Command Output" writes only the
                     // output of the most recent command.
-                    lastCommand = new List<string>();
+                    lastCommandOutput = new List<string>();
                     txtResult.AppendText("--------------------------------------------------------\n" +
                                          DroidManager.Core.Classes.Base.GlobalVariables.GetUIString("Label_Command") +
                                          txtCommand.Text +
@@ -145,9 +145,9 @@ namespace DroidManager.Custom_Controls
                 Command = string.Join(" ", "shell", Command);
             if (Command.ToLower().Equals("exit"))
             {
-                MessageBoxResult ex = MessageBox.Show(DroidManager.Core.Classes.Base.GlobalVariables.GetUIString("Header_ExecutingExitCommand"), "Droid Manager",
+                MessageBoxResult result = MessageBox.Show(DroidManager.Core.Classes.Base.GlobalVariables.GetUIString("Header_ExecutingExitCommand"), "Droid Manager",
                                                            MessageBoxButton.YesNo, MessageBoxImage.Question);
-                switch (ex)
+                switch (result)
                 {
                     case MessageBoxResult.No:
                         {
@@ -183,9 +183,9 @@ namespace DroidManager.Custom_Controls
                     && readOutput && !line.Contains(lstBoxCommands.Items[lstBoxCommands.Items.Count-1].ToString()))
                 {
                     Dispatcher.BeginInvoke((Action) (() => { txtResult.AppendText(line+"\n");}));
-                    lastCommand.Add(e.Data);
+                    lastCommandOutput.Add(e.Data);
                 }
-                i++;
+                outputLineCount++;
                 readOutput = true;
             }
             catch (Exception ex)
@@ -246,14 +246,14 @@ namespace DroidManager.Custom_Controls
                 Filter = "Text Files (*.txt)|*.txt|All Files (*.*)|*.*",
                 DefaultExt = "txt"
             };
-            saveFileDialog1.FileOk += ExportDialog_FileOk;
+            saveFileDialog1.FileOk += ExportCommandList_FileOk;
             saveFileDialog1.ShowDialog();
         }
 
         /// <summary>
         /// The writer for "Export Command List". FileMode.Create overwrites any file already there.
         /// </summary>
-        private void ExportDialog_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
+        private void ExportCommandList_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
         {
             var saveFileDialog1 = (Microsoft.Win32.SaveFileDialog) sender;
             using (var fs = new System.IO.FileStream(saveFileDialog1.FileName, System.IO.FileMode.Create,
@@ -277,7 +277,7 @@ namespace DroidManager.Custom_Controls
         /// Writes the last command and the output lines collected for it. If no command has run,
         /// the placeholder and the lines read so far are written.
         /// </summary>
-        private void ExportCommands_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
+        private void ExportLastCommand_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
         {
             var saveFileDialog1 = (Microsoft.Win32.SaveFileDialog) sender;
             using (var fs = new System.IO.FileStream(saveFileDialog1.FileName, System.IO.FileMode.Create,
@@ -289,7 +289,7 @@ namespace DroidManager.Custom_Controls
                                                   lstBoxCommands.Items[lstBoxCommands.Items.Count-1]));
                     sw.WriteLine("--------------------------------------------------------");
                     sw.WriteLine(DroidManager.Core.Classes.Base.GlobalVariables.GetUIString("Label_CommandOutput"));
-                    foreach (string item in lastCommand)
+                    foreach (string item in lastCommandOutput)
                     {
                         sw.WriteLine(item);
                     }
@@ -308,7 +308,7 @@ namespace DroidManager.Custom_Controls
                                           Filter = "Text Files (*.txt)|*.txt|All Files (*.*)|*.*",
                                           DefaultExt = "txt",
                                       };
-            saveFileDialog1.FileOk += ExportCommands_FileOk;
+            saveFileDialog1.FileOk += ExportLastCommand_FileOk;
             saveFileDialog1.ShowDialog();
         }
 

@@ -135,9 +135,9 @@ namespace DroidManager.Custom_Controls
             this.Dispatcher.BeginInvoke((Action)(() => { this.BeginStoryboard((Storyboard)Resources["loadPhoneFilesDone"]); }));
         }
 
-        void GetTarContent(Object oBJ)
+        void GetTarContent(Object obj)
         {
-            TarFileContent = adb.getTarContent(TarAddress, TarName, oBJ.ToString());
+            TarFileContent = adb.getTarContent(TarAddress, TarName, obj.ToString());
 
             foreach (String item in TarFileContent)
             {

@@ -108,7 +108,7 @@ namespace DroidManager.Managers.Contacts_Manager
             }
             catch(Exception ex)
             {
-                MessageBox.Show(string.Join(" ", new String[] { "Failed to load contacts"}), "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Failed to load contacts", "Droid Manager", MessageBoxButton.OK, MessageBoxImage.Error);
                 Core.LogWriter.WriteError(ex.Message, "Executing Custom Command", new string[] { "Stack Trace: ", ex.StackTrace });
             }
 

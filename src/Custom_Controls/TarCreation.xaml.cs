@@ -58,14 +58,14 @@ namespace DroidManager.Custom_Controls
             List<String> fileArray = adb.getDirectoryMap(Address);
             foreach (String file in fileArray)
             {
-                ListBoxItem hwBox = new ListBoxItem();
-                hwBox.Content = file;
-                hwBox.Tag = file;
-                hwBox.FontWeight = FontWeights.Normal;
+                ListBoxItem lstItem = new ListBoxItem();
+                lstItem.Content = file;
+                lstItem.Tag = file;
+                lstItem.FontWeight = FontWeights.Normal;
                 // Invoke with Background priority adds items one at a time, each call waiting
                 // until the item is in the list.
                 this.Dispatcher.Invoke(new Action<ListBox, ListBoxItem>(AddPhoneDirectories), 
-                    System.Windows.Threading.DispatcherPriority.Background, new Object[] { DirectoryTree, hwBox});
+                    System.Windows.Threading.DispatcherPriority.Background, new Object[] { DirectoryTree, lstItem});
             }
             this.Dispatcher.BeginInvoke((Action)(() => { this.BeginStoryboard((Storyboard)Resources["loadPhoneFilesDone"]); }));
         }

@@ -131,8 +131,8 @@ namespace DroidManager
             // keeps "/system/bin/sh /sdcard/term-init.sh" as a single -c argument.
             string script = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase).Replace(@"file:\", ""), "Binaries", "term-init.sh");
             adb.pushFiles(script, "/sdcard/term-init.sh");
-            CustomCommands care = new CustomCommands(String.Join(" ", new string[] { "shell", "su", "-c", "\"/system/bin/sh", "/sdcard/term-init.sh\"" }), 1);
-            care.Show();
+            CustomCommands customCommands = new CustomCommands(String.Join(" ", new string[] { "shell", "su", "-c", "\"/system/bin/sh", "/sdcard/term-init.sh\"" }), 1);
+            customCommands.Show();
 
 
         }
@@ -158,9 +158,9 @@ namespace DroidManager
             adb.setPermissionsByDigit(adb.AndroidDevice(), "/system/etc/init.d/99test", 755);
             adb.DeleteItem("/data/Test.log");
             adb.RemountSystemRO();
-            MessageBoxResult resukt = MessageBox.Show(GlobalVariables.GetUIString("Header_CheckInitDSupport"), "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Information);
+            MessageBoxResult result = MessageBox.Show(GlobalVariables.GetUIString("Header_CheckInitDSupport"), "Droid Manager", MessageBoxButton.YesNo, MessageBoxImage.Information);
 
-            switch (resukt)
+            switch (result)
             {
                 case MessageBoxResult.Yes:
 
@@ -279,7 +279,7 @@ namespace DroidManager
                                         // first, and the show animation is queued after it. Both
                                         // go through the same dispatcher, so the new control is in
                                         // place before the message area appears.
-                                        AddControls6();
+                                        AddOneClickTweakControl();
 
                                     }
                                    ));
@@ -307,7 +307,7 @@ namespace DroidManager
              ));
            
         }
-        private void AddControls6()
+        private void AddOneClickTweakControl()
         {
             if (grdMessages.Children.Count > 0)
             {
@@ -337,7 +337,7 @@ namespace DroidManager
                                     new Action(
                                     () =>
                                     {
-                                        AddControls7();
+                                        AddRestoreDefaultStateControl();
 
                                     }
                                    ));
@@ -360,7 +360,7 @@ namespace DroidManager
               }
              ));
         }
-        private void AddControls7()
+        private void AddRestoreDefaultStateControl()
         {
             if (grdMessages.Children.Count > 0)
             {
@@ -418,7 +418,7 @@ namespace DroidManager
         private void BackupSelectedItem_Click2(object sender, RoutedEventArgs e)
         {
             ListBoxItem item = (ListBoxItem)treeDirectoryMap.SelectedItem;
-            AddControls8(String.Join(" ", new string[] { GlobalVariables.GetUIString("Header_BackupPreMessage"), Path.Combine(AppSettings.Default.PullDirectory, item.Tag.ToString() + ".tgz") }));
+            AddBackupMessageControl(String.Join(" ", new string[] { GlobalVariables.GetUIString("Header_BackupPreMessage"), Path.Combine(AppSettings.Default.PullDirectory, item.Tag.ToString() + ".tgz") }));
             ThreadPool.QueueUserWorkItem(ViewMessage);
             // The device path is the current address followed by the item tag, each passed through
             // adb.FinalString before they are joined.
@@ -454,7 +454,7 @@ namespace DroidManager
              ));
         }
 
-        private void AddControls8(string Title)
+        private void AddBackupMessageControl(string Title)
         {
             if (grdMessages.Children.Count > 0)
             {
@@ -522,7 +522,7 @@ namespace DroidManager
             }
             // This runs even when the try block threw or no backup started, so the message may
             // show an empty path.
-            AddControls8(String.Join(" ", new string[] { GlobalVariables.GetUIString("Header_WaitUntilBackupIsCopiedToPc"), whereBackupIsSaved }));
+            AddBackupMessageControl(String.Join(" ", new string[] { GlobalVariables.GetUIString("Header_WaitUntilBackupIsCopiedToPc"), whereBackupIsSaved }));
             ThreadPool.QueueUserWorkItem(doBackupToPc);
 
         }
@@ -571,14 +571,14 @@ namespace DroidManager
                 itemTag = item.Tag.ToString();
                 // With a folder selected, the target is the current address followed by its tag,
                 // as in the other handlers; otherwise the files go to the current folder.
-                string device_path = (string.Join("", new string[] { device_Path, itemTag }));
-                ThreadPool.QueueUserWorkItem(PasteFromClip0, device_path);
+                string selectedFolderPath = (string.Join("", new string[] { device_Path, itemTag }));
+                ThreadPool.QueueUserWorkItem(PasteFromClipToFolder, selectedFolderPath);
 
             }
 
             else
             {
-                ThreadPool.QueueUserWorkItem(PasteFromClip1, device_Path);
+                ThreadPool.QueueUserWorkItem(PasteFromClipToCurrentFolder, device_Path);
 
             }
 
@@ -591,7 +591,7 @@ namespace DroidManager
         /// of the directory view. The counter and the empty dispatcher call have no effect on the
         /// outcome.
         /// </summary>
-        private void PasteFromClip0(object obj)
+        private void PasteFromClipToFolder(object obj)
         {
             int i = 0;
             foreach (var item in lstFilesDropList)
@@ -615,9 +615,9 @@ namespace DroidManager
             ));
         }
         /// <summary>
-        /// This does the same as PasteFromClip0 but never plays the "loadPhoneFilesDone" animation.
+        /// This does the same as PasteFromClipToFolder but never plays the "loadPhoneFilesDone" animation.
         /// </summary>
-        private void PasteFromClip1(object obj)
+        private void PasteFromClipToCurrentFolder(object obj)
         {
             int i = 0;
             foreach (var item in lstFilesDropList)
@@ -725,7 +725,7 @@ namespace DroidManager
 
                     ListBoxItem item = (ListBoxItem)lstDeviceApps.SelectedItem;
                     itemIndex = lstDeviceApps.SelectedIndex;
-                    AddControls9();
+                    AddMakeAsMessageControl();
                     ThreadPool.QueueUserWorkItem(StartMoving, item.Tag.ToString());
                     break;
 
@@ -735,7 +735,7 @@ namespace DroidManager
 
                     ListBoxItem item1 = (ListBoxItem)lstDeviceApps.SelectedItem;
                     itemIndex = lstDeviceApps.SelectedIndex;
-                    AddControls9();
+                    AddMakeAsMessageControl();
                     ThreadPool.QueueUserWorkItem(StartMoving, item1.Tag.ToString());
                     break;
             }
@@ -850,7 +850,7 @@ namespace DroidManager
 
         }
 
-        private void AddControls9()
+        private void AddMakeAsMessageControl()
         {
             if (grdMessages.Children.Count > 0)
             {

@@ -320,11 +320,11 @@ namespace DroidManager
 
 
                 // getDeviceInfo is read by position: 0 is su, 1 is BusyBox, 2 is root.
-                var tmp = adb.getDeviceInfo();
+                var deviceInfo = adb.getDeviceInfo();
 
-                blkSu.Text = tmp[0];
-                blkBusyBox.Text = tmp[1];
-                blkHasRoot.Text = tmp[2];
+                blkSu.Text = deviceInfo[0];
+                blkBusyBox.Text = deviceInfo[1];
+                blkHasRoot.Text = deviceInfo[2];
 
 
 
@@ -790,7 +790,7 @@ namespace DroidManager
                                             new Action(() =>
                                             {
 
-                                                dummy(version, ReleaseDate, DownloadLink, ChangeLog, GlobalVariables.StableChannel);
+                                                ShowUpdates(version, ReleaseDate, DownloadLink, ChangeLog, GlobalVariables.StableChannel);
                                             }
                                         ));
                                     }
@@ -836,7 +836,7 @@ namespace DroidManager
                                                new Action(() =>
                                                {
 
-                                                   dummy(Version, ReleaseDate, DownloadLink, ChangeLog, GlobalVariables.BetaChannel);
+                                                   ShowUpdates(Version, ReleaseDate, DownloadLink, ChangeLog, GlobalVariables.BetaChannel);
                                                }
                                            ));
                                     }
@@ -866,18 +866,18 @@ namespace DroidManager
         }
 
 
-        private void dummy(string version, string ReleaseDate, string DownloadLink, string ChangeLog, string Channel)
+        private void ShowUpdates(string version, string ReleaseDate, string DownloadLink, string ChangeLog, string Channel)
         {
             try
             {
-                Updates tmp = new Updates(version, ReleaseDate, DownloadLink, ChangeLog, Channel);
+                Updates updateWindow = new Updates(version, ReleaseDate, DownloadLink, ChangeLog, Channel);
 
 
                 // The main window is focused first so that the modal update dialog opens over it.
                 this.Focus();
 
 
-                tmp.ShowDialog();
+                updateWindow.ShowDialog();
 
             }
             catch (Exception)

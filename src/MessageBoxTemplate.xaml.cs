@@ -12,7 +12,7 @@ namespace DroidManager
     public partial class MessageBoxTemplate : UserControl
     {
         private AdbManager adb;
-        private Addressing addrezzing;
+        private Addressing addressing;
 
         private string _TarName;
 
@@ -65,7 +65,7 @@ namespace DroidManager
         {
             InitializeComponent();
             adb = adbMan;
-            addrezzing = addz;
+            addressing = addz;
         }
 
         private void button1_Click(object sender, RoutedEventArgs e)
@@ -134,7 +134,7 @@ namespace DroidManager
                 // ShowDialog blocks, so extraction starts only after it closes.
                 if (AppSettings.Default.ExtractionChoise == 0 || AppSettings.Default.ExtractionChoise == 2)
                 {
-                    WPF_Explorer_Tree.FileBrowser f = new WPF_Explorer_Tree.FileBrowser(addrezzing, 7);
+                    WPF_Explorer_Tree.FileBrowser f = new WPF_Explorer_Tree.FileBrowser(addressing, 7);
                     f.ShowDialog();
                 }
                 // Done stays disabled until ExtractFile finishes its switch. The catch below only

@@ -324,7 +324,7 @@ namespace DroidManager
                                         new Action(() => { blkUpdateStatus.Text = "New update found. Displaying update info"; }));
                                     // The lambda reads the properties when it runs on the UI
                                     // thread, not when it is queued.
-                                    Dispatcher.BeginInvoke(new Action(() => { dummy(Version, ReleaseDate, DownloadLink, Changelog, GlobalVariables.StableChannel); }));
+                                    Dispatcher.BeginInvoke(new Action(() => { ShowUpdates(Version, ReleaseDate, DownloadLink, Changelog, GlobalVariables.StableChannel); }));
                                     
                                 }
                                 else
@@ -368,7 +368,7 @@ namespace DroidManager
                                     Dispatcher.BeginInvoke(
                                         new Action(
                                             () =>
-                                            dummy(Version, ReleaseDate, DownloadLink, Changelog,
+                                            ShowUpdates(Version, ReleaseDate, DownloadLink, Changelog,
                                                   GlobalVariables.BetaChannel)));
                                 }
                                 else
@@ -401,10 +401,10 @@ namespace DroidManager
         /// Shows the Updates dialog modally. It must be called on the UI thread, which is why
         /// callers dispatch it.
         /// </summary>
-        private void dummy(String Version, String ReleaseDate, String DownloadLink, String Changelog, String Channel)
+        private void ShowUpdates(String Version, String ReleaseDate, String DownloadLink, String Changelog, String Channel)
         {
-            var button = new DroidManager.Updates(Version, ReleaseDate, DownloadLink, Changelog, Channel);
-            button.ShowDialog();
+            var updateWindow = new DroidManager.Updates(Version, ReleaseDate, DownloadLink, Changelog, Channel);
+            updateWindow.ShowDialog();
         }
 
        

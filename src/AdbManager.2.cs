@@ -393,7 +393,7 @@ namespace DroidManager
         /// </summary>
         private static string BundledTool(string name)
         {
-            return Path.Combine(GlobalVariables.Dir0, "Binaries", name);
+            return Path.Combine(GlobalVariables.ProgramDirectory, "Binaries", name);
         }
 
         /// <summary>

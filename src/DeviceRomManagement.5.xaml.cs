@@ -379,7 +379,7 @@ namespace DroidManager
                 EditedFileName = AL.FileName.Remove(index);
             }
               
-            Process.Start("java", "-Xmx1024m -jar" + " \"" + GlobalVariables.Dir0 + "\\Tools\\signer.jar\" " +
+            Process.Start("java", "-Xmx1024m -jar" + " \"" + GlobalVariables.ProgramDirectory + "\\Tools\\signer.jar\" " +
                     "\"" + AL.FileName + "\"" + " \"" + EditedFileName + "signed" + ".zip" + "\"");
             // True means the signer was started, not that it succeeded. Its exit code is not
             // checked.

@@ -284,7 +284,7 @@ namespace DroidManager.Tests
         [Fact]
         public void InitdSupportIsAddedAndTheTestScriptRunsAtTheNextBoot()
         {
-            string binaries = Path.Combine(DroidManager.Core.Classes.Base.GlobalVariables.Dir0, "Binaries");
+            string binaries = Path.Combine(DroidManager.Core.Classes.Base.GlobalVariables.ProgramDirectory, "Binaries");
             Action checkSupport = () =>
             {
                 adb.RemountSystemRW();

@@ -159,7 +159,7 @@ namespace DroidManager.Tests
         [Fact]
         public void InitdSamplesAreShellScriptsBuiltInAndBesideTheProgram()
         {
-            string folder = Path.Combine(GlobalVariables.Dir0, "Initd_Scripts");
+            string folder = Path.Combine(GlobalVariables.ProgramDirectory, "Initd_Scripts");
             var samples = typeof(Properties.Resources).GetProperties(BindingFlags.Static | BindingFlags.NonPublic)
                 .Where(p => p.PropertyType == typeof(byte[])).ToList();
             Assert.Equal(9, samples.Count);

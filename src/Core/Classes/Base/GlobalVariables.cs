@@ -58,7 +58,7 @@ namespace DroidManager.Core.Classes.Base
         /// <summary>
         /// The program's folder, without a trailing separator.
         /// </summary>
-        public static string Dir0
+        public static string ProgramDirectory
         {
             get { return AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar); }
         }
@@ -98,7 +98,7 @@ namespace DroidManager.Core.Classes.Base
         {
             get
             {
-                string local = Path.Combine(Dir0, IsJustWindows ? "adb.exe" : "adb");
+                string local = Path.Combine(ProgramDirectory, IsJustWindows ? "adb.exe" : "adb");
                 return File.Exists(local) ? "\"" + local + "\"" : "adb";
             }
         }

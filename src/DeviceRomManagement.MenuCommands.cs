@@ -932,11 +932,11 @@ namespace DroidManager
         {
             TextBox currentTextBox = (TextBox)sender;
 
-            if (currentTextBox.Text.ToString().Trim() == "")
+            if (currentTextBox.Text.Trim() == "")
             {
                 currentTextBox.Foreground = Brushes.Silver;
                 currentTextBox.FontStyle = FontStyles.Italic;
-                if (currentTextBox.Name.ToString() == "txtNewBuildValue")
+                if (currentTextBox.Name == "txtNewBuildValue")
                 {
                     currentTextBox.Text = "debug.sf.hw=1\ndalvik.vm.heapsize=48m";
                 }

@@ -55,7 +55,7 @@ namespace DroidManager
             set
             {
                 _DownloadLink = value;
-                if (!value.ToString().Trim().Length.Equals(0)) Dispatcher.BeginInvoke(new Action(() => { 
+                if (!value.Trim().Length.Equals(0)) Dispatcher.BeginInvoke(new Action(() => { 
                      btnDownloadUpdate.IsEnabled = true;
                 }));
                 
@@ -475,8 +475,7 @@ namespace DroidManager
 
         private void btnSaveSettings_Click(object sender, RoutedEventArgs e)
         {
-            bool val = SaveSettings();
-            if (val)
+            if (SaveSettings())
             {
                 Close();
             }

@@ -15,9 +15,7 @@ namespace DroidManager.Core.Classes.Header_Convertors
         {
             try
             {
-                int val = int.Parse(value.ToString());
-               
-                return val;
+                return int.Parse(value.ToString());
             }
             catch (Exception)
             {
@@ -32,9 +30,7 @@ namespace DroidManager.Core.Classes.Header_Convertors
         {
             try
             {
-                int val = int.Parse(value.ToString());
-
-                return val;
+                return int.Parse(value.ToString());
             }
             catch (Exception)
             {

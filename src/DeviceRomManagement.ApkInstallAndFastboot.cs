@@ -346,10 +346,10 @@ namespace DroidManager
                 this.BeginStoryboard((Storyboard)this.Resources["SearchProgress"]);
             }
             blkProgress.Text = GlobalVariables.GetUIString("Header_Installing");
-            // dummy() must run before install is queued. It fills APKsToInstall and APKsTitle from
+            // collectSelectedAPKs() must run before install is queued. It fills APKsToInstall and APKsTitle from
             // the current selection on the UI thread and then sets startInstall, which the worker
             // waits for.
-            dummy();
+            collectSelectedAPKs();
             ThreadPool.QueueUserWorkItem(new WaitCallback(install));
             var si = (ListBoxItem)lstBoxAvailableAPKs.SelectedItem;
             APKDir = (string)si.Tag;
@@ -365,7 +365,7 @@ namespace DroidManager
         private void install(object t)
         {
             string APKName = "";
-            // Polls every 500 ms until dummy() has set startInstall, so the worker never reads the
+            // Polls every 500 ms until collectSelectedAPKs() has set startInstall, so the worker never reads the
             // install lists before they are filled.
             while (!startInstall)
             {
@@ -413,7 +413,7 @@ namespace DroidManager
             }
         }
 
-        private void dummy()
+        private void collectSelectedAPKs()
         {
             APKsToInstall = new List<string>();
             APKsTitle = new List<string>();

@@ -226,7 +226,7 @@ namespace DroidManager
         {
             if (grdMessages.Children.Count > 0) { grdMessages.Children.RemoveAt(0); }
             grdMessages.Children.Add(new TarCreation(adb) { VerticalAlignment = VerticalAlignment.Bottom, HorizontalAlignment = HorizontalAlignment.Center });
-            ThreadPool.QueueUserWorkItem(new WaitCallback(AddControl10), sender);
+            ThreadPool.QueueUserWorkItem(new WaitCallback(WaitForTarCreation), sender);
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace DroidManager
         /// TarCreation control shown in grdMessages is expected to set isInitDone once the user
         /// confirms or aborts. If isInitDone is never set, this thread loops forever.
         /// </summary>
-        private void AddControl10(Object obj)
+        private void WaitForTarCreation(Object obj)
         {
             AppSettings.Default.isInitDone = false;
             AppSettings.Default.Save();
@@ -500,7 +500,7 @@ namespace DroidManager
             // goes straight to the second phase.
             if (!AppSettings.Default.RememberExtractionChoise)
             {
-                this.Dispatcher.BeginInvoke((Action)(() => AddControl11()));
+                this.Dispatcher.BeginInvoke((Action)(() => ShowExtractionChoice()));
                 while (!AppSettings.Default.isInitDone) { System.Threading.Thread.Sleep(500); }
             }
             // Cleared again because the first phase has just set it. Without this reset, the
@@ -512,7 +512,7 @@ namespace DroidManager
             this.Dispatcher.BeginInvoke((Action)(() => BeginStoryboard((Storyboard)Resources["HideMessage"])));
         }
 
-        private void AddControl11()
+        private void ShowExtractionChoice()
         {
             if (grdMessages.Children.Count > 0) { grdMessages.Children.RemoveAt(0); }
             ExtractTarFile eControl = new ExtractTarFile();

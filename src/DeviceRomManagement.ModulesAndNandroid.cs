@@ -341,10 +341,10 @@ namespace DroidManager
 
         private void btnLoadAvailableBackups_Click(object sender, RoutedEventArgs e)
         {
-            MethodLoadAvailableBackups();
+            LoadAvailableBackups();
         }
 
-        private void MethodLoadAvailableBackups()
+        private void LoadAvailableBackups()
         {
 
             ListofNandroids nandroid = new ListofNandroids();
@@ -603,7 +603,7 @@ namespace DroidManager
             {
                 // The list is reloaded on the UI thread after each deletion; with several
                 // selections each worker refreshes it independently.
-                MethodLoadAvailableBackups();
+                LoadAvailableBackups();
             }));
             this.Dispatcher.BeginInvoke((Action)(() =>
             {

@@ -545,7 +545,7 @@ namespace DroidManager
 
         private void btnBackUpAllAPK_Click(object sender, RoutedEventArgs e)
         {
-            // itemColl is a shared field read by AddContorls on the UI thread. A second click
+            // itemColl is a shared field read by AddAPKBackupControl on the UI thread. A second click
             // before that runs replaces it.
             itemColl = lstDeviceApps.Items;
             ThreadPool.QueueUserWorkItem(new WaitCallback(startBackUp), GlobalVariables.AppBackupType.AllApps);
@@ -559,7 +559,7 @@ namespace DroidManager
             AppSettings.Default.Save();
             this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    AddContorls(_backupType);
+                    AddAPKBackupControl(_backupType);
                 })
             );
             this.Dispatcher.BeginInvoke(new Action(() =>
@@ -588,7 +588,7 @@ namespace DroidManager
         /// adds the controls to the grid control of APKBackup.xaml
         /// </summary>
         /// <param name="_backupType"></param>
-        private void AddContorls(GlobalVariables.AppBackupType _backupType)
+        private void AddAPKBackupControl(GlobalVariables.AppBackupType _backupType)
         {
             // remove the item first
             if (grdMessages.Children.Count > 0)
@@ -658,7 +658,7 @@ namespace DroidManager
             ThreadPool.QueueUserWorkItem(new WaitCallback(startBackUp), GlobalVariables.AppBackupType.SelectedAppAndData);
         }
 
-        private void AddControls2()
+        private void AddRestoreAppDataControl()
         {
             // remove the item first
             if (grdMessages.Children.Count > 0)
@@ -677,7 +677,7 @@ namespace DroidManager
 
             Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    AddControls2();
+                    AddRestoreAppDataControl();
                 })
             );
 
@@ -800,14 +800,14 @@ namespace DroidManager
 
         private void btnWipeDalvik_Click(object sender, RoutedEventArgs e)
         {
-            // WipeFlag is a shared field read by AddContorls3 on the UI thread. It has to be set
+            // WipeFlag is a shared field read by AddWipeMessage on the UI thread. It has to be set
             // before the work is queued, because WipeMessage takes the flag value in effect when
             // that control is built.
             WipeFlag = 0;
             ThreadPool.QueueUserWorkItem(new WaitCallback(ShowMessage), GlobalVariables.GetUIString("Header_WipingDalvik"));
         }
 
-        private void AddContorls3(string Message)
+        private void AddWipeMessage(string Message)
         {
             // remove the item first
             if (grdMessages.Children.Count > 0)
@@ -827,7 +827,7 @@ namespace DroidManager
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    AddContorls3(Message.ToString());
+                    AddWipeMessage(Message.ToString());
                 })
             );
             // reset the flag, so AddMessages use it for checking init operation.
@@ -856,7 +856,7 @@ namespace DroidManager
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    AddControls4();
+                    AddBackUpLogControl();
                 })
             );
 
@@ -921,7 +921,7 @@ namespace DroidManager
         {
         }
 
-        private void AddControls4()
+        private void AddBackUpLogControl()
         {
             // remove the item first
             if (grdMessages.Children.Count > 0)

@@ -108,7 +108,7 @@ namespace DroidManager
             // this clears the displayed list everytime we navigate up though files
             this.Dispatcher.BeginInvoke(new System.Action(() =>
             {
-                ClearListItemz();
+                ClearDirectoryList();
             }));
             // turn off the loading image
             this.Dispatcher.BeginInvoke(new System.Action(() =>
@@ -146,7 +146,7 @@ namespace DroidManager
             // this clears the displayed list everytime we navigate up though files
             this.Dispatcher.BeginInvoke(new System.Action(() =>
             {
-                ClearListItemz();
+                ClearDirectoryList();
             }));
 
             DirectoryTree.Dispatcher.BeginInvoke(new System.Action(() =>
@@ -187,7 +187,7 @@ namespace DroidManager
             sender.Items.Add(lstItem);
         }
 
-        private void ClearListItemz()
+        private void ClearDirectoryList()
         {
             if (treeDirectoryMap.Items.Count > 0)
             {
@@ -671,7 +671,7 @@ namespace DroidManager
                 {
                     // Clearing is queued after the moves, so items cut during a running paste are
                     // dropped without being moved.
-                    ClearListItems();
+                    ClearItemsToMove();
                 }));
             }
             catch (Exception ex) {
@@ -679,7 +679,7 @@ namespace DroidManager
             }
         }
 
-        private void ClearListItems()
+        private void ClearItemsToMove()
         {
             if (clip.MoveItems.Count > 0)
             {

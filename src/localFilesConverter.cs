@@ -21,66 +21,66 @@ namespace DroidManager
                 bool IsFolder = (File.GetAttributes(stringToCheck) & FileAttributes.Directory) == FileAttributes.Directory;
                 if (IsFolder)
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/normal_folder.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/normal_folder.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".zip") || (value as string).EndsWith(".rar") ||
                      (value as string).EndsWith(".7z") || (value as string).EndsWith(".tgz") || 
                      (value as string).EndsWith(".tar.gz") || (value as string).EndsWith(".gz"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/winrar img.gif");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/winrar img.gif");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".mp3") || (value as string).EndsWith(".mp4") ||
                     (value as string).EndsWith(".avi") || (value as string).EndsWith(".mov") ||
                     (value as string).EndsWith(".wma") || (value as string).EndsWith(".3gp"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/mediaFile.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/mediaFile.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".jpg") || (value as string).EndsWith(".img") ||
                     (value as string).EndsWith(".gif") || (value as string).EndsWith(".png"))
                 {
                     try
                     {
-                        var uriFood = new Uri(value.ToString());
-                        var FoodImg = new BitmapImage(uriFood);
-                        return FoodImg;
+                        var iconUri = new Uri(value.ToString());
+                        var icon = new BitmapImage(iconUri);
+                        return icon;
                     }
                     catch (Exception)
                     {
-                        Uri uriFood = new Uri("pack://application:,,,/Images/gif-31.png");
-                        BitmapImage FoodImg = new BitmapImage(uriFood);
-                        return FoodImg;
+                        Uri iconUri = new Uri("pack://application:,,,/Images/gif-31.png");
+                        BitmapImage icon = new BitmapImage(iconUri);
+                        return icon;
                     }
                     
                 }
                 else if ((value as string).EndsWith(".ko"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/blockdevicea.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/blockdevicea.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".html"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/file_html.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/file_html.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".xml"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/file_xml.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/file_xml.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 
                 else if ((value as string).EndsWith(".apk"))
                 {
-                    Uri uriFood = null;
-                    BitmapImage FoodImg = null;
+                    Uri iconUri = null;
+                    BitmapImage icon = null;
                     bool flag = false;
                     try
                     {
@@ -94,8 +94,8 @@ namespace DroidManager
                             {
                                 if (x.EndsWith(".png") == true)
                                 {
-                                    uriFood = new Uri(x);
-                                    FoodImg = new BitmapImage(uriFood);
+                                    iconUri = new Uri(x);
+                                    icon = new BitmapImage(iconUri);
                                     flag = true;
                                     break;
                                 }
@@ -108,8 +108,8 @@ namespace DroidManager
                                 {
                                     if (x.EndsWith(".png") == true)
                                     {
-                                        uriFood = new Uri(x);
-                                        FoodImg = new BitmapImage(uriFood);
+                                        iconUri = new Uri(x);
+                                        icon = new BitmapImage(iconUri);
                                         flag = true;
                                         break;
                                     }
@@ -120,71 +120,71 @@ namespace DroidManager
                     catch (Exception p)
                     {
                         System.Windows.Forms.MessageBox.Show(p.Message, "Droid Manager", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-                        uriFood = new Uri("pack://application:,,,/Images/apkIcon.png");
-                        FoodImg = new BitmapImage(uriFood);
+                        iconUri = new Uri("pack://application:,,,/Images/apkIcon.png");
+                        icon = new BitmapImage(iconUri);
                     };
 
                     if (flag != true)
                     {
-                        uriFood = new Uri("pack://application:,,,/Images/apkIcon.png");
-                        FoodImg = new BitmapImage(uriFood);
+                        iconUri = new Uri("pack://application:,,,/Images/apkIcon.png");
+                        icon = new BitmapImage(iconUri);
                     }
-                    return FoodImg;
+                    return icon;
                     
                 }
                 else if ((value as string).EndsWith(".rc"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/file-extension-RC.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/file-extension-RC.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".sh"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/shellscript_1737_128.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/shellscript_1737_128.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".doc") || (value as string).EndsWith(".rtf"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/WORD_icon.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/WORD_icon.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".txt"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/gnome_text_x_generic.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/gnome_text_x_generic.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".pdf"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/pdf_icon.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/pdf_icon.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".prop") || (value as string).EndsWith(".properties"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/gnome_document_properties.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/gnome_document_properties.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".jar"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/appjar.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/appjar.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else if ((value as string).EndsWith(".exe"))
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/z_File_EXE.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/z_File_EXE.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
                 else
                 {
-                    Uri uriFood = new Uri("pack://application:,,,/Images/document.png");
-                    BitmapImage FoodImg = new BitmapImage(uriFood);
-                    return FoodImg;
+                    Uri iconUri = new Uri("pack://application:,,,/Images/document.png");
+                    BitmapImage icon = new BitmapImage(iconUri);
+                    return icon;
                 }
 
             }

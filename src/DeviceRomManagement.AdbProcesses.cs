@@ -223,7 +223,7 @@ namespace DroidManager
                         {
                             String[] spearator = { "=" };
                             String[] strlist = line.Split(spearator, StringSplitOptions.RemoveEmptyEntries);
-                            brand = strlist[1].ToString();
+                            brand = strlist[1];
                         }
                     }
                     // The comparison is exact and case-sensitive. Anything other than "google"
@@ -627,7 +627,7 @@ namespace DroidManager
                     blkStatus.Text = String.Join(" ", GlobalVariables.GetUIString("Label_CopyingFile"), item, GlobalVariables.GetUIString("Label_FilesLeft"), lstFilesDropList.Count - i);
                 }, DispatcherPriority.Background);
                 Thread.Sleep(100);
-                string result = ExecutePush(item);
+                ExecutePush(item);
             }
             lstFilesDropList.Clear();
             blkStatus.Dispatcher.Invoke((Action)delegate()

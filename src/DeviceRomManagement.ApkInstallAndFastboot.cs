@@ -192,7 +192,6 @@ namespace DroidManager
             {
                 var selectedItem = (ListBoxItem)lstLocalFiles.SelectedItem;
                 var dir = new FileInfo(selectedItem.Tag.ToString());
-                bool chekfordirexistance = Directory.Exists(dir.FullName);
                 btnGetAPKs.IsEnabled = true;
                 if (txtLocalFilesAdd.Text.Equals("My Computer") && lstLocalFiles.SelectedItem.Equals(null))
                 {

@@ -557,9 +557,8 @@ namespace DroidManager
             try
             {
 
-                foreach (Available_Nandroids item in lstAvailableBackups.SelectedItems)
+                foreach (Available_Nandroids nandroid in lstAvailableBackups.SelectedItems)
                 {
-                    Available_Nandroids nandroid = item;
                     if (!nandroid.BackupPath.Equals("-1"))
                     {
                         if (nandroid.CWMSupport)

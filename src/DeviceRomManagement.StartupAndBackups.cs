@@ -817,7 +817,7 @@ namespace DroidManager
 
             // The flag value is fixed into the control here. A later change to WipeFlag doesn't
             // affect a message already shown.
-            WipeMessage wipeMessage = new WipeMessage(Message.ToString(), adb, WipeFlag);
+            WipeMessage wipeMessage = new WipeMessage(Message, adb, WipeFlag);
             wipeMessage.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             wipeMessage.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
             grdMessages.Children.Add(wipeMessage);

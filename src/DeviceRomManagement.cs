@@ -183,8 +183,7 @@ namespace DroidManager
 
         private void AddPhoneDirectories(ListBox item, ListBoxItem lstItem)
         {
-            ListBox sender = item;
-            sender.Items.Add(lstItem);
+            item.Items.Add(lstItem);
         }
 
         private void ClearDirectoryList()

@@ -860,7 +860,6 @@ namespace DroidManager
         /// </summary>
         private void getDeviceInformation(List<string> DeviceInformation)
         {
-            ListofPartitoins partitionInformation = new ListofPartitoins();
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 blkDeviceName.Text = DeviceInformation[0];

@@ -120,7 +120,6 @@ namespace DroidManager
         /// </summary>
         private void adding(ListBox item, ListBoxItem lstItem)
         {
-            ListBoxItem LocalItem = new ListBoxItem();
             LocalFiles.Items.Add(lstItem);
         }
     }

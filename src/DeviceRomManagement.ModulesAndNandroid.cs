@@ -361,9 +361,9 @@ namespace DroidManager
             }
 
             List<string> TWRP = adb.getAvailableTWRPBackups();
-            foreach (string xz in TWRP)
+            foreach (string backup in TWRP)
             {
-                nandroid.Add(new Available_Nandroids() { BackupName = xz.Substring(xz.LastIndexOf(":") + 1), TWRPSupprt = true, CWMSupport = false, BackupPath = xz.Substring(0, xz.LastIndexOf(":")) });
+                nandroid.Add(new Available_Nandroids() { BackupName = backup.Substring(backup.LastIndexOf(":") + 1), TWRPSupprt = true, CWMSupport = false, BackupPath = backup.Substring(0, backup.LastIndexOf(":")) });
             }
             if (nandroid.Count.Equals(0))
             {

@@ -158,8 +158,8 @@ namespace DroidManager
             // (e.g. "/system/" + "app/" gives "/system/app/"). An empty ItemTag lists CurrentDir
             // itself.
             string add = CurrentDir + ItemTag;
-            List<string> hg = adb.getDirectoryMap(add);
-            foreach (string directory in hg)
+            List<string> entries = adb.getDirectoryMap(add);
+            foreach (string directory in entries)
             {
                 ListBoxItem item = new ListBoxItem();
                 item.Content = directory;

@@ -108,7 +108,7 @@ namespace DroidManager
             // this clears the displayed list everytime we navigate up though files
             this.Dispatcher.BeginInvoke(new System.Action(() =>
             {
-                ClearListItemz();
+                ClearDirectoryList();
             }));
             // turn off the loading image
             this.Dispatcher.BeginInvoke(new System.Action(() =>
@@ -146,7 +146,7 @@ namespace DroidManager
             // this clears the displayed list everytime we navigate up though files
             this.Dispatcher.BeginInvoke(new System.Action(() =>
             {
-                ClearListItemz();
+                ClearDirectoryList();
             }));
 
             DirectoryTree.Dispatcher.BeginInvoke(new System.Action(() =>
@@ -158,8 +158,8 @@ namespace DroidManager
             // (e.g. "/system/" + "app/" gives "/system/app/"). An empty ItemTag lists CurrentDir
             // itself.
             string add = CurrentDir + ItemTag;
-            List<string> hg = adb.getDirectoryMap(add);
-            foreach (string directory in hg)
+            List<string> entries = adb.getDirectoryMap(add);
+            foreach (string directory in entries)
             {
                 ListBoxItem item = new ListBoxItem();
                 item.Content = directory;
@@ -183,11 +183,10 @@ namespace DroidManager
 
         private void AddPhoneDirectories(ListBox item, ListBoxItem lstItem)
         {
-            ListBox sender = item;
-            sender.Items.Add(lstItem);
+            item.Items.Add(lstItem);
         }
 
-        private void ClearListItemz()
+        private void ClearDirectoryList()
         {
             if (treeDirectoryMap.Items.Count > 0)
             {
@@ -671,7 +670,7 @@ namespace DroidManager
                 {
                     // Clearing is queued after the moves, so items cut during a running paste are
                     // dropped without being moved.
-                    ClearListItems();
+                    ClearItemsToMove();
                 }));
             }
             catch (Exception ex) {
@@ -679,7 +678,7 @@ namespace DroidManager
             }
         }
 
-        private void ClearListItems()
+        private void ClearItemsToMove()
         {
             if (clip.MoveItems.Count > 0)
             {

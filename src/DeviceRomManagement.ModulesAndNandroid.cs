@@ -341,10 +341,10 @@ namespace DroidManager
 
         private void btnLoadAvailableBackups_Click(object sender, RoutedEventArgs e)
         {
-            MethodLoadAvailableBackups();
+            LoadAvailableBackups();
         }
 
-        private void MethodLoadAvailableBackups()
+        private void LoadAvailableBackups()
         {
 
             ListofNandroids nandroid = new ListofNandroids();
@@ -361,9 +361,9 @@ namespace DroidManager
             }
 
             List<string> TWRP = adb.getAvailableTWRPBackups();
-            foreach (string xz in TWRP)
+            foreach (string backup in TWRP)
             {
-                nandroid.Add(new Available_Nandroids() { BackupName = xz.Substring(xz.LastIndexOf(":") + 1), TWRPSupprt = true, CWMSupport = false, BackupPath = xz.Substring(0, xz.LastIndexOf(":")) });
+                nandroid.Add(new Available_Nandroids() { BackupName = backup.Substring(backup.LastIndexOf(":") + 1), TWRPSupprt = true, CWMSupport = false, BackupPath = backup.Substring(0, backup.LastIndexOf(":")) });
             }
             if (nandroid.Count.Equals(0))
             {
@@ -557,9 +557,8 @@ namespace DroidManager
             try
             {
 
-                foreach (Available_Nandroids item in lstAvailableBackups.SelectedItems)
+                foreach (Available_Nandroids nandroid in lstAvailableBackups.SelectedItems)
                 {
-                    Available_Nandroids nandroid = item;
                     if (!nandroid.BackupPath.Equals("-1"))
                     {
                         if (nandroid.CWMSupport)
@@ -603,7 +602,7 @@ namespace DroidManager
             {
                 // The list is reloaded on the UI thread after each deletion; with several
                 // selections each worker refreshes it independently.
-                MethodLoadAvailableBackups();
+                LoadAvailableBackups();
             }));
             this.Dispatcher.BeginInvoke((Action)(() =>
             {

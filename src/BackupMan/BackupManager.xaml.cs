@@ -1,12 +1,10 @@
-#pragma warning disable 1591
-
 namespace DroidManager.BackupMan {
     
     
     /// <summary>
     /// BackupManager
     /// </summary>
-    public partial class BackupManager : System.Windows.Window, System.Windows.Markup.IComponentConnector {
+    public partial class BackupManager : System.Windows.Window {
         /// <summary>
         /// Current wizard step: 0 welcome, 1 init.d scripts, 2 boot animation, 3 build.prop, 4
         /// backup started or done. btnNext_Click and btnBack_Click both branch on it and move it by
@@ -323,5 +321,3 @@ namespace DroidManager.BackupMan {
         }
     }
 }
-
-#pragma warning restore 1591
